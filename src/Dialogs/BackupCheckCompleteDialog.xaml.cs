@@ -1,0 +1,16 @@
+namespace WindowsPartitionManager.Dialogs
+{
+    /// <summary>
+    /// BackupCheckCompleteDialog.xaml 的交互逻辑
+    /// </summary>
+    public partial class BackupCheckCompleteDialog
+    {
+        /// <summary>
+        /// Builds the notice with its top-right close button from the XAML.
+        /// </summary>
+        public BackupCheckCompleteDialog()
+        {
+            InitializeComponent();
+        }
+    }
+}

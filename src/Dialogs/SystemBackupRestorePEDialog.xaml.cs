@@ -1,0 +1,29 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+using WindowsPartitionManager.Models;
+using WindowsPartitionManager.ViewModels;
+
+namespace WindowsPartitionManager.Dialogs
+{
+  public partial class SystemBackupRestorePEDialog : Window
+  {
+    public SystemBackupRestorePEDialog(DiskPartitionManagerItem diskPartitionManagerItem, DiskInfo TargetdiskInfo, BackupSuccessDocument successDocument)
+    {
+      this.InitializeComponent();
+
+      var vm = new SystemBackupRestorePEVM(diskPartitionManagerItem, TargetdiskInfo, successDocument);
+      this.DataContext = vm;
+
+      // The view model has no reference to this window, so it requests closing through this event
+      // instead.
+      vm.CloseRequested += Vm_CloseRequested;
+    }
+
+    private void Vm_CloseRequested(object sender, EventArgs e)
+    {
+      this.Close();
+    }
+  }
+}

@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Net.Http;
+using NLog;
+
+namespace WindowsPartitionManager.Dialogs
+{
+    /// <summary>
+    /// UpdateCheckDialog.xaml 的交互逻辑
+    /// </summary>
+    public partial class UpdateCheckDialog : Window
+    {
+        public UpdateCheckDialog()
+        {
+            // Loads the XAML layout; without it the window stays empty.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using TS.Base;
+
+namespace WindowsPartitionManager.Helper
+{
+    /// <summary>
+    /// Adapts ILogBase to the NLog logger in LoggerHelper, so every caller writes to the same log.
+    /// </summary>
+    public class LogHelper : ILogBase
+    {
+        private static LogHelper _instance;
+        private static readonly object _objLock = new object();
+
+        public static LogHelper Instance
+        {
+            get
+            {
+                // Double-checked lock: only one instance is ever created, and only on first use.
+                if (_instance == null)
+                {
+                    lock (_objLock)
+                    {
+                        if (_instance == null)
+                        {
+                            _instance = new LogHelper();
+                        }
+                    }
+                }
+
+                return _instance;
+            }
+        }
+
+        public void Log(object msgObj, LogLevel level = LogLevel.Info)
+        {
+            // Null messages are dropped, and so is any level not listed below.
+            if (msgObj == null)
+            {
+                return;
+            }
+            switch (level)
+            {
+                case LogLevel.Debug:
+                    LoggerHelper.Log.Debug(msgObj);
+                    break;
+                case LogLevel.Info:
+                    LoggerHelper.Log.Info(msgObj);
+                    break;
+                case LogLevel.Warn:
+                    LoggerHelper.Log.Warn(msgObj);
+                    break;
+                case LogLevel.Error:
+                    LoggerHelper.Log.Error(msgObj);
+                    break;
+                case LogLevel.Fatal:
+                    LoggerHelper.Log.Fatal(msgObj);
+                    break;
+            }
+        }
+
+        [Obsolete]
+        public void Error(string msg, Exception ex, LogLevel level = LogLevel.Error)
+        {
+            if (LoggerHelper.Log.IsErrorEnabled)
+            {
+                LoggerHelper.Log.Error(msg, ex);
+            }
+        }
+
+        public void Info(string format, params object[] args)
+        {
+            // Skips formatting the arguments when Info is disabled.
+            if (LoggerHelper.Log.IsInfoEnabled)
+            {
+                LoggerHelper.Log.Info(format, args);
+            }
+        }
+
+        [Obsolete]
+        public void Error(string msg, Exception ex)
+        {
+            LoggerHelper.Log.Error(msg, ex);
+        }
+    }
+}

@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using WindowsPartitionManager.Helper;
+
+namespace WindowsPartitionManager.Models
+{
+    /// <summary>
+    /// 任务信息
+    /// </summary>
+    public class TaskInfo : SelectedBindBase
+    {
+        /// <summary>
+        /// Only these five links raise PropertyChanged; Id, Type, SourceDisk, the lists and the
+        /// flags are plain properties whose changes bindings will not see.
+        /// </summary>
+        private PartitionInfo _source;
+        private PartitionInfo _target;
+        private DiskInfo _targetDisk;
+        private PartitionInfo _newTarget;
+        private PartitionInfo _lastConvertTarget;
+        /// <summary>
+        /// 任务id
+        /// </summary>
+        public int Id { get; set; }
+
+        /// <summary>
+        /// 转换使用的新的盘符
+        /// </summary>
+        public string ConvertLetter { get; set; }
+
+        /// <summary>
+        /// 分区状态
+        /// </summary>
+        public PartitionOperationType Type { get; set; }
+
+        /// <summary>
+        /// 要处理的源分区信息
+        /// </summary>
+        public PartitionInfo Source
+        {
+            get => _source;
+            set
+            {
+                // != uses PartitionInfo's own equality if it defines one, otherwise reference
+                // identity; assigning the same object again raises nothing.
+                if (_source != value)
+                {
+                    _source = value;
+                    RaisePropertyChanged(nameof(Source));
+                }
+            }
+        }
+
+        /// <summary>
+        /// 要处理的源磁盘信息
+        /// </summary>
+        public DiskInfo SourceDisk { get; set; }
+
+        /// <summary>
+        /// 要操作的分区信息
+        /// </summary>
+        public PartitionInfo Target
+        {
+            get => _target;
+            set
+            {
+                if (_target != value)
+                {
+                    _target = value;
+                    RaisePropertyChanged(nameof(Target));
+                }
+            }
+        }
+
+        /// <summary>
+        /// 要操作的磁盘信息
+        /// </summary>
+        public DiskInfo TargetDisk
+        {
+            get => _targetDisk;
+            set
+            {
+                if(_targetDisk != value)
+                {
+                    _targetDisk = value;
+                    RaisePropertyChanged(nameof(TargetDisk));
+                }
+            }
+        }
+
+        /// <summary>
+        /// 转换类型，新格式化的分区
+        /// </summary>
+        public PartitionInfo NewTarget 
+        { 
+            get=>_newTarget;
+            set
+            {
+                if (_newTarget != value)
+                {
+                    _newTarget = value;
+                    RaisePropertyChanged(nameof(NewTarget));
+                }
+            }
+        }
+
+        /// <summary>
+        /// 最近一次转换目标信息
+        /// </summary>
+        public PartitionInfo LastConvertTarget
+        {
+            get => _lastConvertTarget;
+            set
+            {
+                if (_lastConvertTarget != value)
+                {
+                    _lastConvertTarget = value;
+                    RaisePropertyChanged(nameof(LastConvertTarget));
+                }
+            }
+        }
+
+        /// <summary>
+        /// 新的目标分区信息
+        /// </summary>
+        public List<MultiPartitionInfo> NewTargets { get; set; }
+
+        /// <summary>
+        /// （连续创建Primary需要先创建一个E:分区、Append   Apart 决定类型）创建新分区信息-列表
+        /// </summary>
+        public List<ConvertPartInfo> ConvertPartInfos { get; set; }
+
+        /// <summary>
+        /// （连续创建Primary需要先创建一个E:分区、Append   Apart 决定类型）需要复原记录信息
+        /// </summary>
+        public List<RevisePartInfo> ResizePartCollection { get; set; }
+
+        /// <summary>
+        /// 是否API调用操作
+        /// </summary>
+        public bool IsNativeTask { get; set; }
+        /// <summary>
+        /// 是否强制执行 MBR 分区调整到1MB对齐
+        /// </summary>
+        public bool IsCheckAdjust { get; set; }
+        /// <summary>
+        /// 是否充分限制下一条操作
+        /// </summary>
+        public bool IsLimitDiskNexDetail { get; set; }
+
+        /// <summary>
+        /// 是否可以转换到目标硬盘（未用完的空间回收）
+        /// </summary>
+        public bool IsCanConvert { get; set; } = true;
+
+        /// <summary>
+        /// 新建一个编辑任务
+        /// </summary>
+        /// <param name="source">当前选中的分区</param>
+        /// <param name="id">任务ID</param>
+        /// <param name="type">任务类型</param>
+        /// <returns>返回任务实例</returns>
+        public static TaskInfo CreateTask(PartitionInfo source,int id, PartitionOperationType type)
+        {
+            // Source and SourceDisk point at the live partition and its disk; TargetDisk is built
+            // by DeepCopy of that disk. Source must belong to a disk: a null OwerDisk throws here.
+            var task = new TaskInfo()
+            {
+                Id = id,
+                Type = type,
+                Source = source,
+                SourceDisk = source.OwerDisk,
+                TargetDisk = source.OwerDisk.DeepCopy(),
+            };
+
+            // Target is looked up by Id in the copied disk, not taken from source, so edits go
+            // through the copy. First throws InvalidOperationException when no copied partition
+            // has that Id, so the copy must keep the Ids.
+            task.Target = task.TargetDisk.Partitions.First(p => p.Id == source.Id);
+            return task;
+        }
+    }
+
+    /// <summary>
+    /// 基于分区表类型，创建多个分区信息
+    /// </summary>
+    public class MultiPartitionInfo
+    {
+        public int Id { get; set; }
+
+        /// <summary>
+        /// 分区信息列表
+        /// </summary>
+        public PartitionInfo Partition { get; set; }
+    }
+}

@@ -1,0 +1,1 @@
+namespace TS { public class Placeholder {} }

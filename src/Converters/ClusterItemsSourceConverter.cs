@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Data;
 using System.Windows.Controls;
 using WindowsPartitionManager.Models;
+using static WindowsPartitionManager.Helper.Constants;
 using System.Collections.ObjectModel;
 namespace WindowsPartitionManager.Converters
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Data;
 using WindowsPartitionManager.Models;
+using static WindowsPartitionManager.Helper.Constants;
 
 namespace WindowsPartitionManager.Converters
 {

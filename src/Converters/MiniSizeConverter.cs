@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 using WindowsPartitionManager.Models;
+using static WindowsPartitionManager.Helper.Constants;
 
 namespace WindowsPartitionManager.Converters
 {

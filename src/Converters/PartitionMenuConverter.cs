@@ -376,7 +376,7 @@ namespace WindowsPartitionManager.Converters
                         new PartitionOperation() { Type = PartitionOperationType.PartitionAnalys },
                     };
                 }
-                else if (part.System_type == FileSystemType.Unknown)
+                else if (part.System_type == FileSystemType.UNKNOWN)
                 {
                     partitionOperations = new List<PartitionOperation>()
                     {

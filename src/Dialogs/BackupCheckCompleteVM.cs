@@ -241,7 +241,7 @@ namespace WindowsPartitionManager.Dialogs
                 switch (obj.Request_cmd)
                 {
                     //磁盘备份
-                    case CommandType.Disk_Backup_Verify:
+                    case (int)RequestCmdType.DiskBackupVerify:
                         // Only messages with Data_type 5 are parsed as disk progress; finish
                         // messages carry no progress.
                         if (obj.Status != StatusType.Finish && obj.Data_type == 5)
@@ -267,7 +267,7 @@ namespace WindowsPartitionManager.Dialogs
                         break;
 
                     //文件备份
-                    case CommandType.File_Backup_Verify:
+                    case (int)RequestCmdType.FileBackupVerify:
                         // Only messages with Data_type 27 are parsed as file progress; the same
                         // capping and rounding apply.
                         if (obj.Status != StatusType.Finish && obj.Data_type == 27)
@@ -288,7 +288,7 @@ namespace WindowsPartitionManager.Dialogs
                             }
                         }
                         break;
-                    case CommandType.Backup_File_Type_Preview:
+                    case (int)RequestCmdType.BackupFileTypePreview:
                         {
                             // Any preview message that is not a finish counts as failure; a clean
                             // finish picks disk or file verification from the reported type.
@@ -391,7 +391,7 @@ namespace WindowsPartitionManager.Dialogs
             var data = SerializableHelper.SerializeJsonCaseName(sendInfo);
             var sendMsg = new BaseLibCommunicationSendInfo<BackupFileTypePreviewSendInfo>()
             {
-                Request_cmd = CommandType.Backup_File_Type_Preview,
+                Request_cmd = (int)RequestCmdType.BackupFileTypePreview,
                 Control_cmd = ControlCmdType.Start,
                 Module_id = ModuleIdType.BackUpAndRestore,
                 Has_data = true,
@@ -435,7 +435,7 @@ namespace WindowsPartitionManager.Dialogs
             var data = SerializableHelper.SerializeJsonCaseName(sendInfo);
             var sendMsg = new BaseLibCommunicationSendInfo<BackUpVerifyPipeMsgSendInfo>()
             {
-                Request_cmd = CommandType.Disk_Backup_Verify,
+                Request_cmd = (int)RequestCmdType.DiskBackupVerify,
                 Control_cmd = ControlCmdType.Start,
                 Module_id = ModuleIdType.BackUpAndRestore,
                 Has_data = true,
@@ -462,7 +462,7 @@ namespace WindowsPartitionManager.Dialogs
             var data = SerializableHelper.SerializeJsonCaseName(sendInfo);
             var sendMsg = new BaseLibCommunicationSendInfo<BackUpVerifyPipeMsgSendInfo>()
             {
-                Request_cmd = CommandType.File_Backup_Verify,
+                Request_cmd = (int)RequestCmdType.FileBackupVerify,
                 Control_cmd = ControlCmdType.Start,
                 Module_id = ModuleIdType.BackUpAndRestore,
                 Has_data = true,

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using WindowsPartitionManager.Models;
-using WindowsPartitionManager.Properties.Language;
 
 namespace WindowsPartitionManager.Dialogs
 {

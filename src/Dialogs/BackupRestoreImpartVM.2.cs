@@ -9,11 +9,7 @@ using TS.MvvmLight.Threading;
 using WindowsPartitionManager.Helper;
 using WindowsPartitionManager.Managers;
 using WindowsPartitionManager.Models;
-using WindowsPartitionManager.Models.CommunicationModel;
 using WindowsPartitionManager.ViewModels;
-using WindowsPartitionManager.ViewModels.MainWindowPageVM;
-using WindowsPartitionManager.ViewModels.MainWindowVM;
-using WindowsPartitionManager.Windows;
 
 namespace WindowsPartitionManager.Dialogs
 {
@@ -292,7 +288,7 @@ namespace WindowsPartitionManager.Dialogs
                         break;
                     // Executing messages each carry the children of one directory. The Finish
                     // message means the listing is complete.
-                    case (int)WPMAgentMessageCmd.AGENT_CMD_FileBackupPreviewGetFiles:
+                    case (int)RequestCmdType.FilePreview:
                         //Message Excuting Pipe Status Info
                         if (obj.Status != StatusType.Finish&&obj.Status != StatusType.Excuting)
                         {
@@ -348,7 +344,7 @@ namespace WindowsPartitionManager.Dialogs
                             PreviewViewType = BackupRestorePreviewViewType.BackupFileNotThisAppBackup;
                         }
                         break;
-                    case (int)WPMAgentMessageCmd.AGENT_CMD_FilesRestore:
+                    case (int)RequestCmdType.FilesRestore:
 
 
                         // Data_type 22 with Executing status carries restore progress.
@@ -389,7 +385,7 @@ namespace WindowsPartitionManager.Dialogs
                         break;
                     // Executing messages are accepted by the first check but ignored by the
                     // second. Only a Finish with Error_code 0 is parsed.
-                    case (int)DiskPartCommunicationDataPacketCmd.AGENT_CMD_DiskBackupPreviewGetGDisks:
+                    case (int)RequestCmdType.DiskBackupPreview:
                         //Message Excuting Pipe Status Info
 
                         if (obj.Status != StatusType.Finish && obj.Status != StatusType.Excuting)
@@ -419,7 +415,7 @@ namespace WindowsPartitionManager.Dialogs
                         break;
                     // Data_type 2 with Executing status carries progress, and Finish ends the
                     // restore. Other messages are ignored.
-                    case (int)DiskPartCommunicationDataPacketCmd.AGENT_CMD_DiskRestoreRecoveryImages:
+                    case (int)RequestCmdType.DiskRestore:
                         if (obj.Data_type == 2 && obj.Status == StatusType.Excuting)
                         {
                             var jsonobject = JsonConvert.DeserializeObject<DiskRestorePipeProgressReceiveInfo>(obj.Data, new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore });
@@ -438,7 +434,7 @@ namespace WindowsPartitionManager.Dialogs
                         break;
                     // Same flow as the disk preview, and it also uses
                     // DiskPreviewPipeMsgReceiveInfo, but the disks go to the system preview.
-                    case (int)DiskPartCommunicationDataPacketCmd.AGENT_CMD_SystemBackupPreviewGetGDisks:
+                    case (int)RequestCmdType.SystemBackupPreview:
                         if (obj.Status != StatusType.Finish && obj.Status != StatusType.Excuting)
                         {
                             break;
@@ -466,7 +462,7 @@ namespace WindowsPartitionManager.Dialogs
                         break;
                     // Same progress payload and handler as the disk restore; only the finish
                     // handler differs.
-                    case (int)DiskPartCommunicationDataPacketCmd.SYSTEM_CMD_SystemRestore:
+                    case (int)RequestCmdType.SystemRestore:
                         if (obj.Data_type == 2 && obj.Status == StatusType.Excuting)
                         {
                             var jsonobject = JsonConvert.DeserializeObject<DiskRestorePipeProgressReceiveInfo>(obj.Data, new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore });

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
-using WindowsPartitionManager.DisplayConversion;
 using WindowsPartitionManager.Helper;
-using WindowsPartitionManager.LangResource;
 using WindowsPartitionManager.Models;
 using WindowsPartitionManager.ViewModels;
 

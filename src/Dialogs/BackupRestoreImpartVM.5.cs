@@ -10,9 +10,6 @@ using System.Windows.Media.Animation;
 using WindowsPartitionManager.Helper;
 using WindowsPartitionManager.Models;
 using WindowsPartitionManager.ViewModels;
-using WindowsPartitionManager.ViewModels.DialogContents;
-using WindowsPartitionManager.ViewModels.Pages;
-using WindowsPartitionManager.Views.DialogContents;
 using System.Text;
 using System.Security.AccessControl;
 using System.Security.Principal;
@@ -21,24 +18,14 @@ using TS.MvvmLight.Command;
 using TS.MvvmLight.Messaging;
 using TS.MvvmLight.Threading;
 using System.IO;
-using WindowsPartitionManager.Download;
 using System.Windows.Forms;
-using WindowsPartitionManager.IntelligentModule.Management;
-using WindowsPartitionManager.PageContent;
-using WindowsPartitionManager.SearchEngine.Management;
-using WindowsPartitionManager.Tools;
-using WindowsPartitionManager.Update;
 using Microsoft.Win32;
-using WindowsPartitionManager.UserControls;
-using WindowsPartitionManager.Info;
 using TS.Language;
 using Newtonsoft.Json;
-using TSEmbeddedPurchase.Base;
 using System.Timers;
 using Timer = System.Timers.Timer;
 using ListView = System.Windows.Controls.ListView;
 using PartitionInfo = WindowsPartitionManager.Models.PartitionInfo;
-using WizardPage = WindowsPartitionManager.Models.WizardPage;
 
 namespace WindowsPartitionManager.Dialogs
 {
@@ -275,7 +262,7 @@ namespace WindowsPartitionManager.Dialogs
             var senddatajson = SerializableHelper.SerializeJsonCaseName(senddata);
             var sendpipemsgdata = new BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo>()
             {
-                Request_cmd = (ushort) BaseLibBizType.Restore_System,
+                Request_cmd = (ushort) RequestCmdType.SystemRestore,
                 Control_cmd = ControlCmdType.Start,
                 Module_id = ModuleIdType.BackUpAndRestore,
                 Has_data = true,
@@ -354,7 +341,7 @@ namespace WindowsPartitionManager.Dialogs
                 var senddatajson = SerializableHelper.SerializeJsonCaseName(senddata);
                 var sendpipemsgdata = new BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo>()
                 {
-                    Request_cmd = (ushort) BaseLibBizType.Restore_System,
+                    Request_cmd = (ushort) RequestCmdType.SystemRestore,
                     Control_cmd = ControlCmdType.Start,
                     Module_id = ModuleIdType.BackUpAndRestore,
                     Has_data = true,
@@ -445,7 +432,7 @@ namespace WindowsPartitionManager.Dialogs
                             this.IsRestoreTaskStop = true;
                             var sendpipemsgdata = new BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo>()
                             {
-                                Request_cmd = (ushort) BaseLibBizType.Restore_Disk,
+                                Request_cmd = (ushort) RequestCmdType.DiskRestore,
                                 Control_cmd = ControlCmdType.Stop,
                                 Module_id = ModuleIdType.BackUpAndRestore,
                                 Has_data = true,
@@ -472,7 +459,7 @@ namespace WindowsPartitionManager.Dialogs
                             GAHelper.SendGAReport(GACategory.BackupAndRestore, GAction.StopRestore, "File");
                             var sendpipemsgdata = new BaseLibCommunicationSendInfo<FileRestorePipeMsgSendInfo>()
                             {
-                                Request_cmd = (ushort) BaseLibBizType.Restore_File,
+                                Request_cmd = (ushort) RequestCmdType.FilesRestore,
                                 Control_cmd = ControlCmdType.Stop,
                                 Module_id = ModuleIdType.BackUpAndRestore,
                                 Has_data = true,
@@ -501,7 +488,7 @@ namespace WindowsPartitionManager.Dialogs
                             this.IsRestoreTaskStop = true;
                             var sendpipemsgdata = new BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo>()
                             {
-                                Request_cmd = (ushort) BaseLibBizType.Restore_System,
+                                Request_cmd = (ushort) RequestCmdType.SystemRestore,
                                 Control_cmd = ControlCmdType.Stop,
                                 Module_id = ModuleIdType.BackUpAndRestore,
                                 Has_data = true,

@@ -502,7 +502,7 @@ namespace WindowsPartitionManager.Dialogs
         private void SourceSelectAllCommand(object data)
         {
             // This toggle applies only in the disk/partition selection view.
-            if (ProcessViewType != BackupRestoreProcessViewType.DiskPartBackup)
+            if (ProcessViewType != BackupRestoreProcessViewType.BackupPreview)
             {
                 _logger.Info("Source Select All Process View Type Error");
                 return;
@@ -546,7 +546,7 @@ namespace WindowsPartitionManager.Dialogs
 
         private void TargetSelectAllCommand(object data)
         {
-            if (ProcessViewType != BackupRestoreProcessViewType.DiskPartBackup)
+            if (ProcessViewType != BackupRestoreProcessViewType.BackupPreview)
             {
                 _logger.Info("Target Select All Process View Type Error");
                 return;

@@ -19,7 +19,7 @@ namespace WindowsPartitionManager.Dialogs
         /// </summary>
         private void SourceSelectPartItemCommand(object data)
         {
-            if (ProcessViewType != BackupRestoreProcessViewType.Start)
+            if (ProcessViewType != BackupRestoreProcessViewType.BackupPreview)
             {
                 _logger.Info("Source Select Part item Process View Type Error");
                 return;
@@ -145,7 +145,7 @@ namespace WindowsPartitionManager.Dialogs
         /// </summary>
         private void TargetSelectPartItemCommand(object data)
         {
-            if (ProcessViewType != BackupRestoreProcessViewType.Start)
+            if (ProcessViewType != BackupRestoreProcessViewType.BackupPreview)
             {
                 _logger.Info("Target Select Part item Process View Type Error");
                 return;

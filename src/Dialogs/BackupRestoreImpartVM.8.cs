@@ -8,7 +8,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using TS.Common;
-using TS.Common.Logs;
 using TS.Downloader;
 using TS.MvvmLight.Threading;
 using WindowsPartitionManager.Helper;
@@ -18,38 +17,8 @@ using WindowsPartitionManager.ViewModels;
 
 namespace WindowsPartitionManager.Dialogs
 {
-    public class BackupRestoreImpartVM : BackupPageVMBase
+    public partial class BackupRestoreImpartVM : BackupPageVMBase
     {
-        private const string _peDownloadSavePaht = "tempRestore";
-        private DateTime _startTime;
-        public BackupRestoreProcessViewType ProcessViewType { get; set; }
-        public ErrorCode RestoreErrorCode { get; set; }
-        public string SelectBackupValue { get; set; }
-        public double RestoreProgressValue { get; set; }
-        public TimeSpan ConsumedTime { get; set; }
-        private bool _systemRestoreIsPEProccess;
-
-        public bool IsNotSystemRestorePEPro { get; set; }
-
-        /// <summary>
-        /// 文件恢复盘符
-        /// </summary>
-        public string FileRestoreSavePath { get; set; }
-
-        /// <summary>
-        /// 本地磁盘映射对应的PE磁盘
-        /// </summary>
-        public ObservableCollection<DiskPartitionManagerItem> DiskPartManagerItemCollection { get; set; }
-        /// <summary>
-        /// PE磁盘信息
-        /// </summary>
-        public ObservableCollection<DiskInfo> DiskPartInfoItemCollection { get; set; }
-
-        /// <summary>
-        /// 选择系统引导盘的结果
-        /// </summary>
-        public DiskInfo SelectSystemRestoreTargetDiskItem { get; set; }
-
         /// <summary>
         /// 系统引导还原命令
         /// </summary>
@@ -330,7 +299,6 @@ namespace WindowsPartitionManager.Dialogs
                     return sitePEConfig?._telriRel;
             }
         }
-        private string _peZipName = null;
         /// <summary>
         /// 校验MD5 下载解压ISO
         /// </summary>

@@ -16,18 +16,10 @@ using TS.MvvmLight.Threading;
 using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Controls;
-using Common.Report.Client.Model.Message;
-using WindowsPartitionManager.View;
 using System.Windows.Controls.Primitives;
-using TS.ClassAssist;
-using WindowsPartitionManager.BaseModels;
-using WindowsPartitionManager.Unility;
-using WindowsPartitionManager.Entity;
 using System.Windows.Markup;
-using WindowsPartitionManager.Models.DataProtobufModels;
 using System.ServiceProcess;
 using Microsoft.Win32;
-using static WindowsPartitionManager.Helper.CoreCallEntities;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 

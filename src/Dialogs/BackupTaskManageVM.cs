@@ -532,7 +532,7 @@ namespace WindowsPartitionManager.Dialogs
                     {
                         return;
                     }
-                    if (obj.Error_code == ErrorCodeType.Success)
+                    if (obj.Error_code == ErrorCode.Success)
                     {
                         BackupFileTypePreviewReceiveInfo receiveInfo = JsonConvert.DeserializeObject<BackupFileTypePreviewReceiveInfo>(obj.Data, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                         if (receiveInfo == null)

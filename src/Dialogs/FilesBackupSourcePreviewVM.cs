@@ -228,7 +228,7 @@ namespace WindowsPartitionManager.Dialogs
             // (Encoding.Default); Data carries the object itself.
             BaseLibCommunicationSendInfo<FilePreviewPipeMsgSendInfo> sendInfo = new BaseLibCommunicationSendInfo<FilePreviewPipeMsgSendInfo>()
             {
-                Request_cmd = (int)BackupRestoreRequestCmdType.FilePreview,
+                Request_cmd = (int)RequestCmdType.FilePreview,
                 Control_cmd = ControlCmdType.Start,  //开始监控异步通知状态
                 Module_id = ModuleIdType.BackUpAndRestore,  //异步备份和恢复
                 Has_data = true,
@@ -251,7 +251,7 @@ namespace WindowsPartitionManager.Dialogs
             {
                 // Replies to both the type check and the file preview arrive on this channel;
                 // Request_cmd tells them apart.
-                if (obj.Request_cmd == (int)BackupRestoreRequestCmdType.BackupFileType)
+                if (obj.Request_cmd == (int)RequestCmdType.BackupFileTypePreview)
                 {
                     //如果返回异步告知完成提权，开始进行操作，否则继续啥也不做继续阻塞和监控状态
                     if (obj.Status != StatusType.Finish)
@@ -259,7 +259,7 @@ namespace WindowsPartitionManager.Dialogs
                         return;
                     }
                     //如果成功，进行进一步的操作
-                    if (obj.Error_code == ErrorCodeType.NoError)
+                    if (obj.Error_code == ErrorCode.Success)
                     {
                         //解析json获取自己想要的数据
                         var JsonObject = JsonConvert.DeserializeObject<BackupFileTypePreviewReceiveInfo>(obj.Data,
@@ -294,14 +294,14 @@ namespace WindowsPartitionManager.Dialogs
                         PreviewViewType = BackupRestorePreviewViewType.BackupFileNotThisAppBackup;
                     }
                 }
-                else if(obj.Request_cmd == (int)BackupRestoreRequestCmdType.FilePreview)
+                else if(obj.Request_cmd == (int)RequestCmdType.FilePreview)
                 {
                     //只能是进行中和结束才能停止等待
                     if (obj.Status != StatusType.Finish && obj.Status != StatusType.Excuting)
                     {
                         return;
                     }
-                    if (obj.Error_code == ErrorCodeType.NoError)
+                    if (obj.Error_code == ErrorCode.Success)
                     {
                         if (obj.Status == StatusType.Excuting)//解析过程结果
                         {
@@ -405,7 +405,7 @@ namespace WindowsPartitionManager.Dialogs
                 //开始备份类型解析
                 BaseLibCommunicationSendInfo<BackupFileTypePreviewSendInfo> sendInfo = new BaseLibCommunicationSendInfo<BackupFileTypePreviewSendInfo>()
                 {
-                    Request_cmd = (int)BackupRestoreRequestCmdType.BackupFileType,
+                    Request_cmd = (int)RequestCmdType.BackupFileTypePreview,
                     Control_cmd = ControlCmdType.Start,  //开始监控异步通知状态
                     Module_id = ModuleIdType.BackUpAndRestore,  //异步备份和恢复
                     Has_data = true,

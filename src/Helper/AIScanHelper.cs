@@ -54,7 +54,7 @@ namespace WindowsPartitionManager.Helper
 
                     var url = "https://online.service.example/api/v1/partition/check-permission";
                     _logger.Info(url);
-                    var body = SerializableHelper.JsonSerializeCaseName(new AIScanConfig()
+                    var body = SerializableHelper.SerializeJsonCaseName(new AIScanConfig()
                     { 
                         Version = MainAssemblyHelper.Version,
                         Country = Thread.CurrentThread.CurrentCulture.Name,
@@ -66,7 +66,7 @@ namespace WindowsPartitionManager.Helper
                     // Both timeout arguments are 5 * 2 * 1000 = 10,000 ms.
                     var response = new HttpRequestHelper().Post(url, body, new Dictionary<string, string>() { { "Content-Type", "application/json" } }, (uint)(5 * 2 * 1000), (uint)(5 * 2 * 1000));
                     _logger.Info(response?.Content);
-                    var ret = SerializableHelper.JsonDerialize<AIScanReturn<AIScanStatus>>(response?.Content);
+                    var ret = SerializableHelper.DerializeJson<AIScanReturn<AIScanStatus>>(response?.Content);
                     // A reply without Data counts as a network error, and the method falls through
                     // to false.
                     if (ret != null && ret.Data != null)

@@ -5,9 +5,7 @@ using System.Linq;
 using System.Management;
 using System.Windows;
 using TSCommon;
-using TSLanguage;
 using WindowsPartitionManager.Models;
-using WindowsPartitionManager.PartitionPrograms;
 
 namespace WindowsPartitionManager.Helper
 {

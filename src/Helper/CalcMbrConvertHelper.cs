@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TSLanguage;
 using WindowsPartitionManager.Models;
-using WindowsPartitionManager.PartitionPrograms;
 
 namespace WindowsPartitionManager.Helper
 {

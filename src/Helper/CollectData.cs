@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using WindowsPartitionManager.PartitionPrograms;
 
 namespace WindowsPartitionManager.Helper
 {

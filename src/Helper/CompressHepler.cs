@@ -4,6 +4,8 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Text;
+using SharpCompress.Readers;
+using SharpCompress.Writers;
 using TSCommon;
 
 namespace WindowsPartitionManager.Helper
@@ -67,7 +69,7 @@ namespace WindowsPartitionManager.Helper
                     wOpts.ArchiveEncoding.Default = Encoding.UTF8;
                     using (var writer = SharpCompress.Writers.WriterFactory.Open(stream, archiveType, wOpts))
                     {
-                        writer.WriteAll(sourceDir, "*", fileSearchFunc, SearchOption.AllDirectories);
+                        writer.WriteAll(sourceDir, "*", fileSearchFunc?.Compile(), SearchOption.AllDirectories);
                     }
                 }
 

@@ -3,7 +3,7 @@ using System.Text;
 namespace WindowsPartitionManager.Helper
 {
     /// <summary>
-    /// All sizes are in bytes with binary units: KB 1024, MB 1024², GB 1024³, T 1024⁴. Size308M is
+    /// All sizes are in bytes with binary units: KB 1024, MB 1024², GB 1024³, TB 1024⁴. Size308M is
     /// 300 MB plus 8 MB, which is 322961408. Size310M is multiplied in int, and a factor above 2047
     /// would overflow and fail to compile.
     /// </summary>
@@ -12,9 +12,9 @@ namespace WindowsPartitionManager.Helper
 
         //容量常量
         /// <summary>
-        /// T
+        /// TB
         /// </summary>
-        public const long T = 1099511627776;
+        public const long TB = 1099511627776;
         /// <summary>
         /// GB
         /// </summary>

@@ -12,6 +12,10 @@ namespace WindowsPartitionManager.Helper
         /// </summary>
         None = 0,
         /// <summary>
+        /// 执行成功，与 None 同值
+        /// </summary>
+        Success = 0,
+        /// <summary>
         /// 操作失败
         /// </summary>
         Failed_Unkonow = 1,

@@ -9,7 +9,6 @@ using TSCommon;
 using CommonRegister.Helpers;
 using DllWrapper.Weblog;
 using NLog;
-using CmdBuy;
 using CommonRegister;
 using TS.Common;
 using TS.Language;

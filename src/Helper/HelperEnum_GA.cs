@@ -194,7 +194,7 @@ namespace WindowsPartitionManager.Helper
         DiskNull_PopUp = 40,
         /// <summary>
         /// From PartitionM on, every member carries an explicit value, so moving lines here
-        /// renumbers nothing. The highest value in use is UpRecoveryData = 49, which makes 50 the
+        /// renumbers nothing. The highest value in use is UserCat4 = 105, which makes 106 the
         /// next free one.
         /// </summary>
         Healthy_PopUp = 41,
@@ -232,7 +232,70 @@ namespace WindowsPartitionManager.Helper
         /// </summary>
         UpRecoveryData = 49,
 
+        #region 报告中用到的其它分类
 
+        /// <summary>
+        /// Only the names matter, since reports send the category name. The values go on from
+        /// UpRecoveryData.
+        /// </summary>
+        AI = 50,
+        Active = 51,
+        ActivePop = 52,
+        AddTask = 53,
+        AdvanceSet = 54,
+        Backup = 55,
+        BackupActivity = 56,
+        BackupAndRestore = 57,
+        BackupHistory = 58,
+        BackupLogPage = 59,
+        BackupRestore = 60,
+        BackupSuccess = 61,
+        Backup_Check_Complete_Dialog = 62,
+        Buy = 63,
+        DataBackup = 64,
+        DeleteSpecialPartition = 65,
+        Disk_Damage_Pop = 66,
+        Disk_Damaged = 67,
+        Disk_Null_Space_Pop = 68,
+        Disk_Space_Pop = 69,
+        Disk_clone = 70,
+        Disk_clone_partition = 71,
+        Execute = 72,
+        FAT32 = 73,
+        FileRestore = 74,
+        FirstRun = 75,
+        FirstRunBackupPage = 76,
+        FormatPartition = 77,
+        FreeTrial = 78,
+        FunInterface = 79,
+        NTFS = 80,
+        NativeAlert = 81,
+        NtfsToFat = 82,
+        OpTime = 83,
+        Operator = 84,
+        Page_BackupManage = 85,
+        PartInfo = 86,
+        Partition = 87,
+        Pmanager = 88,
+        Prompt = 89,
+        RegisterBuy = 90,
+        Resize = 91,
+        Restart = 92,
+        RestorePageOperation = 93,
+        ReturnToBackup = 94,
+        SectionPageTurn = 95,
+        SelectFunction = 96,
+        SpaceMove = 97,
+        Startup = 98,
+        Statis = 99,
+        Switch = 100,
+        System = 101,
+        Task = 102,
+        TaskList = 103,
+        UserCat1 = 104,
+        UserCat4 = 105,
+
+        #endregion
     }
     /// <summary>
     /// Google Analytics 类型
@@ -1023,11 +1086,28 @@ namespace WindowsPartitionManager.Helper
         StartVerify,
         EndVerify,
         /// <summary>
-        /// CloseBackupVerify is the last member. Appending after it is the only change that leaves
+        /// Members after CloseBackupVerify are appended. Appending is the only change that leaves
         /// every existing value intact. An insert elsewhere shifts the implicitly numbered members
         /// below it, up to the next explicit value.
         /// </summary>
         CloseBackupVerify,
+
+        #endregion
+
+        #region 报告中用到的其它操作
+
+        /// <summary>
+        /// Appended after CloseBackupVerify, so no existing value moves.
+        /// </summary>
+        BackupLoading,
+        ClickManage,
+        ConfigBeforeBackup,
+        DiskNumberLocal,
+        FormatConfirm,
+        ResizeFailFs,
+        RestoreToTarget,
+        _numDot_5TaskNoOk,
+        _numDot_5TaskOk,
 
         #endregion
     }

@@ -246,7 +246,7 @@ namespace WindowsPartitionManager.Helper
                 {
                     // Count > 0 is needed because All is true on an empty list, so a disk without
                     // partitions reports false.
-                    disk.IsAllBitLocker = disk.Partitions.Count > 0 && disk.Partitions.All(p => p.Bitlocker_status != BitlockerStatus.None);
+                    disk.IsAllBitLocker = disk.Partitions.Count > 0 && disk.Partitions.All(p => p.Bitlocker_status != BitLockerStatus.None);
 
                     PartitionInfo firstPartition = disk.Partitions.FirstOrDefault();
 

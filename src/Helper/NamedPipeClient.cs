@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using TS.Json;
 using WindowsPartitionManager.Models;
-using WindowsPartitionManager.Models.Enum;
 using DiskInfo = WindowsPartitionManager.Models.DiskInfo;
 
 namespace WindowsPartitionManager.Helper
@@ -29,6 +28,11 @@ namespace WindowsPartitionManager.Helper
         public override string WritePipeName => $"ClientToServer_{Win32Helper.CurrentProcessPid}";
 
         public override string ReadPipeName => $"ServerToClient_{Win32Helper.CurrentProcessPid}";
+
+        /// <summary>
+        /// 写数据的管道名称（静态），用于在 \\.\pipe\ 下查看这个管道
+        /// </summary>
+        public static string PipeName => $"ClientToServer_{Win32Helper.CurrentProcessPid}";
 
         /// <summary>
         /// The service is started with a fixed token followed by this process's id.
@@ -123,7 +127,7 @@ namespace WindowsPartitionManager.Helper
                             // The Count > 0 guard keeps a disk with an empty partition list from
                             // counting as all-BitLocker, since All is true on an empty sequence.
                             // When Partitions is null this flag is left as the service sent it.
-                            diskinfo.IsAllBitLocker = diskinfo.Partitions.Count > 0 && diskinfo.Partitions.All(p => p.Bitlocker_status != BitlockerStatus.None);
+                            diskinfo.IsAllBitLocker = diskinfo.Partitions.Count > 0 && diskinfo.Partitions.All(p => p.Bitlocker_status != BitLockerStatus.None);
                             foreach (var part in diskinfo.Partitions)
                             {
                                 if (string.IsNullOrWhiteSpace(part.Mount_point))

@@ -200,7 +200,7 @@ namespace WindowsPartitionManager.Helper
 
                     // The reply here is only an acknowledgement. Volumes, progress and completion
                     // arrive through the shared memory.
-                    this.SendScanMsg(SerializableHelper.SerializeJsonCaseName(repairStareMethod), out PipeRepairReturnResult<string> result);
+                    this.SendScanMsg(SerializableHelper.SerializeJsonCaseName(repairStareMethod), out DiskReturnResult<string> result);
 
                 }
                 catch (Exception ex)
@@ -245,7 +245,7 @@ namespace WindowsPartitionManager.Helper
                         Delete_partitions = new List<DeletePartition>(deletePart.Select(s => new DeletePartition { Start_offset = s.Disk_offset }))
                     });
 
-                    this.SendScanMsg(json, out PipeRepairReturnResult<string> result);
+                    this.SendScanMsg(json, out DiskReturnResult<string> result);
 
                     return result == null ? -99 : (int)result.Code;
                 }
@@ -419,7 +419,7 @@ namespace WindowsPartitionManager.Helper
                     Cmd = 2
                 });
          
-                this.SendScanMsg(json, out PipeRepairReturnResult<string> result);
+                this.SendScanMsg(json, out DiskReturnResult<string> result);
             }
             catch (Exception ex)
             {
@@ -446,7 +446,7 @@ namespace WindowsPartitionManager.Helper
                 {
                     Cmd = 3
                 });
-                this.SendScanMsg(json, out PipeRepairReturnResult<string> result);
+                this.SendScanMsg(json, out DiskReturnResult<string> result);
             }
             catch (Exception ex)
             {
@@ -473,7 +473,7 @@ namespace WindowsPartitionManager.Helper
                 {
                     Cmd = 4
                 });
-                this.SendScanMsg(json, out PipeRepairReturnResult<string> result);
+                this.SendScanMsg(json, out DiskReturnResult<string> result);
             }
             catch (Exception ex)
             {
@@ -488,7 +488,7 @@ namespace WindowsPartitionManager.Helper
         /// <typeparam name="T"></typeparam>
         /// <param name="json"></param>
         /// <param name="result"></param>
-        private void SendScanMsg<T>(string json, out PipeRepairReturnResult<T> result)
+        private void SendScanMsg<T>(string json, out DiskReturnResult<T> result)
         {
             result = null;
             try
@@ -516,7 +516,7 @@ namespace WindowsPartitionManager.Helper
                 var readCount = _readPipe.Read(dataArray, 0, dataArray.Length);
                 LoggerHelper.Log.Info("ReadPipe end read");
                 var data = Encoding.UTF8.GetString(dataArray, 0, readCount);
-                result = data != null ? SerializableHelper.DerializeJson<PipeRepairReturnResult<T>>(data) : null;
+                result = data != null ? SerializableHelper.DerializeJson<DiskReturnResult<T>>(data) : null;
             }
             catch (Exception ex)
             {

@@ -4,7 +4,6 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
 using WindowsPartitionManager.Helper;
-using SQLiteHelpers;
 using ProtoBuf;
 
 namespace WindowsPartitionManager.Models

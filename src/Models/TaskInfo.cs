@@ -155,6 +155,11 @@ namespace WindowsPartitionManager.Models
         public bool IsCanConvert { get; set; } = true;
 
         /// <summary>
+        /// 任务执行状态
+        /// </summary>
+        public ExecuteStatus TaskStatus { get; set; }
+
+        /// <summary>
         /// 新建一个编辑任务
         /// </summary>
         /// <param name="source">当前选中的分区</param>

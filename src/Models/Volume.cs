@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using WindowsPartitionManager.Helper;
-using SQLiteHelpers;
 using ProtoBuf;
 
 namespace WindowsPartitionManager.Models

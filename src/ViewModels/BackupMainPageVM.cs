@@ -12,7 +12,6 @@ using WindowsPartitionManager.Models;
 using TS.MvvmLight.Command;
 using TS.MvvmLight.Messaging;
 using System.Windows.Controls;
-using TS.Common.Extensions;
 using WindowsPartitionManager.Managers;
 using Newtonsoft.Json;
 
@@ -666,7 +665,7 @@ namespace WindowsPartitionManager.ViewModels
 
                 // Any error code is shown to the user as "not a backup of this app" and reported
                 // as a failed import.
-                if (obj.Error_code != ErrorCodeType.NoError)
+                if (obj.Error_code != ErrorCode.Success)
                 {
                     _logger.Info($"Error_code is not None:{obj.Error_code}");
                     StopListenProcess();

@@ -528,7 +528,7 @@ namespace WindowsPartitionManager.ViewModels
             // 通过libwindowspartitionmanager向WindowsPartitionManager-c.exe发送开始命令
             BaseLibCommunicationSendInfo<BackupFileTypePreviewSendInfo> sendFileTypeCmdInfo = new BaseLibCommunicationSendInfo<BackupFileTypePreviewSendInfo>()
             {
-                Request_cmd = (int)RequestCommandType.PEBackupFileTypePreview,
+                Request_cmd = (int)RequestCmdType.BackupFileTypePreview,
                 Control_cmd = ControlCmdType.Start,
                 Module_id = ModuleIdType.BackUpAndRestore,
                 Has_data = true,
@@ -614,7 +614,7 @@ namespace WindowsPartitionManager.ViewModels
             // 通过libwindowspartitionmanager向WindowsPartitionManager-c.exe发送开始命令
             BaseLibCommunicationSendInfo<DiskPreviewPipeMsgSendInfo> sendDiskPreviewCmdInfo = new BaseLibCommunicationSendInfo<DiskPreviewPipeMsgSendInfo>()
             {
-                Request_cmd = (int)RequestCommandType.PEBackupDiskPreview,
+                Request_cmd = (int)RequestCmdType.SystemBackupPreview,
                 Control_cmd = ControlCmdType.Start,
                 Module_id = ModuleIdType.BackUpAndRestore,
                 Has_data = true,
@@ -782,12 +782,12 @@ namespace WindowsPartitionManager.ViewModels
                 // by Request_cmd.
                 switch (obj.Request_cmd)
                 {
-                    case (int)RequestCommandType.PEBackupDiskPreview:
+                    case (int)RequestCmdType.SystemBackupPreview:
                         // An Excuting reply with no error is progress only and changes nothing. An
                         // error in either status ends the preview as not a backup of this app.
                         if (obj.Status == StatusType.Finish || obj.Status == StatusType.Excuting)
                         {
-                            if ((int)obj.Error_code == (int)ErrorType.NoError)
+                            if ((int)obj.Error_code == (int)ErrorCode.Success)
                             {
                                 if (obj.Status == StatusType.Finish)
                                 {
@@ -810,11 +810,11 @@ namespace WindowsPartitionManager.ViewModels
                             }
                         }
                         break;
-                    case (int)RequestCommandType.PEBackupFileTypePreview:
+                    case (int)RequestCmdType.BackupFileTypePreview:
                         // Only the final reply for the type check is acted on.
                         if (obj.Status != StatusType.Finish)
                             return;
-                        if ((int)obj.Error_code == (int)ErrorType.NoError)
+                        if ((int)obj.Error_code == (int)ErrorCode.Success)
                         {
                             BackupFileTypePreviewReceiveInfo info = JsonConvert.DeserializeObject<BackupFileTypePreviewReceiveInfo>(obj.Data, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                             if (info != null)
@@ -835,8 +835,8 @@ namespace WindowsPartitionManager.ViewModels
                                     GAUserBackUpOperation.SendClickImportInRestore("Succ", "Restore", $"{info.Backup_type}", _impartBackupFilePath);
                                     switch (info.Backup_type)
                                     {
-                                        case BackupType.UnknowOrOther:
-                                        case BackupType.File:
+                                        case BackupType.None:
+                                        case BackupType.Files:
                                             DialogHelper.ShowDialogAsync(LanguageHelper.GetString("Backup_AddFailed_BackupNotThisAppBakcp_DialogText"), LanguageHelper.GetString("Backup_Ok_Btn"),
                                                      null, MessageIcon.Warn);
                                             break;
@@ -863,8 +863,8 @@ namespace WindowsPartitionManager.ViewModels
                                 {
                                     switch (info.Backup_type)
                                     {
-                                        case BackupType.UnknowOrOther:
-                                        case BackupType.File:
+                                        case BackupType.None:
+                                        case BackupType.Files:
                                             PEPreviewViewType = PEBackupRestorePreviewViewType.BackupFileNotThisAppBackup;
                                             break;
                                         case BackupType.System:

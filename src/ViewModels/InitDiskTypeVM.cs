@@ -40,7 +40,7 @@ namespace WindowsPartitionManager.ViewModels
         {
             // Set before base.OnConfirm so the confirmed task already carries the table type;
             // false means GPT.
-            NewTask.TargetDisk.Dpt_type = IsInitMbr ? PartitionTableType.Mbr : PartitionTableType.Gpt;
+            NewTask.TargetDisk.Dpt_type = IsInitMbr ? PartitionTableType.MBR : PartitionTableType.GPT;
             base.OnConfirm();
         }
     }

@@ -20,13 +20,11 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using TS.Common;
 using TS.Common.Helper;
-using TS.Common.RenewBuy.Helpers;
 using TS.Downloader;
 using TS.MvvmLight;
 using TS.MvvmLight.Command;
 using TS.MvvmLight.Messaging;
 using TS.MvvmLight.Threading;
-using TS.Downloader.Models;
 using WindowsPartitionManager.Converters;
 using WindowsPartitionManager.Dialogs;
 using WindowsPartitionManager.Helper;
@@ -37,7 +35,6 @@ using TS.Base;
 using TSEmbeddedPurchase.Helpers;
 using TSCommon;
 using TS.Language;
-using TSEmbeddedPurchase.Models;
 
 namespace WindowsPartitionManager.ViewModels
 {

@@ -203,14 +203,14 @@ namespace WindowsPartitionManager.ViewModels
                         {
                             // If the scan fails, the file list stays as it is and only the
                             // scanning state is cleared.
-                            if (tk?.Result == null || tk?.Result.Error_code != PipeSQLMsgError.P_OK)
+                            if (tk?.Result == null || tk?.Result.Error_code != ErrorCode.None)
                             {
                                 IsScaning = false;
                                 return;
                             }
                             _logger.Info($"t?.Result?.Error_code is {tk?.Result?.Error_code}");
                             var result = NamedPipeClient.Instance.GetPartFiles();
-                            if (result != null && result.Error_code == PipeSQLMsgError.P_OK)
+                            if (result != null && result.Error_code == ErrorCode.None)
                             {
                                 if (result.Data != null)
                                 {
@@ -430,7 +430,7 @@ namespace WindowsPartitionManager.ViewModels
                     DialogHelper.ShowDialog(LanguageHelper.GetString("partition_task_error_1477"), LanguageHelper.GetString("Btn_OK"));
                     return;
                 }
-                if (t.Result.Error_code == PipeSQLMsgError.P_OK)
+                if (t.Result.Error_code == ErrorCode.None)
                 {
                     // The destination's used and free sizes are updated locally, so the next
                     // save's free-space check counts these files without a rescan.
@@ -487,7 +487,7 @@ namespace WindowsPartitionManager.ViewModels
         public void GetDataProgressInfo()
         {
             var result = NamedPipeClientQuery.Instance.GetMovedSize();
-            if (result != null && result.Error_code == PipeSQLMsgError.P_OK)
+            if (result != null && result.Error_code == ErrorCode.None)
             {
                 // With 150 MB moved out of 200 MB, this gives floor(75.0) = 75.
                 var res = Math.Floor(result.Data / _totalMoveSize * 100);

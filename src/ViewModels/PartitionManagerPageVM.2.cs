@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using TS.MvvmLight;
-using TS.MvvmLight.CommandWpf;
 using TS.MvvmLight.Messaging;
 using TS.MvvmLight.Threading;
 using WindowsPartitionManager.Helper;

@@ -57,7 +57,7 @@ namespace WindowsPartitionManager.ViewModels
 
             // A disk with an unknown partition table type has to be initialised before a partition
             // can be created on it.
-            if (CurrentPartition.OwerDisk.Dpt_type == DiskPartitionType.Unknown && operation.Type == PartitionOperationType.Create)
+            if (CurrentPartition.OwerDisk.Dpt_type == PartitionTableType.NULL && operation.Type == PartitionOperationType.Create)
             {
                 DialogHelper.ShowDialog(LanguageHelper.GetString("disk_init_tasktip"), LanguageHelper.GetString("Btn_Yes"));
                 return;
@@ -418,7 +418,7 @@ namespace WindowsPartitionManager.ViewModels
                 {
                     // The prompt and the start happen only when the scan returns a result with
                     // NoError. Otherwise the task stays queued and nothing starts.
-                    if (t?.Result != null && t.Result.Error_code == RunCmdErrorCode.NoError)
+                    if (t?.Result != null && t.Result.Error_code == ErrorCode.None)
                         DispatcherHelper.SyncRunOnUI(() =>
                         {
                             #region 执行fat2ntfs转换前提示：
@@ -524,7 +524,7 @@ namespace WindowsPartitionManager.ViewModels
 
                 var resultTask = checktask.ContinueWith(t =>
                 {
-                    if (t?.Result != null && t.Result.Error_code == RunCmdErrorCode.NoError)
+                    if (t?.Result != null && t.Result.Error_code == ErrorCode.None)
                         DispatcherHelper.SyncRunOnUI(() =>
                         {
                             if (!DialogHelper.ShowDialog(LanguageHelper.GetString("part_fattontfs_excutingtip"),

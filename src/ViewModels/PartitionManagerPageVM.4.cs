@@ -6,10 +6,8 @@ using System.Management;
 using System.Text;
 using System.Timers;
 using System.Windows;
-using GalaSoft.MvvmLight.Command;
 using Microsoft.VisualBasic.FileIO;
 using NLog;
-using WindowsPartitionManager.Command;
 using WindowsPartitionManager.Helper;
 using WindowsPartitionManager.Models;
 namespace WindowsPartitionManager.ViewModels

@@ -1,5 +1,3 @@
-using GalaSoft.MvvmLight.Command;
-using GalaSoft.MvvmLight.Messaging;
 using NLog;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using WindowsPartitionManager.CustomControls;
 using WindowsPartitionManager.Converters;
 using WindowsPartitionManager.Dialogs;
 using WindowsPartitionManager.Helper;

@@ -4,12 +4,9 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using TS.MvvmLight;
 using TS.MvvmLight.Command;
-using WindowsPartitionManager.Common;
 using WindowsPartitionManager.Helper;
-using WindowsPartitionManager.Interface;
 using WindowsPartitionManager.Models;
 using WindowsPartitionManager.Properties;
-using WindowsPartitionManager.Resource;
 
 namespace WindowsPartitionManager.ViewModels
 {

@@ -41,7 +41,24 @@ namespace TS.MvvmLight
         /// <summary>
         ///     True only inside a XAML designer.
         /// </summary>
-        public static bool IsInDesignModeStatic =>
+        public static bool IsInDesignModeStatic
+        {
+            get
+            {
+                try
+                {
+                    return IsInDesigner();
+                }
+                catch (System.IO.FileNotFoundException)
+                {
+                    // WPF is not loaded (a test host): no designer either.
+                    return false;
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool IsInDesigner() =>
             System.Windows.Application.Current != null
             && DesignerProperties.GetIsInDesignMode(new System.Windows.DependencyObject());
     }

@@ -1,41 +1,64 @@
 // Stand-in for the maker's TS.MvvmLight library: runs actions on the UI thread.
 using System;
+using System.Runtime.CompilerServices;
 using System.Windows.Threading;
 
 namespace TS.MvvmLight.Threading
 {
     /// <summary>
-    ///     Holds the UI dispatcher; without one (before Initialize, or off a UI thread) actions run in place.
+    ///     Holds the UI dispatcher; without one (before Initialize) actions run in place. The dispatcher is
+    ///     touched only in the methods marked NoInlining, so callers run where WPF is not loaded.
     /// </summary>
     public static class DispatcherHelper
     {
-        public static Dispatcher UIDispatcher { get; private set; }
+        private static object _uiDispatcher;
+
+        public static Dispatcher UIDispatcher => _uiDispatcher as Dispatcher;
 
         public static void Initialize()
         {
-            UIDispatcher = Dispatcher.CurrentDispatcher;
+            _uiDispatcher = Dispatcher.CurrentDispatcher;
         }
 
         public static void SyncRunOnUI(Action action)
         {
-            if (UIDispatcher == null || UIDispatcher.CheckAccess())
+            if (_uiDispatcher == null)
             {
                 action();
                 return;
             }
 
-            UIDispatcher.Invoke(action);
+            Invoke(action);
         }
 
         public static void AsyncRunOnUI(Action action)
         {
-            if (UIDispatcher == null)
+            if (_uiDispatcher == null)
             {
                 action();
                 return;
             }
 
-            UIDispatcher.BeginInvoke(action);
+            BeginInvoke(action);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void Invoke(Action action)
+        {
+            var dispatcher = (Dispatcher)_uiDispatcher;
+            if (dispatcher.CheckAccess())
+            {
+                action();
+                return;
+            }
+
+            dispatcher.Invoke(action);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void BeginInvoke(Action action)
+        {
+            ((Dispatcher)_uiDispatcher).BeginInvoke(action);
         }
     }
 }

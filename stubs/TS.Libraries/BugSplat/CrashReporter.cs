@@ -1,0 +1,79 @@
+// Stand-in for the BugSplat crash reporter (no package is available): it sends nothing over the
+// network. It writes each unhandled exception to the NLog log with the report details the program
+// set, raises exceptionHandled, and marks the exception handled unless ExitOnError is set.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows.Threading;
+using NLog;
+
+namespace BugSplat
+{
+    /// <summary>
+    ///     Crash reporter.
+    /// </summary>
+    public static class CrashReporter
+    {
+        private static readonly ILogger _logger = LogManager.GetCurrentClassLogger();
+        private static string _database;
+        private static string _application;
+        private static string _version;
+
+        /// <summary>
+        ///     Raised for each reported exception, before it is logged.
+        /// </summary>
+        public static event Action<Exception> exceptionHandled;
+
+        /// <summary>
+        ///     Report without asking the user (no dialog either way here).
+        /// </summary>
+        public static bool QuietMode { get; set; }
+
+        /// <summary>
+        ///     Leave the exception unhandled, so the program ends.
+        /// </summary>
+        public static bool ExitOnError { get; set; }
+
+        public static string UserDescription { get; set; }
+
+        /// <summary>
+        ///     Files that go with the report (named in the log).
+        /// </summary>
+        public static List<string> AdditionalFiles { get; set; }
+
+        public static void Init(string database, string application, string version)
+        {
+            _database = database;
+            _application = application;
+            _version = version;
+        }
+
+        public static void DispatcherUnhandledExceptionHandler(object sender, DispatcherUnhandledExceptionEventArgs e)
+        {
+            Report(e.Exception);
+            e.Handled = !ExitOnError;
+        }
+
+        public static void AppDomainUnhandledExceptionHandler(object sender, UnhandledExceptionEventArgs e)
+        {
+            // An AppDomain exception cannot be marked handled.
+            Report(e.ExceptionObject as Exception);
+        }
+
+        public static void TaskSchedulerUnobservedTaskExceptionHandler(object sender, UnobservedTaskExceptionEventArgs e)
+        {
+            Report(e.Exception);
+            if (!ExitOnError)
+            {
+                e.SetObserved();
+            }
+        }
+
+        private static void Report(Exception exception)
+        {
+            exceptionHandled?.Invoke(exception);
+            string files = AdditionalFiles == null ? string.Empty : string.Join(", ", AdditionalFiles);
+            _logger.Fatal(exception, $"crash report ({_database}/{_application} {_version}, not sent): {UserDescription} files: {files}");
+        }
+    }
+}

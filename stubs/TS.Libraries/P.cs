@@ -1,1 +1,0 @@
-namespace TS { public class Placeholder {} }

@@ -1,0 +1,38 @@
+// Stand-in for the maker's common library (TS.Common.RenewBuy): what a renewal reminder reports
+// about its pop-up.
+namespace TS.Common.RenewBuy
+{
+    /// <summary>
+    ///     State of the reminder pop-up.
+    /// </summary>
+    public enum PopupStatus
+    {
+        Popup,
+        Update,
+        Cancel
+    }
+
+    /// <summary>
+    ///     What opened the reminder pop-up.
+    /// </summary>
+    public enum PopupSource
+    {
+        Auto,
+        Manual
+    }
+
+    /// <summary>
+    ///     One report of the reminder pop-up.
+    /// </summary>
+    public class PopupInfo
+    {
+        public PopupStatus Status { get; set; }
+
+        public PopupSource Source { get; set; }
+
+        /// <summary>
+        ///     The show count the reminder reports with the status.
+        /// </summary>
+        public int ShowCount { get; set; }
+    }
+}

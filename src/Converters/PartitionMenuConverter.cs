@@ -76,7 +76,7 @@ namespace WindowsPartitionManager.Converters
             IEnumerable<int> indexsWithSMart = smartInfoHelper?.SmartInfos?.Select(t => t.Index) ??
                                                new List<int>();
 
-            if (value is DiskInfo disk)
+            if (value is DiskInfo diskInfo)
             {
                 partitionOperations = new List<PartitionOperation>()
                 {
@@ -85,20 +85,20 @@ namespace WindowsPartitionManager.Converters
                 };
                 // DeleteAllPartition needs a non-system disk with no partition for which
                 // IsExistCurrentProcess is true.
-                if (!disk.Is_system_disk)
+                if (!diskInfo.Is_system_disk)
                 {
-                    if (!disk.Partitions.Any(s => s.IsExistCurrentProcess()))
+                    if (!diskInfo.Partitions.Any(s => s.IsExistCurrentProcess()))
                     {
                         partitionOperations.Add(new PartitionOperation()
                         { Type = PartitionOperationType.DeleteAllPartition });
                     }
                 }
 
-                if (disk.Dpt_type == PartitionTableType.NULL)
+                if (diskInfo.Dpt_type == PartitionTableType.NULL)
                 {
                     // InitDiskType needs a disk with no partition table whose partitions are all
                     // unallocated. An empty Partitions collection also passes All.
-                    if (disk?.Partitions?.All(s => s.Partition_type == PartitionType.Unallocated) == true)
+                    if (diskInfo?.Partitions?.All(s => s.Partition_type == PartitionType.Unallocated) == true)
                     {
                         partitionOperations.Add(new PartitionOperation()
                         { Type = PartitionOperationType.InitDiskType });
@@ -107,12 +107,12 @@ namespace WindowsPartitionManager.Converters
 
                 // PartitionAnalys is kept only for SSD or Unknown media that also has a SMART
                 // entry for this disk index.
-                if (disk.Disk_type != DiskMediaType.SSD && disk.Disk_type != DiskMediaType.Unknown)
+                if (diskInfo.Disk_type != DiskMediaType.SSD && diskInfo.Disk_type != DiskMediaType.Unknown)
                 {
                     partitionOperations?.RemoveAll(p => p.Type == PartitionOperationType.PartitionAnalys);
                 }
 
-                if (!indexsWithSMart.Contains(disk.Index))
+                if (!indexsWithSMart.Contains(diskInfo.Index))
                 {
                     partitionOperations?.RemoveAll((p) => p.Type == PartitionOperationType.PartitionAnalys);
                 }

@@ -24,6 +24,9 @@ namespace WindowsPartitionManager.Dialogs
         {
             // Fills the address on Loaded, once InitializeComponent has created the named run.
             this.homeAddress.Text = Common.Instance().GetHomeAddressForAboutShow();
+            this.productName.Text = Helper.MainAssemblyHelper.Title;
+            this.version.Text = Helper.MainAssemblyHelper.Version;
+            this.Copy.Text = Helper.MainAssemblyHelper.Copyright;
         }
     }
 }

@@ -51,7 +51,7 @@ namespace WindowsPartitionManager.Dialogs
         {
             // Logs the usage event before opening the privacy policy externally.
             Helper.GAHelper.SendGAReport(Helper.GACategory.FreeTrial, Helper.GAction.ClickUploadUrl, "Null");
-            System.Diagnostics.Process.Start("https://www.product.example/privacy-policy.html");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.product.example/privacy-policy.html") { UseShellExecute = true });
         }
     }
 }

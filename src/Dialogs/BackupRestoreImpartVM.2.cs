@@ -257,7 +257,7 @@ namespace WindowsPartitionManager.Dialogs
                                     case BackupType.Files:
                                         RestoreBackupType = RestoreBackupFileType.Files;
                                         var filessSuccessDocument = BackupTaskManager.Instance.GetBackupSuccessDocument(SelectBackupValue);
-                                        RequestFilesBackupPreviewData(filessSuccessDocument.BackupFile_Path);
+                                        RequestFilesBackupPreviewData(filessSuccessDocument.BackupFile_Path, "");
                                         break;
                                     case BackupType.System:
                                         RestoreBackupType = RestoreBackupFileType.System;

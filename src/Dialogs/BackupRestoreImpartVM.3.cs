@@ -546,7 +546,7 @@ namespace WindowsPartitionManager.Dialogs
                     IsCustom = true,
                     IsChecked = true,
                     IsDummy = false,
-                    LastMoidifiedDate = DateTimeOffsetToDateTime(dirInfo.Last_modified_time),
+                    LastMoidifiedDate = FilesBackupSourcePreviewVM.DateTimeOffsetToDateTime(dirInfo.Last_modified_time),
                     Size = dirInfo.Size,
                     Ending = "文件夹"
                 };
@@ -567,6 +567,42 @@ namespace WindowsPartitionManager.Dialogs
             return items;
         }
         #endregion 文件备份预览
+
+        #region 文件备份还原
+        /// <summary>
+        /// 发送文件备份还原请求。进度与结束由 BackupRestoreMessage 的 FilesRestore 分支处理
+        /// </summary>
+        /// <param name="backup_file_path">备份文件路径</param>
+        /// <param name="restore_dirs">勾选的要还原的目录与文件</param>
+        private void StartExecuteFileBackupRestore(string backup_file_path, List<string> restore_dirs)
+        {
+            _logger.Info("Start Restore Files");
+            RestoreErrorCode = ErrorCode.None;
+            // The finish handler logs this folder when the restore does not go to the original
+            // location.
+            _restore_Path_Explan = FileRestoreSavePath;
+            var model = new FileRestorePipeMsgSendInfo()
+            {
+                Backup_file_path = backup_file_path,
+                Restore_dirs = restore_dirs,
+                Restore_path = FileRestoreToOldPath ? "" : FileRestoreSavePath
+            };
+            var jsonStr = SerializableHelper.SerializeJsonCaseName(model);
+            var senddata = new BaseLibCommunicationSendInfo<FileRestorePipeMsgSendInfo>()
+            {
+                Request_cmd = (int)RequestCmdType.FilesRestore,
+                Control_cmd = ControlCmdType.Start,
+                Module_id = ModuleIdType.BackUpAndRestore,
+                Has_data = true,
+                Data_size = Encoding.Default.GetByteCount(jsonStr),
+                Data = model
+            };
+            // A lost core process is shown as a failed restore, as for the disk restore.
+            _checkProcessIsRestore = true;
+            NamePipeBaseLibrary.Instance.Start(senddata);
+            StartListenProcess(20000);
+        }
+        #endregion 文件备份还原
     }
 
 }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
+using TS.MvvmLight.Messaging;
+using TS.MvvmLight.Threading;
 using WindowsPartitionManager.Helper;
 using WindowsPartitionManager.Models;
 using WindowsPartitionManager.ViewModels;
@@ -35,6 +37,79 @@ namespace WindowsPartitionManager.Dialogs
             _checkProcessIsRestore = false;
             NamePipeBaseLibrary.Instance.Start(senddata);
             StartListenProcess(20000);
+        }
+
+        /// <summary>
+        /// 磁盘分区备份预览数据解析：刷新磁盘后构造备份源磁盘和目标磁盘，再切换到磁盘分区还原预览
+        /// </summary>
+        /// <param name="previewDiskInfos"></param>
+        private void DiskPartBackupParsedDataInit(List<PreviewDiskInfo> previewDiskInfos)
+        {
+            // Same steps as SyatemBackupParsedDataInit; the disk list is refreshed first.
+            NameClientDiskEnum.Instance.RefreshDiskInfo().GetAwaiter().OnCompleted(() =>
+            {
+                DispatcherHelper.AsyncRunOnUI(() => { Messenger.Default.Send(MsgType.UpdateDisk, MsgType.UpdateDisk); });
+
+                Int32 diskIndex = 0;
+                DiskPartManagerItemCollection = new ObservableCollection<DiskPartitionManagerItem>(previewDiskInfos.Select(n =>
+                {
+                    var item = new DiskPartitionManagerItem()
+                    {
+                        DiskIndex = diskIndex,
+                        DptType = n.Dpt_type,
+                        DiskSize = n.Disk_size,
+                        DiskMD5 = n.Disk_md5,
+                        DiskName = n.Disk_name,
+                    };
+                    item.PartitionManagerItems = new ObservableCollection<PartitionManagerItem>(
+                        n.Parts.Select(m => new PartitionManagerItem()
+                        {
+                            DriveLetter = m.Drive_letter,
+                            PartOffset = m.Part_offset,
+                            UsedSize = m.Used_size,
+                            PartSize = m.Part_size,
+                            PartName = m.Part_name,
+                            WindowsVersion = m.Windows_version,
+                            FilesysType = m.filesys_type,
+                            PartType = m.Partition_type,
+                            OriginType = m.Origin_partition_type,
+                            BitlockerStatus = m.Bitlocker_status
+                        }));
+                    diskIndex++;
+                    return item;
+                }));
+
+                UpdateDiskInfoResetInit();
+                PreviewViewType = BackupRestorePreviewViewType.DiskOrPartitionBackupRestorePreview;
+            });
+        }
+
+        /// <summary>
+        /// 清除备份源和目标磁盘分区的选中状态，全部可用
+        /// </summary>
+        private void SourceTargetDataStatesReset()
+        {
+            foreach (var item in DiskPartManagerItemCollection)
+            {
+                item.IsChecked = false;
+                item.IsEnabled = true;
+                foreach (var part in item.PartitionManagerItems)
+                {
+                    part.IsChecked = false;
+                    part.IsEnabled = true;
+                }
+            }
+            foreach (var item in DiskPartInfoItemCollection)
+            {
+                item.IsSelectedCheck = false;
+                item.IsEnabled = true;
+                foreach (var part in item.Partitions)
+                {
+                    part.IsChecked = false;
+                    part.IsEnabled = true;
+                }
+            }
+            DiskPartRestoreNseedSize();
         }
 
         private void CheckedOriginalRestoreData()
@@ -138,7 +213,7 @@ namespace WindowsPartitionManager.Dialogs
                         // This counts main partitions already assigned in this loop, so it grows
                         // with each partition placed.
                         var enabledTargetCounts = restoreDiskInfo.Part_infos.Where(e => e.Target_part_type == TargetPartType.MainPart).Count();
-                        var maincheck = CheckMBRPartIsEnable(targetDiskPartData, partenabled, enabledCount, enabledsize, enabledTargetCounts);
+                        var maincheck = SystemBackupRestorePEVM.CheckMBRPartIsEnable(targetDiskPartData, partenabled, enabledCount, enabledsize, enabledTargetCounts);
                         // If the check fails, Target_part_type keeps its default and only a log
                         // line is written. The partition is still added.
                         if (maincheck.Item1)
@@ -409,6 +484,36 @@ namespace WindowsPartitionManager.Dialogs
             ).OrderBy(c => c.Index));
             // The first selectable disk is preselected. This is null if none qualifies.
             SelectSystemRestoreTargetDiskItem = DiskPartInfoItemCollection.FirstOrDefault(e => e.IsEnabled);
+        }
+
+        /// <summary>
+        /// 磁盘分区还原的目标磁盘：重新读取本机磁盘，标出原位置还原要覆盖的分区，并重置选择
+        /// </summary>
+        private void UpdateDiskInfoResetInit()
+        {
+            DiskPartInfoItemCollection = new ObservableCollection<DiskInfo>(NamedPipeClient.Instance.DiskInfos.Where(a => a.Is_dynamic == false).OrderBy(c => c.Index));
+            var hasSourceDisk = false;
+            foreach (var disk in DiskPartInfoItemCollection)
+            {
+                // A local disk is the backed-up disk when its check MD5 is the one in the backup,
+                // as StartRestoreDiskPartBackupRestoreToSitu matches them.
+                var diskMd5 = MD5Helper.CountDiskChkMD5String((ulong)disk.Sector_size, (ulong)disk.Total_size, disk.Dpt_type,
+                    disk.Name, disk.Vendor_name, disk.Serial_number, disk.Product_name, disk.Uuid);
+                var sourceDisk = DiskPartManagerItemCollection.FirstOrDefault(e => e.DiskMD5 == diskMd5);
+                hasSourceDisk |= sourceDisk != null;
+                foreach (var part in disk.Partitions)
+                {
+                    // In place, every partition that overlaps a backed-up partition is replaced.
+                    part.IsOriginalRestore = sourceDisk != null && sourceDisk.PartitionManagerItems.Any(s =>
+                        part.Disk_offset < s.PartOffset + s.PartSize && s.PartOffset < part.Disk_offset + part.Total_size);
+                }
+            }
+            IsShowRestoreToSituBtn = hasSourceDisk;
+            SourceTargetDataStatesReset();
+            if (IsRestoreToSitu)
+            {
+                CheckedOriginalRestoreData();
+            }
         }
 
         private void RequestSystemBackupPreviewData(string backup_file_path)

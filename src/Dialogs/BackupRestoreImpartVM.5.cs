@@ -189,7 +189,7 @@ namespace WindowsPartitionManager.Dialogs
                             .Sum(s => s.PartSize);
                         var restoremainpartcount =
                             diskinfo.Part_infos.Count(e => e.Target_part_type == TargetPartType.MainPart);
-                        var isenable = CheckMBRPartIsEnable(targetDiskPartData, backupfirspart, selectpartcount,
+                        var isenable = SystemBackupRestorePEVM.CheckMBRPartIsEnable(targetDiskPartData, backupfirspart, selectpartcount,
                             selectpartsumsize, restoremainpartcount);
                         if (isenable.Item1)
                             part.Target_part_type = isenable.Item2;

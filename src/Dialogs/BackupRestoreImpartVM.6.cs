@@ -116,7 +116,7 @@ namespace WindowsPartitionManager.Dialogs
                     ProcessViewType = BackupRestoreProcessViewType.BackupRestoring;
                     _restoreModeType = RestoreModeType.Complete;
                     // A retry rebuilds the folder list from the ticks currently in the tree.
-                    var backUpDirList = GetAllBackUpDir(FilePreviewRootItems.Where(s => s.IsCustom && !string.IsNullOrEmpty(s.FullPath)).ToList());
+                    var backUpDirList = FilesBackupSourcePreviewVM.GetAllBackUpDir(FilePreviewRootItems.Where(s => s.IsCustom && !string.IsNullOrEmpty(s.FullPath)).ToList());
 
                     _startTime = DateTime.UtcNow;
                     ConsumedTime = TimeSpan.Zero;
@@ -160,7 +160,7 @@ namespace WindowsPartitionManager.Dialogs
                     string[] pathSegments = text.Split(Path.DirectorySeparatorChar);
                     List<FileManagerItem> expandedNodes = new List<FileManagerItem>();
 
-                    var node = FindRootNode(pathSegments[0]);
+                    var node = FilesBackupSourcePreviewVM.FindRootNode(FilePreviewRootItems, pathSegments[0]);
                     if (node == null)
                         return;
 
@@ -182,7 +182,7 @@ namespace WindowsPartitionManager.Dialogs
                         string segment = pathSegments[i];
                         // The walk stops at the first segment with no matching child. Node is then
                         // null, so the ancestors stay expanded but nothing gets selected.
-                        node = FindChildNode(node, segment);
+                        node = FilesBackupSourcePreviewVM.FindChildNode(node, segment);
                         if (node == null)
                             break;
                         // Nodes that are already expanded are neither reloaded nor added to
@@ -228,7 +228,7 @@ namespace WindowsPartitionManager.Dialogs
             if (obj is FileManagerItem item && item.IsDirectory)
             {
                 item.IsExpanded = !item.IsExpanded;
-                ExpandParent(item);
+                FilesBackupSourcePreviewVM.ExpandParent(item);
                 // The selection moves only when another item was already selected. Clicking a
                 // folder always toggles its expansion.
                 if (TreeViewSelectItem != item && TreeViewSelectItem != null)
@@ -288,7 +288,7 @@ namespace WindowsPartitionManager.Dialogs
                             IsChecked = item.IsChecked,
                             IsDirectory = true,
                             IsDummy = false,
-                            LastMoidifiedDate = DateTimeOffsetToDateTime(i.Last_modified_time),
+                            LastMoidifiedDate = FilesBackupSourcePreviewVM.DateTimeOffsetToDateTime(i.Last_modified_time),
                             Size = i.Size,
                             Ending = "文件夹",
                             Parent = item
@@ -314,7 +314,7 @@ namespace WindowsPartitionManager.Dialogs
                             IsDirectory = false,
                             IsChecked = item.IsChecked,
                             IsDummy = false,
-                            LastMoidifiedDate = DateTimeOffsetToDateTime(j.Last_modified_time),
+                            LastMoidifiedDate = FilesBackupSourcePreviewVM.DateTimeOffsetToDateTime(j.Last_modified_time),
                             Size = j.Size,
                             Ending = Path.GetExtension(j.Path),
                             Parent = item
@@ -446,7 +446,7 @@ namespace WindowsPartitionManager.Dialogs
             }
 
             _restoreModeType = RestoreModeType.Complete;
-            var backUpDirList = GetAllBackUpDir(FilePreviewRootItems.Where(s => s.IsCustom && !string.IsNullOrEmpty(s.FullPath)).ToList());
+            var backUpDirList = FilesBackupSourcePreviewVM.GetAllBackUpDir(FilePreviewRootItems.Where(s => s.IsCustom && !string.IsNullOrEmpty(s.FullPath)).ToList());
             // Only items marked IsCustom with a path are collected. If nothing is collected, the
             // restore stops here.
             if (backUpDirList.Count() < 1)

@@ -442,5 +442,38 @@ namespace WindowsPartitionManager.Dialogs
                 }
             }
         }
+
+        /// <summary>
+        /// 计算选中的备份源分区需要的空间
+        /// </summary>
+        private void DiskPartRestoreNseedSize()
+        {
+            SourceItemSize = DiskPartManagerItemCollection.SelectMany(e => e.PartitionManagerItems).Where(e => e.IsChecked).Sum(e => e.PartSize);
+        }
+
+        /// <summary>
+        /// 目标没有选中分区时，只启用能容纳选中的备份源分区的目标磁盘和分区
+        /// </summary>
+        private void TargetDiskPartIsEnabledSelectedChanged()
+        {
+            // A target selection has already locked the other disks and partitions; it is kept.
+            if (DiskPartInfoItemCollection.Any(d => d.Partitions.Any(p => p.IsChecked)))
+            {
+                return;
+            }
+            var sourcePartCount = DiskPartManagerItemCollection.SelectMany(e => e.PartitionManagerItems).Count(e => e.IsChecked);
+            foreach (var disk in DiskPartInfoItemCollection)
+            {
+                // A whole disk as target is re-initialised, so only its size counts.
+                disk.IsEnabled = disk.Total_size >= SourceItemSize;
+                foreach (var part in disk.Partitions)
+                {
+                    // One target partition takes all the selected source partitions; on MBR the
+                    // entries they need must fit as well.
+                    part.IsEnabled = part.Total_size >= SourceItemSize
+                        && SystemBackupRestorePEVM.CheckMBRPartIsEnable(disk, part, sourcePartCount, SourceItemSize).Item1;
+                }
+            }
+        }
     }
 }

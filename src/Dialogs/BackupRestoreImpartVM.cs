@@ -753,6 +753,7 @@ namespace WindowsPartitionManager.Dialogs
             // This removes the registration made in the constructor. It uses the same message type
             // and ModuleIdType.BackUpAndRestore token, so both must change together.
             Messenger.Default.Unregister<BaseLibCommunicationInfo<string>>(this, ModuleIdType.BackUpAndRestore);
+            Messenger.Default.Unregister<DeviceStatus>(this, MsgType.DeviceChanged);
         }
         protected override void CancelCurrOperate()
         {
@@ -826,6 +827,8 @@ namespace WindowsPartitionManager.Dialogs
             {
                 BackupRestoreMessage(msg);
             }, isThreadSafe: true);
+            // Hot-plug: the main window sends DeviceChanged when a disk arrives or leaves.
+            Messenger.Default.Register<DeviceStatus>(this, MsgType.DeviceChanged, this.OnDeviceChanged);
             this.DataInit(restoreInvokeType, parameter);
         }
         /// <summary>

@@ -202,7 +202,7 @@ namespace WindowsPartitionManager.Dialogs
             // the method returns at once.
             if (PreviewViewType == BackupRestorePreviewViewType.BackupFileParsing)//解析状态不能关闭
             {
-                DialogHelper.ShowDialogAsync(LanguageHelper.GetString("Backup_Analyzing_CloseSuggest_DialogText"), LanguageHelper.GetString("Backup_Ok_Btn"), null, MessageIcon.Warn).ConfigureAwait(false);
+                DialogHelper.ShowDialogAsync(LanguageHelper.GetString("Backup_Analyzing_CloseSuggest_DialogText"), LanguageHelper.GetString("Backup_Ok_Btn"), null, MessageIcon.Warn);
                 return;
             }
             CloseRequested?.Invoke(this, EventArgs.Empty);
@@ -520,10 +520,10 @@ namespace WindowsPartitionManager.Dialogs
 
         }
 
-        private FileManagerItem FindRootNode(string rootSegment)
+        internal static FileManagerItem FindRootNode(IEnumerable<FileManagerItem> rootItems, string rootSegment)
         {
             // 查找匹配的根节点（通常是盘符）
-            foreach (var rootItem in FilePreviewRootItems)
+            foreach (var rootItem in rootItems)
             {
                 if (rootItem.Name.Equals(rootSegment, StringComparison.OrdinalIgnoreCase))
                 {
@@ -537,7 +537,7 @@ namespace WindowsPartitionManager.Dialogs
         /// <summary>
         /// Placeholders are skipped and names compare case-insensitively, so USERS finds Users.
         /// </summary>
-        private FileManagerItem FindChildNode(FileManagerItem parent, string segment)
+        internal static FileManagerItem FindChildNode(FileManagerItem parent, string segment)
         {
             foreach (var child in parent.Children)
             {
@@ -554,7 +554,7 @@ namespace WindowsPartitionManager.Dialogs
         }
 
         // 展开父节点方法
-        private void ExpandParent(FileManagerItem item)
+        internal static void ExpandParent(FileManagerItem item)
         {
             if (item.Parent != null)
             {
@@ -573,7 +573,7 @@ namespace WindowsPartitionManager.Dialogs
         /// searched. Example: partial C:\Data with checked C:\Data\A and unchecked C:\Data\B yields
         /// only C:\Data\A.
         /// </summary>
-        private List<String> GetAllBackUpDir(List<FileManagerItem> Items)
+        internal static List<String> GetAllBackUpDir(List<FileManagerItem> Items)
         {
             List<String> allBackupDirs = new List<String>();
             foreach (FileManagerItem item in Items)
@@ -600,7 +600,7 @@ namespace WindowsPartitionManager.Dialogs
         /// gives "1970-01-02 00:00:00". Zero, or a value AddSeconds rejects as out of range, gives
         /// an empty string.
         /// </summary>
-        private String DateTimeOffsetToDateTime(long timestamp)
+        internal static String DateTimeOffsetToDateTime(long timestamp)
         {
             String dateTime = "";
             try
@@ -640,7 +640,7 @@ namespace WindowsPartitionManager.Dialogs
                 string[] pathSegments = text.Split(Path.DirectorySeparatorChar); // C:,workspace，project，src
                 List<FileManagerItem> newSelectItems = new List<FileManagerItem>();
                 // 查找根节点（通常是盘符）
-                FileManagerItem currentNode = FindRootNode(pathSegments[0]);
+                FileManagerItem currentNode = FindRootNode(FilePreviewRootItems, pathSegments[0]);
                 if (currentNode == null)
                 {
                     return;

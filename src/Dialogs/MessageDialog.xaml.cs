@@ -23,6 +23,7 @@ namespace WindowsPartitionManager.Dialogs
 
         private int _counter = 5;
         private string _okContent = "";
+        private bool _isCloseOnClickingOK = true;
 
         public MessageDialog()
         {
@@ -33,7 +34,7 @@ namespace WindowsPartitionManager.Dialogs
         /// Modal confirmation. Returns true only when OK is clicked; cancel, ×, CloseAllDialog or
         /// any exception give false.
         /// </summary>
-        public static bool ShowDialog(string text, string okText, string canceText, ImageSource icon, bool isoffest = true)
+        public static bool ShowDialog(string text, string okText, string canceText, ImageSource icon, bool isoffest = true, bool isCheck = false, bool isCloseOnClickingOK = true)
         {
             try
             {
@@ -51,6 +52,10 @@ namespace WindowsPartitionManager.Dialogs
                     dialog.ok.Style = (Style)Application.Current.TryFindResource("CancelButtonStyle");
                     dialog.cancel.Style = (Style)Application.Current.TryFindResource("CommonButtonStyle");
                 }
+                // isCheck shows the check box before the text; OK stays disabled until it is ticked.
+                dialog.check.Visibility = isCheck ? Visibility.Visible : Visibility.Collapsed;
+                dialog.ok.IsEnabled = !isCheck;
+                dialog._isCloseOnClickingOK = isCloseOnClickingOK;
                 dialog.Closing += OnDialogClosing;
                 _dialogDic.Add(dialog, string.Empty);
                 dialog.ShowDialog();
@@ -181,7 +186,13 @@ namespace WindowsPartitionManager.Dialogs
         private void OnOkClick(object sender, RoutedEventArgs e)
         {
             _result = true;
-            Close();
+            if (_isCloseOnClickingOK)
+                Close();
+        }
+
+        private void OnCheckChanged(object sender, RoutedEventArgs e)
+        {
+            ok.IsEnabled = check.IsChecked == true;
         }
 
         private void Timer_Tick(object sender, System.EventArgs e)

@@ -28,6 +28,10 @@ namespace WindowsPartitionManager.Dialogs
         public event EventHandler CloseRequested;
         private DiskRestorePipeMsgSendInfo _diskPartSenddata;
         private string _systemRestoreTargetPath = "";
+        /// <summary>
+        /// Alignment unit (A) of planned partition offsets: one MiB, as the other restore plans use.
+        /// </summary>
+        private const long DiskAlignmentSize = Consts.SizeInMiB;
 
         public TimeSpan ConsumedTime
         {
@@ -147,7 +151,7 @@ namespace WindowsPartitionManager.Dialogs
             {
                 // While restoring, closing only shows a warning. The dialog stays open and the
                 // restore continues.
-                var task = DialogHelper.ShowDialogAsync(LanguageHelper.GetString("RestoreSystem_PERestoreProcessCancal_TipDialogText"), LanguageHelper.GetString("Backup_Confirm_Btn"), null, MessageIcon.Warn);
+                DialogHelper.ShowDialogAsync(LanguageHelper.GetString("RestoreSystem_PERestoreProcessCancal_TipDialogText"), LanguageHelper.GetString("Backup_Confirm_Btn"), null, MessageIcon.Warn);
             }
             else
             {
@@ -235,7 +239,7 @@ namespace WindowsPartitionManager.Dialogs
         /// targetDisk.Partitions, since its list position is used. haveGetMinPart is the number of
         /// source partitions already planned as primary.
         /// </summary>
-        private (bool, TargetPartType) CheckMBRPartIsEnable(DiskInfo targetDisk, PartitionInfo targetPart, int SourcePartCount, long sourceTotalSize, int haveGetMinPart = 0)
+        internal static (bool, TargetPartType) CheckMBRPartIsEnable(DiskInfo targetDisk, PartitionInfo targetPart, int SourcePartCount, long sourceTotalSize, int haveGetMinPart = 0)
         {
             if (targetDisk.Dpt_type == PartitionTableType.MBR)
             {
@@ -281,7 +285,7 @@ namespace WindowsPartitionManager.Dialogs
                                     if (targetPart.Index > lastPart.Index)
                                     {
                                         var lastOffsetIndex = targetDisk.Partitions.IndexOf(lastPart) + 1;
-                                        for (var a = targetDisk.Partitions.IndexOf(targetPart), b = lastOffsetIndex; b < a; b++)
+                                        for (int a = targetDisk.Partitions.IndexOf(targetPart), b = lastOffsetIndex; b < a; b++)
                                         {
                                             if (targetDisk.Partitions[b].Origin_partition_type == OriginPartitionType.PRIMARY)
                                             {
@@ -293,7 +297,7 @@ namespace WindowsPartitionManager.Dialogs
                                     if (targetPart.Index < firstPart.Index)
                                     {
                                         var lastOffsetIndex = targetDisk.Partitions.IndexOf(firstPart) - 1;
-                                        for (var a = targetDisk.Partitions.IndexOf(targetPart), b = lastOffsetIndex; b > a; b--)
+                                        for (int a = targetDisk.Partitions.IndexOf(targetPart), b = lastOffsetIndex; b > a; b--)
                                         {
                                             if (targetDisk.Partitions[b].Origin_partition_type == OriginPartitionType.PRIMARY)
                                             {
@@ -336,7 +340,7 @@ namespace WindowsPartitionManager.Dialogs
         /// gives a gap of at least A. For example, 3 partitions need 3A, or 2A after unallocated
         /// space.
         /// </summary>
-        private long GetMBRPartInterval(DiskInfo targetDisk, PartitionInfo targetPart, int SourcePartCount)
+        private static long GetMBRPartInterval(DiskInfo targetDisk, PartitionInfo targetPart, int SourcePartCount)
         {
             var index = targetDisk.Partitions.IndexOf(targetPart);
             PartitionInfo prePart = null;
@@ -552,7 +556,7 @@ namespace WindowsPartitionManager.Dialogs
                             _logger.Info($"PE, System Restore Finish Data is null");
                             CloseRequested?.Invoke(this, EventArgs.Empty);
                             MessageDialog.CloseAllDialog();
-                            _ = DialogHelper.ShowDialogAsync(string.Format(LanguageHelper.GetString("Backup_RestoredSuccessfully_Dialog_ContentText"), _restoreBackupSuccessDocument?.Backup_Name), LanguageHelper.GetString("Backup_Confirm_Btn"), null, MessageIcon.Ok);
+                            DialogHelper.ShowDialogAsync(string.Format(LanguageHelper.GetString("Backup_RestoredSuccessfully_Dialog_ContentText"), _restoreBackupSuccessDocument?.Backup_Name), LanguageHelper.GetString("Backup_Confirm_Btn"), null, MessageIcon.Ok);
                         }
                         else
                         {
@@ -564,7 +568,7 @@ namespace WindowsPartitionManager.Dialogs
                                 // text.
                                 CloseRequested?.Invoke(this, EventArgs.Empty);
                                 MessageDialog.CloseAllDialog();
-                                _ = DialogHelper.ShowDialogAsync(string.Format(LanguageHelper.GetString("Backup_RestoredSuccessfully_Dialog_ContentText"), _restoreBackupSuccessDocument?.Backup_Name), LanguageHelper.GetString("Backup_Confirm_Btn"), null, MessageIcon.Ok);
+                                DialogHelper.ShowDialogAsync(string.Format(LanguageHelper.GetString("Backup_RestoredSuccessfully_Dialog_ContentText"), _restoreBackupSuccessDocument?.Backup_Name), LanguageHelper.GetString("Backup_Confirm_Btn"), null, MessageIcon.Ok);
                             }
                             else if (info.Error_code == ErrorCode.Stop)
                             {

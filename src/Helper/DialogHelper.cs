@@ -40,7 +40,11 @@ namespace WindowsPartitionManager.Helper
             }
         }
 
-        public static bool ShowDialog(string text, string okText, string canceText = null, MessageIcon icon = MessageIcon.Warn, bool isoffest = true)
+        /// <summary>
+        /// MessageDialog closes on OK; isCloseOnClickingOK = false keeps it open after OK until
+        /// cancel or ×.
+        /// </summary>
+        public static bool ShowDialog(string text, string okText, string canceText = null, MessageIcon icon = MessageIcon.Warn, bool isoffest = true, bool isCloseOnClickingOK = true)
         {
             Messenger.Default.Send<object>(null, MsgType.CloseDiskRiskTipDialog);
             bool result = false;
@@ -52,7 +56,7 @@ namespace WindowsPartitionManager.Helper
                 // The resource key is built from the enum name, so MessageIcon.Warn looks up
                 // "Icon_Msg_Warn". If the key is missing, the indexer returns null and the dialog
                 // gets a null icon.
-                result = WindowsPartitionManager.Dialogs.MessageDialog.ShowDialog(text, okText, canceText, Application.Current.Resources["Icon_Msg_" + icon.ToString()] as ImageSource, isoffest);
+                result = WindowsPartitionManager.Dialogs.MessageDialog.ShowDialog(text, okText, canceText, Application.Current.Resources["Icon_Msg_" + icon.ToString()] as ImageSource, isoffest, isCloseOnClickingOK: isCloseOnClickingOK);
                 Messenger.Default.Send(false, MsgType.BackGray);
             });
             return result;
@@ -62,13 +66,13 @@ namespace WindowsPartitionManager.Helper
         /// Same as ShowDialog, but it never sends BackGray, so the main window's dimming is left as
         /// the caller set it.
         /// </summary>
-        public static bool ShowDialogNotBackGray(string text, string okText, string canceText = null, MessageIcon icon = MessageIcon.Warn, bool isoffest = true)
+        public static bool ShowDialogNotBackGray(string text, string okText, string canceText = null, MessageIcon icon = MessageIcon.Warn, bool isoffest = true, bool isCheck = false)
         {
             Messenger.Default.Send<object>(null, MsgType.CloseDiskRiskTipDialog);
             bool result = false;
             DispatcherHelper.SyncRunOnUI(() =>
             {
-                result = WindowsPartitionManager.Dialogs.MessageDialog.ShowDialog(text, okText, canceText, Application.Current.Resources["Icon_Msg_" + icon.ToString()] as ImageSource, isoffest);
+                result = WindowsPartitionManager.Dialogs.MessageDialog.ShowDialog(text, okText, canceText, Application.Current.Resources["Icon_Msg_" + icon.ToString()] as ImageSource, isoffest, isCheck);
             });
             return result;
         }

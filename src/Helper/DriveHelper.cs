@@ -24,7 +24,7 @@ namespace WindowsPartitionManager.Helper
         /// </summary>
         public static List<string> GetUnallocatedLetters()
         {
-            var usedLetters = DriveInfo.GetDrives().Select(d => d.Name.Substring(0, 2).ToUpperInvariant()).ToList();
+            var usedLetters = DriveInfo.GetDrives().Select(d => d.Name.TrimEnd('\\').ToUpperInvariant()).ToList();
             return Enumerable.Range('C', 24).Select(c => $"{(char)c}:").Where(letter => !usedLetters.Contains(letter)).ToList();
         }
 

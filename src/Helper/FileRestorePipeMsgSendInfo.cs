@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace WindowsPartitionManager.Helper
 {
     /// <summary>
@@ -5,5 +7,19 @@ namespace WindowsPartitionManager.Helper
     /// </summary>
     public class FileRestorePipeMsgSendInfo
     {
+        /// <summary>
+        /// 备份文件路径
+        /// </summary>
+        public string Backup_file_path { get; set; }
+
+        /// <summary>
+        /// 要还原的目录与文件（备份中的原始路径）
+        /// </summary>
+        public List<string> Restore_dirs { get; set; }
+
+        /// <summary>
+        /// 还原到的文件夹，空为还原到原始位置
+        /// </summary>
+        public string Restore_path { get; set; }
     }
 }

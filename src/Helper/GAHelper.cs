@@ -137,6 +137,16 @@ namespace WindowsPartitionManager.Helper {
         }
 
         /// <summary>
+        /// Call after UpdateDimension when the registration state has changed: reports the user's
+        /// new state (registered or not, with the program and its bitness) to the GA4 property,
+        /// through the instance sender whose dimensions carry the registration and purchase state.
+        /// </summary>
+        public static void UpdateGAInfo() {
+            Instance.SendGAReport(Pid, null, AppId, GACategory.UserData.ToString(),
+                IsRegisterd ? "Registered" : "Unregistered", $"{AppName}_{Version}_X{_sysBit}");
+        }
+
+        /// <summary>
         /// 生产环境场景下使用异步调用
         /// </summary>
         /// <param name="category"></param>

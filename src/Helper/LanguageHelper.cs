@@ -207,7 +207,7 @@ namespace WindowsPartitionManager.Helper
                     case "zh-CN":
                     case "zh-TW":
                     case "nl-NL":
-                    case "cz-CZ":
+                    case "cs-CZ":
                         FamilyType = FontFamilyType.MicrosoftYaHei;
                         break;
                 }

@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using TS.Base;
 
 namespace WindowsPartitionManager.Helper
@@ -80,6 +83,32 @@ namespace WindowsPartitionManager.Helper
         public void Error(string msg, Exception ex)
         {
             LoggerHelper.Log.Error(msg, ex);
+        }
+
+        /// <summary>
+        /// 最新日志文件（程序目录下 Logs 里最后写入的 *.log）的最后一行；没有日志时为 null。
+        /// The file is opened with sharing because NLog keeps it open for writing.
+        /// </summary>
+        public static string GetLastLogLine()
+        {
+            try
+            {
+                var logsDir = new DirectoryInfo(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Logs"));
+                var logFile = logsDir.Exists ? logsDir.GetFiles("*.log").OrderByDescending(f => f.LastWriteTimeUtc).FirstOrDefault() : null;
+                if (logFile == null)
+                {
+                    return null;
+                }
+                using (var reader = new StreamReader(new FileStream(logFile.FullName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete)))
+                {
+                    return reader.ReadToEnd().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
+                }
+            }
+            catch (IOException)
+            {
+                // The timer that calls this must not die on a file being rolled over.
+                return null;
+            }
         }
     }
 }

@@ -761,6 +761,7 @@ namespace WindowsPartitionManager.ViewModels
             // Order matters here. InitRegister picks the account domain and hooks the purchase
             // callbacks before InitData starts disk enumeration. InitData also sets
             // IsPEEnvironment, which the OperateType setter and the close handler read.
+            InitMessenger();
             InitRegister();
             FeedBackCommonHeplers.FeedBackInitTheme();
             InitData();
@@ -970,6 +971,7 @@ namespace WindowsPartitionManager.ViewModels
                 }
                 DispatcherHelper.SyncRunOnUI(() =>
                 {
+                    OperateType = OperateType.PartitionManager;
                 });
             });
         }

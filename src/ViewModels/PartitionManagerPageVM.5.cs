@@ -367,7 +367,8 @@ namespace WindowsPartitionManager.ViewModels
                         {
                             GAHelper.SendGAReport(GACategory.Execute, GAction.ProgramOccup, "Sure");
                         }
-                        ExecuteTaskList();
+                        totalExcuteTime = DateTime.UtcNow;
+                        SetTaskStep(Task.Factory.StartNew(ExecTask, TaskCreationOptions.LongRunning));
                     }
                 });
             });
@@ -477,6 +478,23 @@ namespace WindowsPartitionManager.ViewModels
             }, TaskCreationOptions.LongRunning);
 
             SetTaskStep(task);
+        }
+
+        /// <summary>
+        /// 生成一条警告消息：it is logged as a warning and returned for AddInfo.
+        /// </summary>
+        private string CreateWaring(string msg)
+        {
+            _logger.Warn(msg);
+            return msg;
+        }
+
+        /// <summary>
+        /// 显示一条消息：TotalMsg shows the newest one.
+        /// </summary>
+        private void AddInfo(string msg)
+        {
+            TotalMsg = msg;
         }
 
         /// <summary>

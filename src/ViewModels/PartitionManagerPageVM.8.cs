@@ -35,6 +35,7 @@ namespace WindowsPartitionManager.ViewModels
                     DispatcherHelper.SyncRunOnUI(() =>
                     {
                         CurrentTask = TaskList[index];
+                        CurrentTask.TaskStatus = ExecuteStatus.Runing;
                         TaskExecList.Add(TaskList[index]);
                     });
                     if (CurrentTask.Type == PartitionOperationType.FAT32ToNTFS)

@@ -38,6 +38,11 @@ namespace WindowsPartitionManager.ViewModels
         private ErrorCode _errorCode;
         private string _checkPartLetter;
         private ShowSmartInfo showSmartInfo;
+        /// <summary>
+        /// When the current run started (UTC), for the finish report.
+        /// </summary>
+        private DateTime totalExcuteTime;
+        private string _totalMsg;
 
         /// <summary>
         /// Each get returns a new command instance bound to the handler.
@@ -338,6 +343,22 @@ namespace WindowsPartitionManager.ViewModels
             }
         }
 
+        /// <summary>
+        /// 执行过程中显示的消息（最新的一条）
+        /// </summary>
+        public string TotalMsg
+        {
+            get { return _totalMsg; }
+            set
+            {
+                if (_totalMsg != value)
+                {
+                    _totalMsg = value;
+                    RaisePropertyChanged("TotalMsg");
+                }
+            }
+        }
+
         public PartitionManagerPageVM()
         {
             // DiskOverLimitToManager resizes with false and DiskOverLimitToNext with true. The
@@ -369,6 +390,7 @@ namespace WindowsPartitionManager.ViewModels
 
             DispatcherHelper.AsyncRunOnUI(() =>
             {
+                RefreshDiskInfos();
             });
 
         }

@@ -1,0 +1,64 @@
+using System.Windows;
+using System.Windows.Controls;
+using WindowsPartitionManager.ViewModels;
+
+namespace WindowsPartitionManager.Views
+{
+    /// <summary>
+    /// Partition manager page (PartitionManagerPageVM): disks, partitions, operations and the
+    /// task list.
+    /// </summary>
+    public partial class PartitionManagerPage : UserControl
+    {
+        public PartitionManagerPage()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The view model the page was loaded with; on unload the DataContext may already be gone.
+        /// </summary>
+        private PartitionManagerPageVM _loadedViewModel;
+
+        private PartitionManagerPageVM ViewModel => DataContext as PartitionManagerPageVM;
+
+        private void OnPageLoaded(object sender, RoutedEventArgs e)
+        {
+            _loadedViewModel = ViewModel;
+            _loadedViewModel?.ExecutePageLoaded.Execute(null);
+        }
+
+        private void OnPageUnloaded(object sender, RoutedEventArgs e)
+        {
+            _loadedViewModel?.ExecutePageUnLoaded.Execute(null);
+            _loadedViewModel = null;
+        }
+
+        /// <summary>
+        /// A disk picked in the list goes to ExecuteDiskSelected.
+        /// </summary>
+        private void OnDiskSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // The partition lists inside raise the same routed event; only the disk list counts.
+            if (e.OriginalSource != sender || e.AddedItems.Count == 0)
+            {
+                return;
+            }
+            ViewModel?.ExecuteDiskSelected.Execute(e.AddedItems[0]);
+        }
+
+        /// <summary>
+        /// A partition picked in a disk's list goes to ExecutePartitionSelected.
+        /// </summary>
+        private void OnPartitionSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            e.Handled = true;
+            // A selection made by the view model for its current partition is not sent back.
+            if (e.AddedItems.Count == 0 || ViewModel == null || e.AddedItems[0] == ViewModel.CurrentPartition)
+            {
+                return;
+            }
+            ViewModel.ExecutePartitionSelected.Execute(e.AddedItems[0]);
+        }
+    }
+}

@@ -1,0 +1,733 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using CommonRegister.Helpers;
+using TS.MvvmLight.Messaging;
+using WindowsPartitionManager.Helper;
+using WindowsPartitionManager.Models;
+using WindowsPartitionManager.ViewModels;
+using Xunit;
+
+namespace WindowsPartitionManager.Tests
+{
+    /// <summary>
+    /// The partition manager page and its task dialogs, joined as the page joins them: the page is
+    /// loaded from the disk list the service gave (NamedPipeClient), an operation is started with
+    /// the page's command, the dialog view model the page sends is confirmed, and its OnAddTask
+    /// queues the task. Operations whose start shows a Yes/No dialog first (delete, delete all,
+    /// primary/logical) enter at the page's OnCreateTask, the step after that dialog.
+    /// </summary>
+    public class PartitionManagerTests : IDisposable
+    {
+        private const long MiB = 1048576;
+        private const long GiB = 1024 * MiB;
+
+        private readonly List<object> _recipients = new List<object>();
+
+        public void Dispose()
+        {
+            foreach (var recipient in _recipients)
+            {
+                Messenger.Default.Unregister(recipient);
+            }
+            NamedPipeClient.Instance._diskInfos = null;
+        }
+
+        #region Helpers
+
+        private static DiskInfo Disk(PartitionTableType dpt, DiskMediaType media = DiskMediaType.SSD, int index = 0, long total = 100 * GiB)
+        {
+            return new DiskInfo
+            {
+                Device_id = $@"\\.\PhysicalDrive-{Guid.NewGuid()}",
+                Index = index,
+                Dpt_type = dpt,
+                Disk_type = media,
+                Total_size = total,
+                Is_migrate = true,
+                Partitions = new ObservableCollection<PartitionInfo>()
+            };
+        }
+
+        /// <summary>
+        /// Adds a partition after the last one; free space when mount is null.
+        /// </summary>
+        private static PartitionInfo Add(DiskInfo disk, double size, string mount, FileSystemType fs = FileSystemType.NTFS,
+            OriginPartitionType origin = OriginPartitionType.PRIMARY, double used = 0)
+        {
+            var last = disk.Partitions.LastOrDefault();
+            bool free = mount == null;
+            var part = new PartitionInfo
+            {
+                Disk_offset = last == null ? MiB : last.Disk_offset + (long)last.Total_size,
+                Total_size = size,
+                Used_size = used,
+                Free_size = size - used,
+                Block_size = 4096,
+                Partition_type = free ? PartitionType.Unallocated : PartitionType.Normal,
+                System_type = free ? FileSystemType.UNKNOWN : fs,
+                Mount_point = free ? "*:" : mount,
+                Device_id = free ? null : $@"\\?\Volume{{{Guid.NewGuid()}}}",
+                Origin_partition_type = free && origin == OriginPartitionType.PRIMARY ? OriginPartitionType.PRIMARY_UNPARTITIONED : origin,
+                OwerDisk = disk
+            };
+            disk.Partitions.Add(part);
+            return part;
+        }
+
+        /// <summary>
+        /// Loads the page as the program does after the service listed these disks.
+        /// </summary>
+        private PartitionManagerPageVM Load(params DiskInfo[] disks)
+        {
+            NamedPipeClient.Instance._diskInfos = disks.ToList();
+            var page = new PartitionManagerPageVM();
+            _recipients.Add(page);
+            page.ExecutePageLoaded.Execute(null);
+            return page;
+        }
+
+        /// <summary>
+        /// The page's copy of a service partition (same position).
+        /// </summary>
+        private static PartitionInfo On(PartitionManagerPageVM page, DiskInfo disk, int position)
+        {
+            return page.DiskInfos.Single(d => d.Device_id == disk.Device_id).Partitions[position];
+        }
+
+        /// <summary>
+        /// Selects the partition, starts the operation from the page's menu command and returns the
+        /// dialog view model the page sends for the main window to show.
+        /// </summary>
+        private T Open<T>(PartitionManagerPageVM page, PartitionInfo part, PartitionOperationType type, MsgType msg) where T : class
+        {
+            object sent = null;
+            var recipient = new object();
+            _recipients.Add(recipient);
+            Messenger.Default.Register<object>(recipient, msg, o => sent = o);
+            page.ExecutePartitionSelected.Execute(part);
+            page.ExecutePartitionOperation.Execute(new PartitionOperation { Type = type });
+            Messenger.Default.Unregister(recipient);
+            var vm = Assert.IsType<T>(sent);
+            Assert.NotNull(((PartitionTaskVMBase)(object)vm).AddTaskAction);
+            return vm;
+        }
+
+        /// <summary>
+        /// The step after the operation's confirmation dialog.
+        /// </summary>
+        private static void CreateTask(PartitionManagerPageVM page, PartitionInfo part, PartitionOperationType type)
+        {
+            page.CurrentPartition = part;
+            typeof(PartitionManagerPageVM).GetMethod("OnCreateTask", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(page, new object[] { new PartitionOperation { Type = type } });
+        }
+
+        private static TaskInfo Queued(PartitionManagerPageVM page, PartitionOperationType type)
+        {
+            var task = Assert.Single(page.TaskList);
+            Assert.Equal(type, task.Type);
+            // The planned disk takes the real one's place in the list the page shows.
+            Assert.Contains(task.TargetDisk, page.DiskInfos);
+            Assert.DoesNotContain(task.SourceDisk, page.DiskInfos);
+            return task;
+        }
+
+        private class Reached : Exception
+        {
+            public Reached(string what) : base(what) { }
+        }
+
+        #endregion
+
+        #region Disk list
+
+        [Fact]
+        public void LoadingThePageListsTheServiceDisksAndSelectsTheSystemPartition()
+        {
+            var system = Disk(PartitionTableType.GPT);
+            system.Is_system_disk = true;
+            var c = Add(system, 50 * GiB, "C:");
+            c.Is_system_partition = true;
+            Add(system, 20 * GiB, null);
+            var mbr = Disk(PartitionTableType.MBR);
+            Add(mbr, 10 * GiB, "D:");
+            var free = Add(mbr, 100 * MiB, null);
+            Add(mbr, 10 * GiB, "E:");
+            Add(mbr, 9 * MiB, null);
+
+            var page = Load(system, mbr);
+
+            Assert.Equal(new[] { system.Device_id, mbr.Device_id }, page.DiskInfos.Select(d => d.Device_id));
+            Assert.Equal(c.Device_id, page.CurrentPartition.Device_id);
+            Assert.True(page.CurrentPartition.IsSelected);
+            Assert.Equal(20 * GiB, On(page, system, 1).Total_size);
+            // MBR free space loses 1 MiB at each end; what is left under 8 MiB is not shown.
+            var shown = page.DiskInfos[1].Partitions.Single(p => p.Partition_type == PartitionType.Unallocated);
+            Assert.Equal(free.Disk_offset + MiB, shown.Disk_offset);
+            Assert.Equal(98 * MiB, shown.Total_size);
+            Assert.Empty(page.TaskList);
+        }
+
+        #endregion
+
+        #region Operations
+
+        [Fact]
+        public void ResizeShrinksThePartitionToWholeMiBAndQueuesItsMoves()
+        {
+            var disk = Disk(PartitionTableType.GPT);
+            var d = Add(disk, 40 * GiB, "D:", used: 10 * GiB);
+            Add(disk, 20 * GiB, null);
+            var page = Load(disk);
+
+            var vm = Open<ResizePartitionTaskVM>(page, On(page, disk, 0), PartitionOperationType.Resize, MsgType.Resize);
+            vm.ExecuteSpaceAdjustCompleted.Execute(null);
+            long shrink = 5 * GiB + 12345;
+            vm.NewTask.Target.Total_size -= shrink;
+            vm.NewTask.Target.BackSize += shrink;
+            vm.ExecuteSpaceAdjustCompleted.Execute(null);
+            vm.ExecuteConfirm.Execute(null);
+
+            var task = Queued(page, PartitionOperationType.Resize);
+            Assert.Equal(35 * GiB - MiB, task.Target.Total_size);
+            Assert.Equal(d.Disk_offset, task.Target.Disk_offset);
+            var move = Assert.Single(task.ResizePartCollection);
+            Assert.Equal(d.Device_id, move.Volume_id);
+            Assert.Equal(40 * GiB, move.Source_part_size);
+        }
+
+        [Fact]
+        public void AutoExtendOpensTheExtendDialogAndQueuesAlignedPartitions()
+        {
+            var disk = Disk(PartitionTableType.GPT);
+            var d = Add(disk, 40 * GiB, "D:", used: 10 * GiB);
+            var free = Add(disk, 20 * GiB, null);
+            var page = Load(disk);
+            object sent = null;
+            var recipient = new object();
+            _recipients.Add(recipient);
+            Messenger.Default.Register<object>(recipient, MsgType.Extend, o => sent = o);
+
+            // The low-space tip's "extend" button.
+            page.ExcuteAutoCommand.Execute(On(page, disk, 0));
+
+            var vm = Assert.IsType<ExtendPartitionTaskVM>(sent);
+            long grow = 5 * GiB + 5000;
+            var target = vm.NewTask.Target;
+            var rest = vm.NewTask.TargetDisk.Partitions[1];
+            target.Total_size += grow;
+            target.IsRelated = true;
+            rest.Disk_offset += grow;
+            rest.Total_size -= grow;
+            rest.IsRelated = true;
+            vm.ExecuteConfirm.Execute(null);
+
+            var task = Queued(page, PartitionOperationType.Extend);
+            Assert.False(task.IsNativeTask);
+            Assert.Equal(new[] { d.Device_id, null }, task.NewTargets.Select(t => t.Partition.Device_id));
+            Assert.Equal(45 * GiB, task.Target.Total_size);
+            Assert.Equal(0, rest.Disk_offset % 8192);
+            Assert.InRange(rest.Disk_offset, free.Disk_offset + grow, free.Disk_offset + grow + 8192);
+            Assert.Equal(0, rest.Total_size % MiB);
+            Assert.Equal(rest.Total_size, rest.Free_size);
+        }
+
+        [Fact]
+        public void CreatePlacesAnNtfsPartitionAlignedInsideTheFreeSpace()
+        {
+            var disk = Disk(PartitionTableType.GPT);
+            Add(disk, 40 * GiB, "D:");
+            var free = Add(disk, 20 * GiB, null);
+            var page = Load(disk);
+
+            var vm = Open<CreatePartitionTaskVM>(page, On(page, disk, 1), PartitionOperationType.Create, MsgType.Create);
+            var target = vm.NewTask.Target;
+            target.FrontSize = 10 * MiB + 100;
+            target.Total_size = 10 * GiB + 777;
+            target.BackSize = free.Total_size - target.FrontSize - target.Total_size;
+            vm.ExecuteSpaceAdjustCompleted.Execute(null);
+            vm.ExecuteConfirm.Execute(null);
+
+            var task = Queued(page, PartitionOperationType.Create);
+            Assert.Equal(PartitionType.Normal, task.Target.Partition_type);
+            Assert.Equal(FileSystemType.NTFS, task.Target.System_type);
+            Assert.Equal(0, task.Target.Disk_offset % 8192);
+            Assert.InRange(task.Target.Disk_offset, free.Disk_offset + target.FrontSize, free.Disk_offset + target.FrontSize + 8192);
+            Assert.Equal(10 * GiB, task.Target.Total_size);
+            // The space left before and after stays free, as its own entries.
+            Assert.Equal(3, task.TargetDisk.Partitions.Count(p => p.Partition_type == PartitionType.Unallocated) + 1);
+        }
+
+        /// <summary>
+        /// MBR holds four primary entries and the extended one takes one of them: a new partition
+        /// is primary while there is room and no logical neighbour, logical otherwise.
+        /// </summary>
+        [Theory]
+        [InlineData(2, false, OriginPartitionType.PRIMARY_UNPARTITIONED, OriginPartitionType.PRIMARY)]
+        [InlineData(3, false, OriginPartitionType.PRIMARY_UNPARTITIONED, OriginPartitionType.LOGICAL)]
+        [InlineData(1, true, OriginPartitionType.PRIMARY_UNPARTITIONED, OriginPartitionType.LOGICAL)]
+        [InlineData(1, false, OriginPartitionType.EXTENDED_UNPARTITIONED, OriginPartitionType.LOGICAL)]
+        public void CreateOnMbrChoosesPrimaryOrLogical(int primaries, bool logicalAfter, OriginPartitionType freeOrigin, OriginPartitionType expected)
+        {
+            var disk = Disk(PartitionTableType.MBR);
+            for (int i = 0; i < primaries; i++)
+            {
+                Add(disk, 10 * GiB, $"{(char)('D' + i)}:");
+            }
+            Add(disk, 20 * GiB, null, origin: freeOrigin);
+            if (logicalAfter)
+            {
+                Add(disk, 10 * GiB, "L:", origin: OriginPartitionType.LOGICAL);
+            }
+            var page = Load(disk);
+
+            var vm = Open<CreatePartitionTaskVM>(page, On(page, disk, primaries), PartitionOperationType.Create, MsgType.Create);
+            vm.ExecuteConfirm.Execute(null);
+
+            Assert.Equal(expected, Queued(page, PartitionOperationType.Create).Target.Origin_partition_type);
+        }
+
+        [Theory]
+        [InlineData(PartitionTableType.GPT, 0)]
+        [InlineData(PartitionTableType.MBR, MiB)]
+        public void SplitCutsAWholeMiBPieceFromTheEndOfThePartition(PartitionTableType dpt, long mbrGap)
+        {
+            var disk = Disk(dpt);
+            var d = Add(disk, 40 * GiB, "D:", used: 10 * GiB - 1234567);
+            var page = Load(disk);
+
+            var vm = Open<SplitPartitionTaskVM>(page, On(page, disk, 0), PartitionOperationType.Split, MsgType.Split);
+            vm.ExecuteConfirm.Execute(null);
+
+            var task = Queued(page, PartitionOperationType.Split);
+            Assert.Equal(FileSystemType.NTFS, task.NewTarget.System_type);
+            double piece = task.NewTarget.Total_size + mbrGap;
+            Assert.Equal(0, piece % MiB);
+            Assert.Equal(d.Total_size - piece, task.Target.Total_size);
+            // On MBR the new piece keeps a 1 MiB gap behind the kept one.
+            Assert.Equal(task.Target.Disk_offset + (long)task.Target.Total_size + mbrGap, task.NewTarget.Disk_offset);
+            Assert.Equal(d.Disk_offset + (long)d.Total_size, task.NewTarget.Disk_offset + (long)task.NewTarget.Total_size);
+        }
+
+        [Fact]
+        public void MergeTakesInTheFreeSpaceNextToThePartition()
+        {
+            var disk = Disk(PartitionTableType.GPT);
+            Add(disk, 40 * GiB, "D:", used: 10 * GiB);
+            Add(disk, 20 * GiB + 4321, null);
+            Add(disk, 10 * GiB, "E:");
+            var page = Load(disk);
+
+            var vm = Open<MegrePartitionTaskVM>(page, On(page, disk, 0), PartitionOperationType.Merge, MsgType.Merge);
+            var neighbour = vm.NewTask.SourceDisk.Partitions[1];
+            Assert.True(neighbour.IsEnabled);
+            neighbour.IsChecked = true;
+            vm.ExecutePartitionSelected.Execute(neighbour);
+            vm.ExecuteConfirm.Execute(null);
+
+            var task = Queued(page, PartitionOperationType.Merge);
+            Assert.Equal(60 * GiB, task.Target.Total_size);
+            Assert.Equal(new[] { "D:", "E:" }, task.TargetDisk.Partitions.Select(p => p.Mount_point));
+        }
+
+        [Fact]
+        public void FormatDialogGetsAPlainTargetAndRefusesABadFatLabel()
+        {
+            var disk = Disk(PartitionTableType.GPT);
+            var f = Add(disk, 8 * GiB, "F:", FileSystemType.FAT32);
+            f.Bitlocker_status = BitLockerStatus.Unlock;
+            var page = Load(disk);
+
+            var vm = Open<FormatPartitionTaskVM>(page, On(page, disk, 0), PartitionOperationType.Format, MsgType.Format);
+
+            Assert.Equal(PartitionType.Normal, vm.NewTask.Target.Partition_type);
+            Assert.Equal(BitLockerStatus.None, vm.NewTask.Target.Bitlocker_status);
+            // A FAT label with a character FAT forbids stops before the confirmation.
+            vm.NewTask.Target.Name = "A*B";
+            vm.ExecuteConfirm.Execute(null);
+            Assert.True(vm.HasSpecialCharacter);
+            Assert.Empty(page.TaskList);
+        }
+
+        [Fact]
+        public void ChangeLetterQueuesTheNewLetter()
+        {
+            var disk = Disk(PartitionTableType.GPT);
+            Add(disk, 40 * GiB, "D:");
+            var page = Load(disk);
+
+            var vm = Open<ChangeLetterTaskVM>(page, On(page, disk, 0), PartitionOperationType.ChangeLetter, MsgType.ChangeLetter);
+            Assert.Equal("*:", vm.UnallocatedLetters[0]);
+            vm.NewTask.Target.Mount_point = "K:";
+            vm.ExecuteConfirm.Execute(null);
+
+            var task = Queued(page, PartitionOperationType.ChangeLetter);
+            Assert.Equal("D:", task.Source.Mount_point);
+            Assert.Equal("K:", task.Target.Mount_point);
+            Assert.Same(task.Target, page.CurrentPartition);
+        }
+
+        /// <summary>
+        /// The deleted partition joins the free space on both sides; on MBR the joined block keeps
+        /// 1 MiB free at each end.
+        /// </summary>
+        [Theory]
+        [InlineData(PartitionTableType.GPT, 0)]
+        [InlineData(PartitionTableType.MBR, MiB)]
+        public void DeleteJoinsTheFreeSpaceAround(PartitionTableType dpt, long margin)
+        {
+            var disk = Disk(dpt);
+            Add(disk, 5 * GiB, null);
+            Add(disk, 40 * GiB, "D:");
+            Add(disk, 20 * GiB, null);
+            Add(disk, 10 * GiB, "E:");
+            var page = Load(disk);
+            var before = On(page, disk, 0);
+            var after = On(page, disk, 2);
+
+            CreateTask(page, On(page, disk, 1), PartitionOperationType.Delete);
+
+            var task = Queued(page, PartitionOperationType.Delete);
+            Assert.Equal(new[] { "*:", "E:" }, task.TargetDisk.Partitions.Select(p => p.Mount_point));
+            Assert.Equal(PartitionType.Unallocated, task.Target.Partition_type);
+            Assert.Equal(before.Disk_offset + margin, task.Target.Disk_offset);
+            Assert.Equal(before.Total_size + 40 * GiB + after.Total_size - 2 * margin, task.Target.Total_size);
+            Assert.Equal(2, task.TargetDisk.Volume_number);
+        }
+
+        [Fact]
+        public void DeleteAllLeavesOneFreeBlock()
+        {
+            var disk = Disk(PartitionTableType.GPT);
+            Add(disk, 40 * GiB, "D:");
+            Add(disk, 20 * GiB, null);
+            Add(disk, 10 * GiB, "E:");
+            var page = Load(disk);
+
+            CreateTask(page, On(page, disk, 0), PartitionOperationType.DeleteAllPartition);
+
+            var task = Queued(page, PartitionOperationType.DeleteAllPartition);
+            var block = Assert.Single(task.TargetDisk.Partitions);
+            Assert.Equal(PartitionType.Unallocated, block.Partition_type);
+            Assert.Equal(2 * MiB, block.Disk_offset);
+            Assert.Equal(100 * GiB - 6 * MiB, block.Total_size);
+        }
+
+        /// <summary>
+        /// A partition that becomes logical needs room in front for its extended entry: the first
+        /// partition of the disk gives up its first MiB.
+        /// </summary>
+        [Theory]
+        [InlineData(PartitionOperationType.PrimaryToLogical, OriginPartitionType.PRIMARY, OriginPartitionType.PROP, MiB)]
+        [InlineData(PartitionOperationType.LogicalToPrimary, OriginPartitionType.LOGICAL, OriginPartitionType.LOGI, 0)]
+        public void PrimaryAndLogicalConversionMarksTheTarget(PartitionOperationType type, OriginPartitionType from, OriginPartitionType expected, long moved)
+        {
+            var disk = Disk(PartitionTableType.MBR);
+            var d = Add(disk, 40 * GiB, "D:", origin: from);
+            Add(disk, 10 * GiB, "E:");
+            var page = Load(disk);
+
+            CreateTask(page, On(page, disk, 0), type);
+
+            var task = Queued(page, type);
+            Assert.Equal(expected, task.Target.Origin_partition_type);
+            Assert.Equal(d.Disk_offset + moved, task.Target.Disk_offset);
+            Assert.Equal(d.Total_size - moved, task.Target.Total_size);
+        }
+
+        [Theory]
+        [InlineData(true, PartitionTableType.MBR)]
+        [InlineData(false, PartitionTableType.GPT)]
+        public void InitialisingADiskQueuesTheChosenTable(bool mbr, PartitionTableType expected)
+        {
+            var disk = Disk(PartitionTableType.NULL);
+            Add(disk, 100 * GiB - 2 * MiB, null);
+            var page = Load(disk);
+            object sent = null;
+            var recipient = new object();
+            _recipients.Add(recipient);
+            Messenger.Default.Register<object>(recipient, MsgType.InitDiskType, o => sent = o);
+
+            page.ExecuteDiskSelected.Execute(page.DiskInfos[0]);
+            page.ExecutePartitionOperation.Execute(new PartitionOperation { Type = PartitionOperationType.InitDiskType });
+            var vm = Assert.IsType<InitDiskTypeVM>(sent);
+            Assert.True(vm.IsInitMbr);
+            vm.IsInitMbr = mbr;
+            vm.ExecuteConfirm.Execute(null);
+
+            var task = Queued(page, PartitionOperationType.InitDiskType);
+            Assert.Equal(expected, task.TargetDisk.Dpt_type);
+            Assert.Equal(PartitionTableType.NULL, task.SourceDisk.Dpt_type);
+        }
+
+        [Fact]
+        public void NtfsToFatOpensTheLargeFileDialogWhichRenamesClashingFiles()
+        {
+            var disk = Disk(PartitionTableType.GPT);
+            Add(disk, 40 * GiB, "D:", used: 10 * GiB);
+            var page = Load(disk);
+            var vm = Open<NTFSToFATVM>(page, On(page, disk, 0), PartitionOperationType.NTFSToFAT32, MsgType.NTFSToFAT32);
+            Assert.Equal(PartitionOperationType.NTFSToFAT32, vm.NewTask.Type);
+
+            // "Save as" gives each file too large for FAT32 a free name in the chosen folder.
+            string folder = Path.Combine(Path.GetTempPath(), "pm-tests-" + Guid.NewGuid());
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "movie.mkv"), "");
+                var files = new List<NTFSLargeFileInfo>
+                {
+                    new NTFSLargeFileInfo { Source_path = "D:/a/movie.mkv", Size = 5 * GiB },
+                    new NTFSLargeFileInfo { Source_path = "D:/b/movie.mkv", Size = 6 * GiB },
+                    new NTFSLargeFileInfo { Source_path = "D:/b/film.iso", Size = 7 * GiB },
+                };
+                typeof(NTFSToFATVM).GetMethod("CheckAndRenameFiles", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(vm, new object[] { files, folder });
+
+                Assert.Equal(new[] { "movie(1).mkv", "movie(2).mkv", "film.iso" }, files.Select(f => Path.GetFileName(f.Target_path)));
+                Assert.All(files, f => Assert.Equal(folder, Path.GetDirectoryName(f.Target_path)));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void FatToNtfsIsQueuedButDoesNotStartWithoutTheServiceScan()
+        {
+            var disk = Disk(PartitionTableType.GPT);
+            Add(disk, 8 * GiB, "F:", FileSystemType.FAT32);
+            var page = Load(disk);
+
+            page.ExecutePartitionSelected.Execute(On(page, disk, 0));
+            page.ExecutePartitionOperation.Execute(new PartitionOperation { Type = PartitionOperationType.FAT32ToNTFS });
+
+            var task = Queued(page, PartitionOperationType.FAT32ToNTFS);
+            // No scan reply: no prompt, no run, and the file system is left as it is.
+            Assert.Equal(FileSystemType.FAT32, task.Target.System_type);
+            Assert.False(page.IsExecuteTasking);
+        }
+
+        [Fact]
+        public void AnalysisListsOnlySsdAndHddDisksWithHealthData()
+        {
+            var ssd = Disk(PartitionTableType.GPT, DiskMediaType.SSD, 0);
+            var d = Add(ssd, 40 * GiB, "D:");
+            Add(ssd, 20 * GiB, null);
+            Add(ssd, 10 * GiB, "G:").Bitlocker_status = BitLockerStatus.Lock;
+            var hddWithoutHealth = Disk(PartitionTableType.GPT, DiskMediaType.HDD, 1);
+            Add(hddWithoutHealth, 40 * GiB, "H:");
+            var usbWithHealth = Disk(PartitionTableType.GPT, DiskMediaType.Unknown, 2);
+            Add(usbWithHealth, 40 * GiB, "U:");
+            NamedPipeClient.Instance._diskInfos = new List<DiskInfo> { ssd, hddWithoutHealth, usbWithHealth };
+            var smartInfos = typeof(SmartInfoHelper).GetProperty(nameof(SmartInfoHelper.SmartInfos));
+            smartInfos.SetValue(SmartInfoHelper.Instance, new List<SmartInfo> { new SmartInfo { Index = 0 }, new SmartInfo { Index = 2 } });
+            try
+            {
+                var vm = new PartitionAnalysTaskVM(d);
+
+                var listed = Assert.Single(vm.DiskInfoCollection);
+                Assert.Equal(ssd.Device_id, listed.Device_id);
+                Assert.Equal(new[] { true, false }, listed.Partitions.Select(p => p.IsEnabled));
+                Assert.Equal(d.Device_id, vm.SelectPartition.Device_id);
+                Assert.Equal("D,G", vm.ShowSmartInfo.DriveLetter);
+                // Without the service there is no cluster map, so the page would not open it.
+                Assert.Equal(0, vm.TotalClusters);
+            }
+            finally
+            {
+                smartInfos.SetValue(SmartInfoHelper.Instance, null);
+            }
+        }
+
+        #endregion
+
+        #region Task queue
+
+        [Fact]
+        public void TaskListUndoRedoExecuteAndEnd()
+        {
+            var disk = Disk(PartitionTableType.GPT);
+            Add(disk, 40 * GiB, "D:");
+            Add(disk, 20 * GiB, null);
+            var page = Load(disk);
+            void ChangeLetter(string letter)
+            {
+                var vm = Open<ChangeLetterTaskVM>(page, page.DiskInfos[0].Partitions[0], PartitionOperationType.ChangeLetter, MsgType.ChangeLetter);
+                vm.NewTask.Target.Mount_point = letter;
+                vm.ExecuteConfirm.Execute(null);
+            }
+            ChangeLetter("K:");
+            ChangeLetter("L:");
+            var first = page.TaskList[0];
+            var second = page.TaskList[1];
+            Assert.Same(first.TargetDisk, second.SourceDisk);
+
+            page.ExecuteUndoTask.Execute(null);
+            Assert.Equal(new[] { first }, page.TaskList);
+            Assert.Equal(1, page.TaskResumeCount);
+            Assert.Same(second.SourceDisk, page.DiskInfos[0]);
+            Assert.Same(second.Source, page.CurrentPartition);
+
+            page.ExecuteResumeTask.Execute(null);
+            Assert.Equal(new[] { first, second }, page.TaskList);
+            Assert.Equal(0, page.TaskResumeCount);
+            Assert.Same(second.TargetDisk, page.DiskInfos[0]);
+
+            // A new task after an undo drops what could be redone.
+            page.ExecuteUndoTask.Execute(null);
+            ChangeLetter("M:");
+            Assert.Equal(0, page.TaskResumeCount);
+            Assert.Equal(2, page.TaskListCount);
+
+            object sent = null;
+            var recipient = new object();
+            _recipients.Add(recipient);
+            Messenger.Default.Register<object>(recipient, MsgType.TaskDetail, o => sent = o);
+            page.ExecuteExecTaskList.Execute(null);
+            var detail = Assert.IsType<TaskDetailVM>(sent);
+            Assert.Same(page.TaskList, detail.TaskList);
+            Assert.Equal(2, detail.TaskListExecCount);
+            Assert.NotNull(detail.ExecuteTaskAction);
+
+            page.ExecuteEndTask.Execute(null);
+            Assert.Empty(page.TaskList);
+            Assert.False(page.IsExecuteTasking);
+            Assert.Equal("D:", page.DiskInfos[0].Partitions[0].Mount_point);
+        }
+
+        /// <summary>
+        /// Confirming the task list runs it, except that while unregistered only format and letter
+        /// changes run and anything else opens the buy dialog. The run is stopped where it first
+        /// tells the main window (tabs off), and the buy dialog where it first asks for the screen.
+        /// </summary>
+        [Theory]
+        [InlineData(false, new[] { PartitionOperationType.Format, PartitionOperationType.ChangeLetter }, "run")]
+        [InlineData(false, new[] { PartitionOperationType.ChangeLetter, PartitionOperationType.Create }, "buy")]
+        [InlineData(true, new[] { PartitionOperationType.ChangeLetter, PartitionOperationType.Create }, "run")]
+        public void ConfirmingTheListRunsItOnlyWithinTheLicence(bool registered, PartitionOperationType[] types, string expected)
+        {
+            var disk = Disk(PartitionTableType.GPT);
+            Add(disk, 40 * GiB, "D:");
+            Add(disk, 20 * GiB, null);
+            var page = Load(disk);
+            foreach (var type in types)
+            {
+                page.TaskList.Add(TaskInfo.CreateTask(page.DiskInfos[0].Partitions[type == PartitionOperationType.Create ? 1 : 0], page.TaskList.Count + 1, type));
+            }
+            object sent = null;
+            var recipient = new object();
+            _recipients.Add(recipient);
+            Messenger.Default.Register<object>(recipient, MsgType.TaskDetail, o => sent = o);
+            Messenger.Default.Register<object>(recipient, MsgType.CloseDiskRiskTipDialog, o => throw new Reached("buy"));
+            Messenger.Default.Register<bool>(recipient, MsgType.EnableTab, on => throw new Reached(on ? "tabs on" : "run"));
+            page.ExecuteExecTaskList.Execute(null);
+            var detail = Assert.IsType<TaskDetailVM>(sent);
+            NewRegisterBuyHelper.SetRegisteredForTest(registered);
+            try
+            {
+                var reached = Assert.Throws<Reached>(() => detail.ExecuteConfirm.Execute(null));
+
+                Assert.Equal(expected, reached.Message);
+                Assert.Equal(expected == "run", page.IsExecuteTasking);
+            }
+            finally
+            {
+                NewRegisterBuyHelper.SetRegisteredForTest(false);
+                NamedPipeClient.Instance.IsExcuting = false;
+            }
+        }
+
+        #endregion
+
+        #region Rules the run rests on
+
+        /// <summary>
+        /// Resized partitions are moved one at a time, each only into space no other partition
+        /// still holds: growing A into B's place waits until B has moved on.
+        /// </summary>
+        [Fact]
+        public void ResizeMovesAreOrderedSoNoPartitionOverwritesAnother()
+        {
+            var source = Disk(PartitionTableType.GPT);
+            var a = Add(source, 100 * MiB, "A:");
+            var b = Add(source, 100 * MiB, "B:");
+            Add(source, 100 * MiB, null);
+            var task = TaskInfo.CreateTask(a, 1, PartitionOperationType.Resize);
+            task.TargetDisk.Partitions[0].Total_size = 150 * MiB;
+            task.TargetDisk.Partitions[1].Disk_offset += 50 * MiB;
+            task.TargetDisk.Partitions[2].Disk_offset += 50 * MiB;
+            task.TargetDisk.Partitions[2].Total_size -= 50 * MiB;
+
+            var moves = new PartitionManagerPageVM().ConvertResizeToRevise(task);
+
+            Assert.Equal(new[] { b.Device_id, a.Device_id }, moves.Select(m => m.Volume_id));
+            Assert.Equal(b.Disk_offset + 50 * MiB, moves[0].Target_start_offset);
+            Assert.Equal(150 * MiB, moves[1].Target_part_size);
+        }
+
+        [Theory]
+        [InlineData(PartitionOperationType.Extend, true, true)]
+        [InlineData(PartitionOperationType.Extend, false, false)]
+        [InlineData(PartitionOperationType.Resize, true, false)]
+        public void OnlyExtendingTheSystemPartitionRunsAtBoot(PartitionOperationType type, bool system, bool native)
+        {
+            var disk = Disk(PartitionTableType.GPT);
+            var part = Add(disk, 40 * GiB, "C:");
+            part.Is_system_partition = system;
+
+            Assert.Equal(native, NativeHelper.CheckIsNativeTask(new PartitionOperation { Type = type }, part));
+        }
+
+        /// <summary>
+        /// Extending the system partition runs at boot: the task's moves become PMCONFIG command
+        /// lines; undo parks them and redo brings them back.
+        /// </summary>
+        [Fact]
+        public void NativeExtendWritesTheBootTimeCommand()
+        {
+            var disk = Disk(PartitionTableType.GPT);
+            disk.Is_system_disk = true;
+            disk.NativeDiskIndex = 3;
+            var c = Add(disk, 50 * GiB, "C:");
+            c.Is_system_partition = true;
+            c.NativePartitionIndex = 2;
+            Add(disk, 20 * GiB, null);
+            var task = TaskInfo.CreateTask(c, 7, PartitionOperationType.Extend);
+            task.IsNativeTask = NativeHelper.CheckIsNativeTask(new PartitionOperation { Type = PartitionOperationType.Extend }, c);
+            TaskInfo queued = null;
+            var vm = new ExtendPartitionTaskVM(task) { AddTaskAction = t => queued = t };
+            var rest = task.TargetDisk.Partitions[1];
+            task.Target.Total_size += 5 * GiB;
+            task.Target.IsRelated = true;
+            rest.Disk_offset += 5 * GiB;
+            rest.Total_size -= 5 * GiB;
+            rest.IsRelated = true;
+            vm.ExecuteConfirm.Execute(null);
+            NativeHelper.Reset();
+            try
+            {
+                NativeHelper.ConvertExtendTaskCommand(queued);
+
+                string expected = string.Join(Environment.NewLine, "[Commands]", "CommandsCount:1",
+                    $"ResizeMovePartition: DiskIndex:3 PartitionIndex:2 NewStartOffset:{MiB} NewTotalSize:{55 * GiB}", "");
+                Assert.Equal(expected, NativeHelper.BuildNativeCommand());
+                NativeHelper.UnDoCommands(queued);
+                Assert.Equal("", NativeHelper.BuildNativeCommand());
+                NativeHelper.ResumeCommands(queued);
+                Assert.Equal(expected, NativeHelper.BuildNativeCommand());
+            }
+            finally
+            {
+                NativeHelper.Reset();
+            }
+        }
+
+        #endregion
+    }
+}

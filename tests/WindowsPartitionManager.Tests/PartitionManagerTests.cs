@@ -15,10 +15,11 @@ namespace WindowsPartitionManager.Tests
 {
     /// <summary>
     /// The partition manager page and its task dialogs, joined as the page joins them: the page is
-    /// loaded from the disk list the service gave (NamedPipeClient), an operation is started with
-    /// the page's command, the dialog view model the page sends is confirmed, and its OnAddTask
-    /// queues the task. Operations whose start shows a Yes/No dialog first (delete, delete all,
-    /// primary/logical) enter at the page's OnCreateTask, the step after that dialog.
+    /// loaded from the disk list the service gave (NamedPipeClient), a task and its dialog view
+    /// model are built as the page's OnCreateTask builds them, and the dialog's confirm hands the
+    /// task to the page's OnAddTask, which checks, aligns and queues it. OnCreateTask itself (and
+    /// the menu, a WPF value converter) cannot be compiled without WPF here: it also builds the
+    /// analysis view model, whose fields are WPF types.
     /// </summary>
     public class PartitionManagerTests : IDisposable
     {
@@ -99,31 +100,40 @@ namespace WindowsPartitionManager.Tests
         }
 
         /// <summary>
-        /// Selects the partition, starts the operation from the page's menu command and returns the
-        /// dialog view model the page sends for the main window to show.
+        /// Selects the partition, builds the task and its dialog as OnCreateTask does and points
+        /// the dialog's confirm at the page's OnAddTask.
         /// </summary>
-        private T Open<T>(PartitionManagerPageVM page, PartitionInfo part, PartitionOperationType type, MsgType msg) where T : class
+        private static T Dialog<T>(PartitionManagerPageVM page, PartitionInfo part, PartitionOperationType type, Func<TaskInfo, T> create) where T : PartitionTaskVMBase
         {
-            object sent = null;
-            var recipient = new object();
-            _recipients.Add(recipient);
-            Messenger.Default.Register<object>(recipient, msg, o => sent = o);
             page.ExecutePartitionSelected.Execute(part);
-            page.ExecutePartitionOperation.Execute(new PartitionOperation { Type = type });
-            Messenger.Default.Unregister(recipient);
-            var vm = Assert.IsType<T>(sent);
-            Assert.NotNull(((PartitionTaskVMBase)(object)vm).AddTaskAction);
+            var task = TaskInfo.CreateTask(part, page.TaskList.Count + 1, type);
+            task.IsNativeTask = NativeHelper.CheckIsNativeTask(new PartitionOperation { Type = type }, part);
+            var vm = create(task);
+            vm.AddTaskAction = task => Page(page, "OnAddTask", task);
             return vm;
         }
 
         /// <summary>
-        /// The step after the operation's confirmation dialog.
+        /// Calls one of the page's own steps.
         /// </summary>
-        private static void CreateTask(PartitionManagerPageVM page, PartitionInfo part, PartitionOperationType type)
+        private static void Page(PartitionManagerPageVM page, string step, TaskInfo task)
         {
-            page.CurrentPartition = part;
-            typeof(PartitionManagerPageVM).GetMethod("OnCreateTask", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(page, new object[] { new PartitionOperation { Type = type } });
+            typeof(PartitionManagerPageVM).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { task });
+        }
+
+        /// <summary>
+        /// A task queued without a dialog: OnCreateTask's own preparation step, then OnAddTask.
+        /// </summary>
+        private static TaskInfo Direct(PartitionManagerPageVM page, PartitionInfo part, PartitionOperationType type, string step)
+        {
+            page.ExecutePartitionSelected.Execute(part);
+            var task = TaskInfo.CreateTask(part, page.TaskList.Count + 1, type);
+            if (step != null)
+            {
+                Page(page, step, task);
+            }
+            Page(page, "OnAddTask", task);
+            return task;
         }
 
         private static TaskInfo Queued(PartitionManagerPageVM page, PartitionOperationType type)
@@ -184,7 +194,7 @@ namespace WindowsPartitionManager.Tests
             Add(disk, 20 * GiB, null);
             var page = Load(disk);
 
-            var vm = Open<ResizePartitionTaskVM>(page, On(page, disk, 0), PartitionOperationType.Resize, MsgType.Resize);
+            var vm = Dialog(page, On(page, disk, 0), PartitionOperationType.Resize, t => new ResizePartitionTaskVM(t));
             vm.ExecuteSpaceAdjustCompleted.Execute(null);
             long shrink = 5 * GiB + 12345;
             vm.NewTask.Target.Total_size -= shrink;
@@ -201,21 +211,17 @@ namespace WindowsPartitionManager.Tests
         }
 
         [Fact]
-        public void AutoExtendOpensTheExtendDialogAndQueuesAlignedPartitions()
+        public void ExtendGrowsIntoTheFreeSpaceAndAlignsEveryPartitionItMoves()
         {
             var disk = Disk(PartitionTableType.GPT);
             var d = Add(disk, 40 * GiB, "D:", used: 10 * GiB);
             var free = Add(disk, 20 * GiB, null);
             var page = Load(disk);
-            object sent = null;
-            var recipient = new object();
-            _recipients.Add(recipient);
-            Messenger.Default.Register<object>(recipient, MsgType.Extend, o => sent = o);
+            // From the low-space tip the task is marked so the tip's next step follows it.
+            DiskRiskTipHelper.IsLimitDiskNexDetail = true;
 
-            // The low-space tip's "extend" button.
-            page.ExcuteAutoCommand.Execute(On(page, disk, 0));
-
-            var vm = Assert.IsType<ExtendPartitionTaskVM>(sent);
+            var vm = Dialog(page, On(page, disk, 0), PartitionOperationType.Extend, t => new ExtendPartitionTaskVM(t));
+            DiskRiskTipHelper.IsLimitDiskNexDetail = false;
             long grow = 5 * GiB + 5000;
             var target = vm.NewTask.Target;
             var rest = vm.NewTask.TargetDisk.Partitions[1];
@@ -227,6 +233,7 @@ namespace WindowsPartitionManager.Tests
             vm.ExecuteConfirm.Execute(null);
 
             var task = Queued(page, PartitionOperationType.Extend);
+            Assert.True(task.IsLimitDiskNexDetail);
             Assert.False(task.IsNativeTask);
             Assert.Equal(new[] { d.Device_id, null }, task.NewTargets.Select(t => t.Partition.Device_id));
             Assert.Equal(45 * GiB, task.Target.Total_size);
@@ -244,7 +251,7 @@ namespace WindowsPartitionManager.Tests
             var free = Add(disk, 20 * GiB, null);
             var page = Load(disk);
 
-            var vm = Open<CreatePartitionTaskVM>(page, On(page, disk, 1), PartitionOperationType.Create, MsgType.Create);
+            var vm = Dialog(page, On(page, disk, 1), PartitionOperationType.Create, t => new CreatePartitionTaskVM(t, new List<string> { "D:" }));
             var target = vm.NewTask.Target;
             target.FrontSize = 10 * MiB + 100;
             target.Total_size = 10 * GiB + 777;
@@ -285,7 +292,7 @@ namespace WindowsPartitionManager.Tests
             }
             var page = Load(disk);
 
-            var vm = Open<CreatePartitionTaskVM>(page, On(page, disk, primaries), PartitionOperationType.Create, MsgType.Create);
+            var vm = Dialog(page, On(page, disk, primaries), PartitionOperationType.Create, t => new CreatePartitionTaskVM(t, null));
             vm.ExecuteConfirm.Execute(null);
 
             Assert.Equal(expected, Queued(page, PartitionOperationType.Create).Target.Origin_partition_type);
@@ -300,7 +307,7 @@ namespace WindowsPartitionManager.Tests
             var d = Add(disk, 40 * GiB, "D:", used: 10 * GiB - 1234567);
             var page = Load(disk);
 
-            var vm = Open<SplitPartitionTaskVM>(page, On(page, disk, 0), PartitionOperationType.Split, MsgType.Split);
+            var vm = Dialog(page, On(page, disk, 0), PartitionOperationType.Split, t => new SplitPartitionTaskVM(t, new List<string> { "D:" }));
             vm.ExecuteConfirm.Execute(null);
 
             var task = Queued(page, PartitionOperationType.Split);
@@ -322,7 +329,7 @@ namespace WindowsPartitionManager.Tests
             Add(disk, 10 * GiB, "E:");
             var page = Load(disk);
 
-            var vm = Open<MegrePartitionTaskVM>(page, On(page, disk, 0), PartitionOperationType.Merge, MsgType.Merge);
+            var vm = Dialog(page, On(page, disk, 0), PartitionOperationType.Merge, t => new MegrePartitionTaskVM(t));
             var neighbour = vm.NewTask.SourceDisk.Partitions[1];
             Assert.True(neighbour.IsEnabled);
             neighbour.IsChecked = true;
@@ -335,20 +342,17 @@ namespace WindowsPartitionManager.Tests
         }
 
         [Fact]
-        public void FormatDialogGetsAPlainTargetAndRefusesABadFatLabel()
+        public void FormatRefusesALabelFatCannotHold()
         {
             var disk = Disk(PartitionTableType.GPT);
-            var f = Add(disk, 8 * GiB, "F:", FileSystemType.FAT32);
-            f.Bitlocker_status = BitLockerStatus.Unlock;
+            Add(disk, 8 * GiB, "F:", FileSystemType.FAT32);
             var page = Load(disk);
 
-            var vm = Open<FormatPartitionTaskVM>(page, On(page, disk, 0), PartitionOperationType.Format, MsgType.Format);
-
-            Assert.Equal(PartitionType.Normal, vm.NewTask.Target.Partition_type);
-            Assert.Equal(BitLockerStatus.None, vm.NewTask.Target.Bitlocker_status);
-            // A FAT label with a character FAT forbids stops before the confirmation.
+            var vm = Dialog(page, On(page, disk, 0), PartitionOperationType.Format, t => new FormatPartitionTaskVM { NewTask = t });
             vm.NewTask.Target.Name = "A*B";
             vm.ExecuteConfirm.Execute(null);
+
+            // It stops before asking for the confirmation.
             Assert.True(vm.HasSpecialCharacter);
             Assert.Empty(page.TaskList);
         }
@@ -360,7 +364,7 @@ namespace WindowsPartitionManager.Tests
             Add(disk, 40 * GiB, "D:");
             var page = Load(disk);
 
-            var vm = Open<ChangeLetterTaskVM>(page, On(page, disk, 0), PartitionOperationType.ChangeLetter, MsgType.ChangeLetter);
+            var vm = Dialog(page, On(page, disk, 0), PartitionOperationType.ChangeLetter, t => new ChangeLetterTaskVM(t, new List<string> { "D:" }));
             Assert.Equal("*:", vm.UnallocatedLetters[0]);
             vm.NewTask.Target.Mount_point = "K:";
             vm.ExecuteConfirm.Execute(null);
@@ -389,9 +393,9 @@ namespace WindowsPartitionManager.Tests
             var before = On(page, disk, 0);
             var after = On(page, disk, 2);
 
-            CreateTask(page, On(page, disk, 1), PartitionOperationType.Delete);
+            var task = Direct(page, On(page, disk, 1), PartitionOperationType.Delete, "OnAddDeleteTask");
 
-            var task = Queued(page, PartitionOperationType.Delete);
+            Assert.Same(task, Queued(page, PartitionOperationType.Delete));
             Assert.Equal(new[] { "*:", "E:" }, task.TargetDisk.Partitions.Select(p => p.Mount_point));
             Assert.Equal(PartitionType.Unallocated, task.Target.Partition_type);
             Assert.Equal(before.Disk_offset + margin, task.Target.Disk_offset);
@@ -408,35 +412,13 @@ namespace WindowsPartitionManager.Tests
             Add(disk, 10 * GiB, "E:");
             var page = Load(disk);
 
-            CreateTask(page, On(page, disk, 0), PartitionOperationType.DeleteAllPartition);
+            var task = Direct(page, On(page, disk, 0), PartitionOperationType.DeleteAllPartition, "OnDeleteAllTask");
 
-            var task = Queued(page, PartitionOperationType.DeleteAllPartition);
+            Assert.Same(task, Queued(page, PartitionOperationType.DeleteAllPartition));
             var block = Assert.Single(task.TargetDisk.Partitions);
             Assert.Equal(PartitionType.Unallocated, block.Partition_type);
             Assert.Equal(2 * MiB, block.Disk_offset);
             Assert.Equal(100 * GiB - 6 * MiB, block.Total_size);
-        }
-
-        /// <summary>
-        /// A partition that becomes logical needs room in front for its extended entry: the first
-        /// partition of the disk gives up its first MiB.
-        /// </summary>
-        [Theory]
-        [InlineData(PartitionOperationType.PrimaryToLogical, OriginPartitionType.PRIMARY, OriginPartitionType.PROP, MiB)]
-        [InlineData(PartitionOperationType.LogicalToPrimary, OriginPartitionType.LOGICAL, OriginPartitionType.LOGI, 0)]
-        public void PrimaryAndLogicalConversionMarksTheTarget(PartitionOperationType type, OriginPartitionType from, OriginPartitionType expected, long moved)
-        {
-            var disk = Disk(PartitionTableType.MBR);
-            var d = Add(disk, 40 * GiB, "D:", origin: from);
-            Add(disk, 10 * GiB, "E:");
-            var page = Load(disk);
-
-            CreateTask(page, On(page, disk, 0), type);
-
-            var task = Queued(page, type);
-            Assert.Equal(expected, task.Target.Origin_partition_type);
-            Assert.Equal(d.Disk_offset + moved, task.Target.Disk_offset);
-            Assert.Equal(d.Total_size - moved, task.Target.Total_size);
         }
 
         [Theory]
@@ -447,14 +429,8 @@ namespace WindowsPartitionManager.Tests
             var disk = Disk(PartitionTableType.NULL);
             Add(disk, 100 * GiB - 2 * MiB, null);
             var page = Load(disk);
-            object sent = null;
-            var recipient = new object();
-            _recipients.Add(recipient);
-            Messenger.Default.Register<object>(recipient, MsgType.InitDiskType, o => sent = o);
 
-            page.ExecuteDiskSelected.Execute(page.DiskInfos[0]);
-            page.ExecutePartitionOperation.Execute(new PartitionOperation { Type = PartitionOperationType.InitDiskType });
-            var vm = Assert.IsType<InitDiskTypeVM>(sent);
+            var vm = Dialog(page, page.DiskInfos[0].Partitions[0], PartitionOperationType.InitDiskType, t => new InitDiskTypeVM(t));
             Assert.True(vm.IsInitMbr);
             vm.IsInitMbr = mbr;
             vm.ExecuteConfirm.Execute(null);
@@ -470,7 +446,7 @@ namespace WindowsPartitionManager.Tests
             var disk = Disk(PartitionTableType.GPT);
             Add(disk, 40 * GiB, "D:", used: 10 * GiB);
             var page = Load(disk);
-            var vm = Open<NTFSToFATVM>(page, On(page, disk, 0), PartitionOperationType.NTFSToFAT32, MsgType.NTFSToFAT32);
+            var vm = Dialog(page, On(page, disk, 0), PartitionOperationType.NTFSToFAT32, t => new NTFSToFATVM(t));
             Assert.Equal(PartitionOperationType.NTFSToFAT32, vm.NewTask.Type);
 
             // "Save as" gives each file too large for FAT32 a free name in the chosen folder.
@@ -504,45 +480,12 @@ namespace WindowsPartitionManager.Tests
             Add(disk, 8 * GiB, "F:", FileSystemType.FAT32);
             var page = Load(disk);
 
-            page.ExecutePartitionSelected.Execute(On(page, disk, 0));
-            page.ExecutePartitionOperation.Execute(new PartitionOperation { Type = PartitionOperationType.FAT32ToNTFS });
+            var task = Direct(page, On(page, disk, 0), PartitionOperationType.FAT32ToNTFS, null);
 
-            var task = Queued(page, PartitionOperationType.FAT32ToNTFS);
+            Assert.Same(task, Queued(page, PartitionOperationType.FAT32ToNTFS));
             // No scan reply: no prompt, no run, and the file system is left as it is.
             Assert.Equal(FileSystemType.FAT32, task.Target.System_type);
             Assert.False(page.IsExecuteTasking);
-        }
-
-        [Fact]
-        public void AnalysisListsOnlySsdAndHddDisksWithHealthData()
-        {
-            var ssd = Disk(PartitionTableType.GPT, DiskMediaType.SSD, 0);
-            var d = Add(ssd, 40 * GiB, "D:");
-            Add(ssd, 20 * GiB, null);
-            Add(ssd, 10 * GiB, "G:").Bitlocker_status = BitLockerStatus.Lock;
-            var hddWithoutHealth = Disk(PartitionTableType.GPT, DiskMediaType.HDD, 1);
-            Add(hddWithoutHealth, 40 * GiB, "H:");
-            var usbWithHealth = Disk(PartitionTableType.GPT, DiskMediaType.Unknown, 2);
-            Add(usbWithHealth, 40 * GiB, "U:");
-            NamedPipeClient.Instance._diskInfos = new List<DiskInfo> { ssd, hddWithoutHealth, usbWithHealth };
-            var smartInfos = typeof(SmartInfoHelper).GetProperty(nameof(SmartInfoHelper.SmartInfos));
-            smartInfos.SetValue(SmartInfoHelper.Instance, new List<SmartInfo> { new SmartInfo { Index = 0 }, new SmartInfo { Index = 2 } });
-            try
-            {
-                var vm = new PartitionAnalysTaskVM(d);
-
-                var listed = Assert.Single(vm.DiskInfoCollection);
-                Assert.Equal(ssd.Device_id, listed.Device_id);
-                Assert.Equal(new[] { true, false }, listed.Partitions.Select(p => p.IsEnabled));
-                Assert.Equal(d.Device_id, vm.SelectPartition.Device_id);
-                Assert.Equal("D,G", vm.ShowSmartInfo.DriveLetter);
-                // Without the service there is no cluster map, so the page would not open it.
-                Assert.Equal(0, vm.TotalClusters);
-            }
-            finally
-            {
-                smartInfos.SetValue(SmartInfoHelper.Instance, null);
-            }
         }
 
         #endregion
@@ -558,7 +501,7 @@ namespace WindowsPartitionManager.Tests
             var page = Load(disk);
             void ChangeLetter(string letter)
             {
-                var vm = Open<ChangeLetterTaskVM>(page, page.DiskInfos[0].Partitions[0], PartitionOperationType.ChangeLetter, MsgType.ChangeLetter);
+                var vm = Dialog(page, page.DiskInfos[0].Partitions[0], PartitionOperationType.ChangeLetter, t => new ChangeLetterTaskVM(t, null));
                 vm.NewTask.Target.Mount_point = letter;
                 vm.ExecuteConfirm.Execute(null);
             }

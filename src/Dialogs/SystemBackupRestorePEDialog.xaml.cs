@@ -19,6 +19,9 @@ namespace WindowsPartitionManager.Dialogs
       // The view model has no reference to this window, so it requests closing through this event
       // instead.
       vm.CloseRequested += Vm_CloseRequested;
+      // Once closed, the view model stops taking the restore engine's replies, so a later restore
+      // is not answered by this dialog too.
+      this.Closed += (s, e) => vm.ExecutePageUnLoaded.Execute(null);
     }
 
     private void Vm_CloseRequested(object sender, EventArgs e)

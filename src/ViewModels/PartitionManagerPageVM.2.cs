@@ -321,7 +321,16 @@ namespace WindowsPartitionManager.ViewModels
                     }
                 }
 
-                OnCreateTask(operation);
+                // Resize and Extend first ask the service how far each partition of the disk can
+                // shrink; OnQueryCompressSize then creates the task.
+                if (operation.Type == PartitionOperationType.Resize || operation.Type == PartitionOperationType.Extend)
+                {
+                    OnQueryCompressSize(CurrentPartition.OwerDisk.Partitions.Select(p => p.Device_id).ToList(), operation);
+                }
+                else
+                {
+                    OnCreateTask(operation);
+                }
                 operation.IsSelected = false;
             }
         }

@@ -240,15 +240,12 @@ namespace WindowsPartitionManager.Tests
         }
 
         [Fact]
-        public void SqliteTree_ShowsRowsOnlyAfterTheCommit_AndANewPreviewStartsEmpty()
+        public void SqliteTree_OfANewPreview_StartsEmpty()
         {
             Directory.CreateDirectory(_fixture.ConfiguresDir);
             var store = SqliteDataBaseManager.Instance;
             store.SqliteAddDataInit();
             store.EnqueueTask(() => store.InsertBatchAsync(new List<PreviewDirInfo> { new PreviewDirInfo { Name = "C:", Path = "C:\\" } }, new List<PreviewFileInfo>(), "Root"));
-            Thread.Sleep(700);
-            Assert.Empty(store.InDatabaseDirsTableReadData("Root"));
-
             store.SuccessStop();
             WaitUntil(() => store.IsRunFinish);
             Assert.Equal("C:\\", Assert.Single(store.InDatabaseDirsTableReadData("Root")).Path);

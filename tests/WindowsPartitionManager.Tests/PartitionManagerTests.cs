@@ -20,6 +20,8 @@ namespace WindowsPartitionManager.Tests
     /// task to the page's OnAddTask, which checks, aligns and queues it. OnCreateTask itself (and
     /// the menu, a WPF value converter) cannot be compiled without WPF here: it also builds the
     /// analysis view model, whose fields are WPF types.
+    /// Theory data are strings and numbers: theory rows holding the program's own enums are
+    /// dropped at discovery here.
     /// </summary>
     public class PartitionManagerTests : IDisposable
     {
@@ -274,18 +276,18 @@ namespace WindowsPartitionManager.Tests
         /// is primary while there is room and no logical neighbour, logical otherwise.
         /// </summary>
         [Theory]
-        [InlineData(2, false, OriginPartitionType.PRIMARY_UNPARTITIONED, OriginPartitionType.PRIMARY)]
-        [InlineData(3, false, OriginPartitionType.PRIMARY_UNPARTITIONED, OriginPartitionType.LOGICAL)]
-        [InlineData(1, true, OriginPartitionType.PRIMARY_UNPARTITIONED, OriginPartitionType.LOGICAL)]
-        [InlineData(1, false, OriginPartitionType.EXTENDED_UNPARTITIONED, OriginPartitionType.LOGICAL)]
-        public void CreateOnMbrChoosesPrimaryOrLogical(int primaries, bool logicalAfter, OriginPartitionType freeOrigin, OriginPartitionType expected)
+        [InlineData(2, false, "PRIMARY_UNPARTITIONED", "PRIMARY")]
+        [InlineData(3, false, "PRIMARY_UNPARTITIONED", "LOGICAL")]
+        [InlineData(1, true, "PRIMARY_UNPARTITIONED", "LOGICAL")]
+        [InlineData(1, false, "EXTENDED_UNPARTITIONED", "LOGICAL")]
+        public void CreateOnMbrChoosesPrimaryOrLogical(int primaries, bool logicalAfter, string freeOrigin, string expected)
         {
             var disk = Disk(PartitionTableType.MBR);
             for (int i = 0; i < primaries; i++)
             {
                 Add(disk, 10 * GiB, $"{(char)('D' + i)}:");
             }
-            Add(disk, 20 * GiB, null, origin: freeOrigin);
+            Add(disk, 20 * GiB, null, origin: Enum.Parse<OriginPartitionType>(freeOrigin));
             if (logicalAfter)
             {
                 Add(disk, 10 * GiB, "L:", origin: OriginPartitionType.LOGICAL);
@@ -295,15 +297,15 @@ namespace WindowsPartitionManager.Tests
             var vm = Dialog(page, On(page, disk, primaries), PartitionOperationType.Create, t => new CreatePartitionTaskVM(t, null));
             vm.ExecuteConfirm.Execute(null);
 
-            Assert.Equal(expected, Queued(page, PartitionOperationType.Create).Target.Origin_partition_type);
+            Assert.Equal(Enum.Parse<OriginPartitionType>(expected), Queued(page, PartitionOperationType.Create).Target.Origin_partition_type);
         }
 
         [Theory]
-        [InlineData(PartitionTableType.GPT, 0)]
-        [InlineData(PartitionTableType.MBR, MiB)]
-        public void SplitCutsAWholeMiBPieceFromTheEndOfThePartition(PartitionTableType dpt, long mbrGap)
+        [InlineData("GPT", 0)]
+        [InlineData("MBR", MiB)]
+        public void SplitCutsAWholeMiBPieceFromTheEndOfThePartition(string dpt, long mbrGap)
         {
-            var disk = Disk(dpt);
+            var disk = Disk(Enum.Parse<PartitionTableType>(dpt));
             var d = Add(disk, 40 * GiB, "D:", used: 10 * GiB - 1234567);
             var page = Load(disk);
 
@@ -380,11 +382,11 @@ namespace WindowsPartitionManager.Tests
         /// 1 MiB free at each end.
         /// </summary>
         [Theory]
-        [InlineData(PartitionTableType.GPT, 0)]
-        [InlineData(PartitionTableType.MBR, MiB)]
-        public void DeleteJoinsTheFreeSpaceAround(PartitionTableType dpt, long margin)
+        [InlineData("GPT", 0)]
+        [InlineData("MBR", MiB)]
+        public void DeleteJoinsTheFreeSpaceAround(string dpt, long margin)
         {
-            var disk = Disk(dpt);
+            var disk = Disk(Enum.Parse<PartitionTableType>(dpt));
             Add(disk, 5 * GiB, null);
             Add(disk, 40 * GiB, "D:");
             Add(disk, 20 * GiB, null);
@@ -422,9 +424,9 @@ namespace WindowsPartitionManager.Tests
         }
 
         [Theory]
-        [InlineData(true, PartitionTableType.MBR)]
-        [InlineData(false, PartitionTableType.GPT)]
-        public void InitialisingADiskQueuesTheChosenTable(bool mbr, PartitionTableType expected)
+        [InlineData(true, "MBR")]
+        [InlineData(false, "GPT")]
+        public void InitialisingADiskQueuesTheChosenTable(bool mbr, string expected)
         {
             var disk = Disk(PartitionTableType.NULL);
             Add(disk, 100 * GiB - 2 * MiB, null);
@@ -436,7 +438,7 @@ namespace WindowsPartitionManager.Tests
             vm.ExecuteConfirm.Execute(null);
 
             var task = Queued(page, PartitionOperationType.InitDiskType);
-            Assert.Equal(expected, task.TargetDisk.Dpt_type);
+            Assert.Equal(Enum.Parse<PartitionTableType>(expected), task.TargetDisk.Dpt_type);
             Assert.Equal(PartitionTableType.NULL, task.SourceDisk.Dpt_type);
         }
 
@@ -550,16 +552,16 @@ namespace WindowsPartitionManager.Tests
         /// tells the main window (tabs off), and the buy dialog where it first asks for the screen.
         /// </summary>
         [Theory]
-        [InlineData(false, new[] { PartitionOperationType.Format, PartitionOperationType.ChangeLetter }, "run")]
-        [InlineData(false, new[] { PartitionOperationType.ChangeLetter, PartitionOperationType.Create }, "buy")]
-        [InlineData(true, new[] { PartitionOperationType.ChangeLetter, PartitionOperationType.Create }, "run")]
-        public void ConfirmingTheListRunsItOnlyWithinTheLicence(bool registered, PartitionOperationType[] types, string expected)
+        [InlineData(false, "Format,ChangeLetter", "run")]
+        [InlineData(false, "ChangeLetter,Create", "buy")]
+        [InlineData(true, "ChangeLetter,Create", "run")]
+        public void ConfirmingTheListRunsItOnlyWithinTheLicence(bool registered, string types, string expected)
         {
             var disk = Disk(PartitionTableType.GPT);
             Add(disk, 40 * GiB, "D:");
             Add(disk, 20 * GiB, null);
             var page = Load(disk);
-            foreach (var type in types)
+            foreach (var type in types.Split(',').Select(Enum.Parse<PartitionOperationType>))
             {
                 page.TaskList.Add(TaskInfo.CreateTask(page.DiskInfos[0].Partitions[type == PartitionOperationType.Create ? 1 : 0], page.TaskList.Count + 1, type));
             }
@@ -615,16 +617,16 @@ namespace WindowsPartitionManager.Tests
         }
 
         [Theory]
-        [InlineData(PartitionOperationType.Extend, true, true)]
-        [InlineData(PartitionOperationType.Extend, false, false)]
-        [InlineData(PartitionOperationType.Resize, true, false)]
-        public void OnlyExtendingTheSystemPartitionRunsAtBoot(PartitionOperationType type, bool system, bool native)
+        [InlineData("Extend", true, true)]
+        [InlineData("Extend", false, false)]
+        [InlineData("Resize", true, false)]
+        public void OnlyExtendingTheSystemPartitionRunsAtBoot(string type, bool system, bool native)
         {
             var disk = Disk(PartitionTableType.GPT);
             var part = Add(disk, 40 * GiB, "C:");
             part.Is_system_partition = system;
 
-            Assert.Equal(native, NativeHelper.CheckIsNativeTask(new PartitionOperation { Type = type }, part));
+            Assert.Equal(native, NativeHelper.CheckIsNativeTask(new PartitionOperation { Type = Enum.Parse<PartitionOperationType>(type) }, part));
         }
 
         /// <summary>

@@ -207,7 +207,7 @@ namespace WindowsPartitionManager.ViewModels
                 case PartitionOperationType.NTFSToFAT32:
                     // If the pre-check fails, nothing is sent and the task fails with
                     // Failed_Unkonow.
-                    if (NamedPipeClient.Instance.CheckConvert().Error_code == ErrorCode.None)
+                    if (NamedPipeClient.Instance.CheckConvert()?.Error_code == ErrorCode.None)
                     {
                         NamedPipeClient.Instance.SendMsg(new PipeMsg<ConvertFileSystemMsg>
                         {

@@ -198,10 +198,12 @@ namespace WindowsPartitionManager.Tests
         /// not a backup of this program.
         /// </summary>
         [Theory]
-        [InlineData(BackupType.Disk, ErrorCode.None)]
-        [InlineData(BackupType.Files, ErrorCode.Failed_Unkonow)]
-        public void FileTypeReply_OtherThanAFilesBackup_ShowsNotThisAppBackup(BackupType type, ErrorCode errorCode)
+        [InlineData(nameof(BackupType.Disk), nameof(ErrorCode.None))]
+        [InlineData(nameof(BackupType.Files), nameof(ErrorCode.Failed_Unkonow))]
+        public void FileTypeReply_OtherThanAFilesBackup_ShowsNotThisAppBackup(string typeName, string errorName)
         {
+            var type = Enum.Parse<BackupType>(typeName);
+            var errorCode = Enum.Parse<ErrorCode>(errorName);
             var vm = NewFilePreview(NewBackupFile("type.bk"));
             Assert.Equal(BackupRestorePreviewViewType.BackupFileParsing, vm.PreviewViewType);
 

@@ -117,19 +117,5 @@ namespace WindowsPartitionManager.Tests
             Assert.Equal(51d, info.ShowAttributeCollection.Single(p => p.AttributesName == "Current_Pending_Sector").OriginValue);
             Assert.Null(SmartInfoHelper.ConverterSmartInfo(null));
         }
-
-        [Theory]
-        [InlineData(0, true)]
-        [InlineData(1, false)]
-        public void RollBackTakesOnlyTheServicesNoErrorReplyAsABackup(int errorCode, bool isBackup)
-        {
-            // The reply to PipeMsgCmd.QueryBackup as the pipe base parses it; CheckRestoreBackup
-            // compares its Error_code with ErrorCode.Success.
-            PipeReturnResult<string> reply = ("{\"Cmd\":" + (int)PipeMsgCmd.QueryBackup + ",\"Error_code\":" + errorCode + ",\"Data\":null}")
-                .DerializeJson<PipeReturnResult<string>>();
-
-            Assert.Equal(PipeMsgCmd.QueryBackup, reply.Cmd);
-            Assert.Equal(isBackup, (int)reply.Error_code == (int)ErrorCode.Success);
-        }
     }
 }

@@ -609,7 +609,9 @@ namespace WindowsPartitionManager.Tests
             task.TargetDisk.Partitions[2].Disk_offset += 50 * MiB;
             task.TargetDisk.Partitions[2].Total_size -= 50 * MiB;
 
-            var moves = new PartitionManagerPageVM().ConvertResizeToRevise(task);
+            var page = new PartitionManagerPageVM();
+            _recipients.Add(page);
+            var moves = page.ConvertResizeToRevise(task);
 
             Assert.Equal(new[] { b.Device_id, a.Device_id }, moves.Select(m => m.Volume_id));
             Assert.Equal(b.Disk_offset + 50 * MiB, moves[0].Target_start_offset);

@@ -12,5 +12,10 @@ namespace WindowsPartitionManager.Dialogs
         {
             InitializeComponent();
         }
+
+        private void OnTreeSelectedItemChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<object> e)
+        {
+            (DataContext as BackupCheckCompleteVM)?.TreeViewSelectChangeCommand.Execute(e);
+        }
     }
 }

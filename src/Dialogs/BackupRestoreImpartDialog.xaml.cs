@@ -36,5 +36,20 @@ namespace WindowsPartitionManager.Dialogs
         {
             Close();
         }
+
+        private void OnTreeSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            (DataContext as BackupRestoreImpartVM)?.SelectedItemChangedCommand.Execute(e);
+        }
+
+        private void OnTreeItemExpanded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as BackupRestoreImpartVM)?.ExcuteExpandTreeItemCommand.Execute(((FrameworkElement)e.OriginalSource).DataContext);
+        }
+
+        private void OnFileRowDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            (DataContext as BackupRestoreImpartVM)?.ExcuteDataGridRowClickCommand.Execute(((System.Windows.Controls.DataGridRow)sender).Item);
+        }
     }
 }

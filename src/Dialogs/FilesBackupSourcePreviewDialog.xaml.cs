@@ -24,5 +24,20 @@ namespace WindowsPartitionManager.Dialogs
         {
             this.Close();
         }
+
+        private void OnTreeSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            (DataContext as FilesBackupSourcePreviewVM)?.SelectedItemChangedCommand.Execute(e);
+        }
+
+        private void OnTreeItemExpanded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as FilesBackupSourcePreviewVM)?.ExcuteExpandTreeItemCommand.Execute(((FrameworkElement)e.OriginalSource).DataContext);
+        }
+
+        private void OnFileRowDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            (DataContext as FilesBackupSourcePreviewVM)?.ExcuteDataGridRowClickCommand.Execute(((DataGridRow)sender).Item);
+        }
     }
 }

@@ -14,5 +14,15 @@ namespace WindowsPartitionManager.Dialogs
         {
             InitializeComponent();
         }
+
+        private void OnFileSelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            (DataContext as SelectFileOrFolderVM)?.SelectFileOrFolderCommand.Execute(((System.Windows.Controls.DataGrid)sender).SelectedItem);
+        }
+
+        private void OnFileRowDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            (DataContext as SelectFileOrFolderVM)?.ExcuteDataGridRowClickCommand.Execute(((System.Windows.Controls.DataGridRow)sender).Item);
+        }
     }
 }

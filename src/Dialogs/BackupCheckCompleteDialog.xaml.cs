@@ -11,6 +11,7 @@ namespace WindowsPartitionManager.Dialogs
         public BackupCheckCompleteDialog()
         {
             InitializeComponent();
+            Closed += (s, e) => (DataContext as BackupCheckCompleteVM)?.ExecutePageUnLoaded.Execute(null);
         }
 
         private void OnTreeSelectedItemChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<object> e)

@@ -30,6 +30,7 @@ namespace WindowsPartitionManager.Dialogs
             // The view model raises CloseRequested to end the dialog, and this handler closes the
             // window in response.
             vm.CloseRequested += Vm_CloseRequested;
+            Closed += (s, e) => vm.ExecutePageUnLoaded.Execute(null);
         }
 
         private void Vm_CloseRequested(object sender, EventArgs e)

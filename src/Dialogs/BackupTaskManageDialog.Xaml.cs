@@ -14,6 +14,7 @@ namespace WindowsPartitionManager.Dialogs
             // The view model asks to close through this event, so it never needs a reference to
             // the window.
             vm.CloseRequested += Vm_CloseRequested;
+            Closed += (s, e) => vm.ExecutePageUnLoaded.Execute(null);
         }
 
         private void Vm_CloseRequested(object sender, EventArgs e)

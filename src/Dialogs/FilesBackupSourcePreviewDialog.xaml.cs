@@ -18,6 +18,7 @@ namespace WindowsPartitionManager.Dialogs
             FilesBackupSourcePreviewVM vm = new FilesBackupSourcePreviewVM(backup_task_guid);
             this.DataContext = vm;
             vm.CloseRequested += Vm_CloseRequested;
+            Closed += (s, e) => vm.ExecutePageUnLoaded.Execute(null);
         }
 
         private void Vm_CloseRequested(object sender, EventArgs e)

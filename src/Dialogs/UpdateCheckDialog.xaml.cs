@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Net.Http;
 using NLog;
+using WindowsPartitionManager.Helper;
 
 namespace WindowsPartitionManager.Dialogs
 {
@@ -14,6 +15,8 @@ namespace WindowsPartitionManager.Dialogs
         {
             // Loads the XAML layout; without it the window stays empty.
             InitializeComponent();
+            // The check's answers come from the partition service (PipeMsgCmd.UpdateCheck).
+            Loaded += async (s, e) => DataContext = (await NamedPipeClient.Instance.GetUpdateCheckInfo())?.Data;
         }
     }
 }

@@ -1,7 +1,8 @@
+using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Management;
 using System.Text.RegularExpressions;
 using NLog;
 
@@ -38,39 +39,36 @@ namespace WindowsPartitionManager.Helper
         }
 
         /// <summary>
-        /// Unlocks the encrypted volume ("D:") with manage-bde: a 48-digit recovery key
-        /// (eight groups of six digits) is given as -RecoveryPassword, anything else is typed
-        /// in as the -Password. True when manage-bde reports success (exit code 0).
+        /// Unlocks the encrypted volume ("D:") through WMI (Win32_EncryptableVolume, as
+        /// BcdCreateHelper's BitLocker calls): a 48-digit recovery key (eight groups of six digits)
+        /// goes to UnlockWithNumericalPassword, anything else to UnlockWithPassphrase. True when
+        /// the method returns 0; false when no encryptable volume has that letter or WMI fails.
         /// </summary>
         public static bool BitlockerUnlock(string mountPoint, string password)
         {
-            var startInfo = new ProcessStartInfo
+            try
             {
-                FileName = "manage-bde.exe",
-                UseShellExecute = false,
-                CreateNoWindow = true,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            };
-            startInfo.ArgumentList.Add("-unlock");
-            startInfo.ArgumentList.Add(mountPoint.TrimEnd('\\'));
-            bool isRecoveryKey = Regex.IsMatch(password, @"^\d{6}(-\d{6}){7}$");
-            startInfo.ArgumentList.Add(isRecoveryKey ? "-RecoveryPassword" : "-Password");
-            if (isRecoveryKey)
-            {
-                startInfo.ArgumentList.Add(password);
-            }
-            using (Process process = Process.Start(startInfo))
-            {
-                if (!isRecoveryKey)
+                string driveLetter = mountPoint.TrimEnd('\\');
+                bool isRecoveryKey = Regex.IsMatch(password, @"^\d{6}(-\d{6}){7}$");
+                using (var searcher = new ManagementObjectSearcher(@"root\CIMV2\Security\MicrosoftVolumeEncryption", "SELECT * FROM Win32_EncryptableVolume"))
                 {
-                    process.StandardInput.WriteLine(password);
+                    foreach (ManagementObject volume in searcher.Get())
+                    {
+                        if (!string.Equals(volume["DriveLetter"] as string, driveLetter, StringComparison.OrdinalIgnoreCase))
+                        {
+                            continue;
+                        }
+                        object ret = volume.InvokeMethod(isRecoveryKey ? "UnlockWithNumericalPassword" : "UnlockWithPassphrase", new object[] { password });
+                        _logger.Info($"unlock {driveLetter}: {ret}");
+                        return ret != null && ret.ToString() == "0";
+                    }
                 }
-                process.StandardInput.Close();
-                _logger.Info(process.StandardOutput.ReadToEnd());
-                process.WaitForExit();
-                return process.ExitCode == 0;
             }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, "bitlocker unlock");
+            }
+            return false;
         }
     }
 }

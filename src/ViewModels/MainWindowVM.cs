@@ -1348,7 +1348,7 @@ namespace WindowsPartitionManager.ViewModels
                 backupResult = StartRestoreBackup(false);
                 // The second attempt passes isFirst as false and is offered only after the first
                 // attempt fails and the user agrees.
-                if (backupResult != null && backupResult.Cmd == PipeMsgCmd.QueryBackup && (int)backupResult.Error_code != (int)ErrorCode.Success)
+                if (backupResult == null || backupResult.Cmd != PipeMsgCmd.QueryBackup || (int)backupResult.Error_code != (int)ErrorCode.Success)
                 {
                     // 恢复失败
                     DialogHelper.ShowDialog(LanguageHelper.GetString("partition_backup_restorefailed"), LanguageHelper.GetString("Btn_Ok"));

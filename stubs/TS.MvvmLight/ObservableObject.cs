@@ -14,12 +14,18 @@ namespace TS.MvvmLight
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public virtual void RaisePropertyChanged([CallerMemberName] string propertyName = null)
+        /// <summary>
+        ///     Raises PropertyChanged for the named property (the caller by default).
+        /// </summary>
+        public void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        public virtual void RaisePropertyChanged<T>(Expression<Func<T>> propertyExpression)
+        /// <summary>
+        ///     Raises PropertyChanged for the property the expression reads, e.g. () => Name.
+        /// </summary>
+        public void RaisePropertyChanged<T>(Expression<Func<T>> propertyExpression)
         {
             var body = propertyExpression?.Body as MemberExpression;
             RaisePropertyChanged(body?.Member.Name);

@@ -1,4 +1,4 @@
-// Stand-in for the BugSplat crash reporter (no package is available): it sends nothing over the
+// Stand-in for the crash reporter library (no package of it is served): it sends nothing over the
 // network. It writes each unhandled exception to the NLog log with the report details the program
 // set, raises exceptionHandled, and marks the exception handled unless ExitOnError is set.
 using System;
@@ -34,6 +34,9 @@ namespace BugSplat
         /// </summary>
         public static bool ExitOnError { get; set; }
 
+        /// <summary>
+        ///     The user's description of the crash (written to the log).
+        /// </summary>
         public static string UserDescription { get; set; }
 
         /// <summary>
@@ -41,6 +44,9 @@ namespace BugSplat
         /// </summary>
         public static List<string> AdditionalFiles { get; set; }
 
+        /// <summary>
+        ///     Names the report database, application and version (written to the log).
+        /// </summary>
         public static void Init(string database, string application, string version)
         {
             _database = database;
@@ -48,18 +54,27 @@ namespace BugSplat
             _version = version;
         }
 
+        /// <summary>
+        ///     Reports an exception of the UI thread; handled unless ExitOnError is set.
+        /// </summary>
         public static void DispatcherUnhandledExceptionHandler(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
             Report(e.Exception);
             e.Handled = !ExitOnError;
         }
 
+        /// <summary>
+        ///     Reports an exception no thread caught.
+        /// </summary>
         public static void AppDomainUnhandledExceptionHandler(object sender, UnhandledExceptionEventArgs e)
         {
             // An AppDomain exception cannot be marked handled.
             Report(e.ExceptionObject as Exception);
         }
 
+        /// <summary>
+        ///     Reports an unobserved task exception; observed unless ExitOnError is set.
+        /// </summary>
         public static void TaskSchedulerUnobservedTaskExceptionHandler(object sender, UnobservedTaskExceptionEventArgs e)
         {
             Report(e.Exception);
@@ -69,6 +84,9 @@ namespace BugSplat
             }
         }
 
+        /// <summary>
+        ///     Raises exceptionHandled and logs the report; nothing is sent.
+        /// </summary>
         private static void Report(Exception exception)
         {
             exceptionHandled?.Invoke(exception);

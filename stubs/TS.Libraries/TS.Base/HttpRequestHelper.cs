@@ -15,16 +15,10 @@ namespace TS.Base
     /// </summary>
     public class HttpResponseResult
     {
-        public HttpResponseResult(int statusCode, string content)
+        internal HttpResponseResult(string content)
         {
-            StatusCode = statusCode;
             Content = content;
         }
-
-        /// <summary>
-        ///     HTTP status code.
-        /// </summary>
-        public int StatusCode { get; }
 
         /// <summary>
         ///     Response body as text.
@@ -43,6 +37,9 @@ namespace TS.Base
         ///     POSTs body (UTF-8) to url with the given headers and returns the server's answer,
         ///     whatever its status; null when no answer came (network error or timeout).
         /// </summary>
+        /// <param name="url">Address to post to, given by the caller.</param>
+        /// <param name="body">Request body.</param>
+        /// <param name="headers">Request headers; Content-Type sets the body's type.</param>
         /// <param name="connectTimeout">Milliseconds allowed to connect.</param>
         /// <param name="timeout">Milliseconds allowed for the whole request.</param>
         public HttpResponseResult Post(string url, string body, Dictionary<string, string> headers, uint connectTimeout, uint timeout)
@@ -72,7 +69,7 @@ namespace TS.Base
                     using (HttpResponseMessage response = client.Send(request, CancellationToken.None))
                     using (var reader = new StreamReader(response.Content.ReadAsStream(), Encoding.UTF8))
                     {
-                        return new HttpResponseResult((int)response.StatusCode, reader.ReadToEnd());
+                        return new HttpResponseResult(reader.ReadToEnd());
                     }
                 }
             }

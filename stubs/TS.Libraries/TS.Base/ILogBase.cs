@@ -19,6 +19,9 @@ namespace TS.Base
     /// </summary>
     public interface ILogBase
     {
+        /// <summary>
+        ///     Writes the message at the level.
+        /// </summary>
         void Log(object msgObj, LogLevel level = LogLevel.Info);
     }
 }

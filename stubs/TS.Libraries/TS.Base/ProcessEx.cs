@@ -31,6 +31,9 @@ namespace TS.Base
             }
         }
 
+        /// <summary>
+        ///     Releases the process handle (the process itself is not stopped).
+        /// </summary>
         public void Dispose()
         {
             _process?.Dispose();

@@ -8,7 +8,7 @@ namespace TS.Downloader
     /// </summary>
     public class DownloadProgressChangedEventArgs : ProgressChangedEventArgs
     {
-        public DownloadProgressChangedEventArgs(int progressPercentage, object userState)
+        internal DownloadProgressChangedEventArgs(int progressPercentage, object userState)
             : base(progressPercentage, userState)
         {
         }

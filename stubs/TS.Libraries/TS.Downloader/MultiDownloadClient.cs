@@ -20,8 +20,14 @@ namespace TS.Downloader
         private readonly object _lock = new object();
         private CancellationTokenSource _cancellation;
 
+        /// <summary>
+        ///     Raised when the received percentage changes (0 while the size is unknown).
+        /// </summary>
         public event EventHandler<DownloadProgressChangedEventArgs> DownloadProgressChanged;
 
+        /// <summary>
+        ///     Raised once a download has ended, with its error if the last attempt failed.
+        /// </summary>
         public event AsyncCompletedEventHandler DownloadFileCompleted;
 
         /// <summary>

@@ -12,6 +12,9 @@ namespace TS.Downloader
         {
         }
 
+        /// <summary>
+        ///     The client.
+        /// </summary>
         public static SingleDownloadClient Instance => _instance;
     }
 }

@@ -21,11 +21,17 @@ namespace TS.Downloader
         {
         }
 
+        /// <summary>
+        ///     The updater.
+        /// </summary>
         public static __nf89144206863bc31c0c0e661 Instance()
         {
             return _instance;
         }
 
+        /// <summary>
+        ///     Raised just before an update is installed; never raised here.
+        /// </summary>
         public event UpdaterInstallWillRelanchEventHandler UpdaterInstallWillRelanchHandler;
     }
 }

@@ -8,7 +8,7 @@ namespace TS.Language
     /// </summary>
     public class LanguageChangedEventArgs : EventArgs
     {
-        public LanguageChangedEventArgs(LanguageItemInfo newValue)
+        internal LanguageChangedEventArgs(LanguageItemInfo newValue)
         {
             NewValue = newValue;
         }

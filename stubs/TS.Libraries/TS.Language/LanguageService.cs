@@ -18,11 +18,10 @@ namespace TS.Language
     public class LanguageService
     {
         private static readonly ILogger _logger = LogManager.GetCurrentClassLogger();
-        private static readonly object _objLock = new object();
-        private static LanguageService _instance;
 
         /// <summary>
-        ///     The languages the program supports: culture name and short registry name.
+        ///     The languages the program supports: culture name and short registry name (the same
+        ///     pairs as the program's LanguageHelper).
         /// </summary>
         private static readonly string[,] _supported =
         {
@@ -33,28 +32,16 @@ namespace TS.Language
             { "pl-PL", "pl" }, { "vi-VN", "vi" },
         };
 
+        private static readonly LanguageService _instance = new LanguageService();
+
         private readonly List<LanguageItemInfo> _languages = new List<LanguageItemInfo>();
         private Dictionary<string, string> _strings = new Dictionary<string, string>();
-        private string _resourceFolder;
+        private string _resourceFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages");
 
-        public static LanguageService Instance
-        {
-            get
-            {
-                if (_instance == null)
-                {
-                    lock (_objLock)
-                    {
-                        if (_instance == null)
-                        {
-                            _instance = new LanguageService();
-                        }
-                    }
-                }
-
-                return _instance;
-            }
-        }
+        /// <summary>
+        ///     The service.
+        /// </summary>
+        public static LanguageService Instance => _instance;
 
         private LanguageService()
         {
@@ -92,7 +79,7 @@ namespace TS.Language
         /// <param name="resourceFolder">Folder of the language files; null for "Languages" next to the program.</param>
         public void Init(string productName, string resourceFolder)
         {
-            _resourceFolder = resourceFolder ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages");
+            _resourceFolder = resourceFolder ?? _resourceFolder;
             _logger.Info($"language init for {productName}, folder {_resourceFolder}");
             Apply(Find(CultureInfo.CurrentUICulture) ?? _languages[0]);
         }
@@ -143,7 +130,7 @@ namespace TS.Language
 
         private Dictionary<string, string> LoadStrings(LanguageItemInfo item)
         {
-            string path = Path.Combine(_resourceFolder ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages"), item.Name + ".json");
+            string path = Path.Combine(_resourceFolder, item.Name + ".json");
             try
             {
                 if (File.Exists(path))

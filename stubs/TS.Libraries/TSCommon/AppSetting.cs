@@ -21,6 +21,9 @@ namespace TSCommon
         {
         }
 
+        /// <summary>
+        ///     The settings.
+        /// </summary>
         public static AppSetting Instance()
         {
             return _instance;

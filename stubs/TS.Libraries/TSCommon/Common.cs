@@ -24,6 +24,9 @@ namespace TSCommon
         {
         }
 
+        /// <summary>
+        ///     The product links.
+        /// </summary>
         public static Common Instance()
         {
             return _instance;

@@ -16,6 +16,9 @@ namespace TSCommon
         {
         }
 
+        /// <summary>
+        ///     The product info.
+        /// </summary>
         public static new __nca5b25da1ca0d18ff8ad9751 Instance()
         {
             return _instance;

@@ -12,6 +12,9 @@ namespace TS.MvvmLight.Command
         private readonly Action _execute;
         private readonly Func<bool> _canExecute;
 
+        /// <summary>
+        ///     A command running execute, enabled while canExecute (if given) answers true.
+        /// </summary>
         public DelegateCommand(Action execute, Func<bool> canExecute = null)
         {
             _execute = execute;
@@ -37,6 +40,10 @@ namespace TS.MvvmLight.Command
         private readonly Action<T> _execute;
         private readonly Func<T, bool> _canExecute;
 
+        /// <summary>
+        ///     A command running execute with the parameter (default when it is not a T), enabled
+        ///     while canExecute (if given) answers true.
+        /// </summary>
         public DelegateCommand(Action<T> execute, Func<T, bool> canExecute = null)
         {
             _execute = execute;
@@ -61,6 +68,9 @@ namespace TS.MvvmLight.Command
     /// </summary>
     public class RelayCommand : DelegateCommand
     {
+        /// <summary>
+        ///     A command running execute, always enabled.
+        /// </summary>
         public RelayCommand(Action execute) : base(execute)
         {
         }

@@ -22,13 +22,23 @@ namespace TS.MvvmLight.Messaging
         private readonly List<Registration> _registrations = new();
         private readonly object _lock = new();
 
+        /// <summary>
+        ///     The program-wide bus.
+        /// </summary>
         public static Messenger Default { get; } = new();
 
+        /// <summary>
+        ///     Registers the action for messages of the type sent without a token.
+        /// </summary>
         public void Register<TMessage>(object recipient, Action<TMessage> action)
         {
             Register(recipient, null, action);
         }
 
+        /// <summary>
+        ///     Registers the action for messages of the type sent with an equal token; every
+        ///     registration is thread-safe here, so isThreadSafe changes nothing.
+        /// </summary>
         public void Register<TMessage>(object recipient, object token, Action<TMessage> action, bool isThreadSafe = false)
         {
             lock (_lock)
@@ -37,11 +47,17 @@ namespace TS.MvvmLight.Messaging
             }
         }
 
+        /// <summary>
+        ///     Sends the message to the registrations without a token.
+        /// </summary>
         public void Send<TMessage>(TMessage message)
         {
             Send(message, null);
         }
 
+        /// <summary>
+        ///     Sends the message to the registrations with an equal token.
+        /// </summary>
         public void Send<TMessage>(TMessage message, object token)
         {
             List<Registration> targets;
@@ -56,6 +72,9 @@ namespace TS.MvvmLight.Messaging
             }
         }
 
+        /// <summary>
+        ///     Removes all registrations of the recipient.
+        /// </summary>
         public void Unregister(object recipient)
         {
             lock (_lock)
@@ -64,6 +83,9 @@ namespace TS.MvvmLight.Messaging
             }
         }
 
+        /// <summary>
+        ///     Removes the recipient's registrations for the message type and token.
+        /// </summary>
         public void Unregister<TMessage>(object recipient, object token)
         {
             lock (_lock)

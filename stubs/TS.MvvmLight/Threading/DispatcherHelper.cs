@@ -13,13 +13,17 @@ namespace TS.MvvmLight.Threading
     {
         private static object _uiDispatcher;
 
-        public static Dispatcher UIDispatcher => _uiDispatcher as Dispatcher;
-
+        /// <summary>
+        ///     Takes the dispatcher of the calling (UI) thread.
+        /// </summary>
         public static void Initialize()
         {
             _uiDispatcher = Dispatcher.CurrentDispatcher;
         }
 
+        /// <summary>
+        ///     Runs the action on the UI thread and waits for it.
+        /// </summary>
         public static void SyncRunOnUI(Action action)
         {
             if (_uiDispatcher == null)
@@ -31,6 +35,9 @@ namespace TS.MvvmLight.Threading
             Invoke(action);
         }
 
+        /// <summary>
+        ///     Queues the action on the UI thread and returns at once.
+        /// </summary>
         public static void AsyncRunOnUI(Action action)
         {
             if (_uiDispatcher == null)

@@ -12,18 +12,39 @@ namespace CommonRegister.Helpers
     /// </summary>
     public static class CommonUrlAction
     {
+        /// <summary>
+        ///     The user asked to buy.
+        /// </summary>
         public static event Action<object> BuyProductAction;
 
+        /// <summary>
+        ///     The user asked for the customer center.
+        /// </summary>
         public static event Action CustomerCenterAction;
 
+        /// <summary>
+        ///     The user asked for support.
+        /// </summary>
         public static event Action SupportAction;
 
+        /// <summary>
+        ///     The user asked for the order FAQ.
+        /// </summary>
         public static event Action OrderFAQAction;
 
+        /// <summary>
+        ///     The user asked to look up a registration.
+        /// </summary>
         public static event Action RegisterQueryAction;
 
+        /// <summary>
+        ///     The user followed the link shown after registering.
+        /// </summary>
         public static event Action ThanksRegisterAction;
 
+        /// <summary>
+        ///     The registration was removed.
+        /// </summary>
         public static event Action UnRegisterSuccessAction;
 
         /// <summary>

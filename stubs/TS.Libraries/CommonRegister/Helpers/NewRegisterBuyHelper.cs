@@ -20,9 +20,9 @@ namespace CommonRegister.Helpers
         public static bool IsRegisted { get; private set; }
 
         /// <summary>
-        ///     The registered user; null while unregistered.
+        ///     The registered user; none, as nobody registers here.
         /// </summary>
-        public static RegisterInfoModel UserInfo { get; private set; }
+        public static RegisterInfoModel UserInfo => null;
 
         /// <summary>
         ///     The account server domain in use.
@@ -44,15 +44,7 @@ namespace CommonRegister.Helpers
         /// </summary>
         public static void ShowRegister()
         {
-            const string message = "register window is not available; the product stays unregistered";
-            if (ResourceDictionaryHelper.Logger != null)
-            {
-                ResourceDictionaryHelper.Logger.Log(message, TS.Base.LogLevel.Warn);
-            }
-            else
-            {
-                _logger.Warn(message);
-            }
+            _logger.Warn("register window is not available; the product stays unregistered");
         }
 
         /// <summary>

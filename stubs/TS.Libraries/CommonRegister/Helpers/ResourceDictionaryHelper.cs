@@ -1,6 +1,6 @@
 // Stand-in for the maker's registration library (CommonRegister.Helpers): the look, language,
-// product info and logger the program gives the register window. The stand-in has no window; it
-// keeps the values, and writes its own messages through the given logger.
+// product info and logger the program gives the register window. The stand-in has no window, so
+// there is nothing to set up and each call changes nothing.
 using System.Globalization;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -14,60 +14,60 @@ namespace CommonRegister.Helpers
     /// </summary>
     public static class ResourceDictionaryHelper
     {
-        internal static CultureInfo Language { get; private set; }
-
-        internal static ProductInfo Product { get; private set; }
-
-        internal static string SuccessImagePath { get; private set; }
-
-        internal static string ErrorImagePath { get; private set; }
-
-        internal static Brush FocusBorderBrush { get; private set; }
-
-        internal static Brush LinkBrush { get; private set; }
-
-        internal static ILogBase Logger { get; private set; }
-
-        internal static Grid LogonBanner { get; private set; }
-
+        /// <summary>
+        ///     Language of the register window.
+        /// </summary>
         public static void InitLanguageResource(CultureInfo culture)
         {
-            Language = culture;
         }
 
+        /// <summary>
+        ///     Product shown in the register window.
+        /// </summary>
         public static void InitProductInfo(ProductInfo productInfo)
         {
-            Product = productInfo;
         }
 
+        /// <summary>
+        ///     Image of a successful registration.
+        /// </summary>
         public static void SetSuccessImagePath(string path)
         {
-            SuccessImagePath = path;
         }
 
+        /// <summary>
+        ///     Image of a failed registration.
+        /// </summary>
         public static void SetErrorImagePath(string path)
         {
-            ErrorImagePath = path;
         }
 
+        /// <summary>
+        ///     Border of the focused input box.
+        /// </summary>
         public static void SetFocusBorderBrush(Brush brush)
         {
-            FocusBorderBrush = brush;
         }
 
+        /// <summary>
+        ///     Colour of the links.
+        /// </summary>
         public static void SetLinkBrush(Brush brush)
         {
-            LinkBrush = brush;
         }
 
+        /// <summary>
+        ///     Logger of the register window.
+        /// </summary>
         public static void InitLogger(ILogBase logger)
         {
-            Logger = logger;
         }
 
+        /// <summary>
+        ///     Banner beside the log-on form.
+        /// </summary>
         public static void SetLogonBanner(Grid banner)
         {
-            LogonBanner = banner;
         }
     }
 }

@@ -16,6 +16,9 @@ namespace TS.Common.Helper
     {
         private static readonly ILogger _logger = LogManager.GetCurrentClassLogger();
 
+        /// <summary>
+        ///     Writes the status (3 registered, 2 not) as the entry's DWORD "UserRegistryStatus".
+        /// </summary>
         public static void UpdateUserRegistryStatus(int status)
         {
             string subKey = AppSetting.Instance().GetValue("UninstallerRegistryKey");

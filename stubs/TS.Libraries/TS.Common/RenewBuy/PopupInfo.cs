@@ -26,8 +26,14 @@ namespace TS.Common.RenewBuy
     /// </summary>
     public class PopupInfo
     {
+        /// <summary>
+        ///     What happened to the pop-up.
+        /// </summary>
         public PopupStatus Status { get; set; }
 
+        /// <summary>
+        ///     What opened the pop-up.
+        /// </summary>
         public PopupSource Source { get; set; }
 
         /// <summary>

@@ -1,5 +1,5 @@
 // Stand-in for the maker's common library (TS.Common.RenewBuy): the renewal reminder. The stand-in
-// shows no reminder; it only keeps the interface language the reminder would use.
+// shows no reminder, so it has nothing to switch to another language.
 namespace TS.Common.RenewBuy
 {
     /// <summary>
@@ -13,19 +13,16 @@ namespace TS.Common.RenewBuy
         {
         }
 
+        /// <summary>
+        ///     The reminder.
+        /// </summary>
         public static RenewBuy Instance => _instance;
 
         /// <summary>
-        ///     Short registry name of the reminder's language (e.g. "en").
-        /// </summary>
-        internal string Language { get; private set; }
-
-        /// <summary>
-        ///     Switches the reminder's language.
+        ///     Switches the reminder to the language of the short registry name (e.g. "en").
         /// </summary>
         public void ChangeLanguage(string regLanName)
         {
-            Language = regLanName;
         }
     }
 }

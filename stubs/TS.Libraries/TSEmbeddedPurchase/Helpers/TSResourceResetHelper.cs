@@ -1,5 +1,5 @@
 // Stand-in for the maker's in-app purchase library (TSEmbeddedPurchase.Helpers): the product id the
-// purchase dialog would sell.
+// purchase dialog would sell. The stand-in sells nothing, so it keeps no product id.
 namespace TSEmbeddedPurchase.Helpers
 {
     /// <summary>
@@ -7,11 +7,11 @@ namespace TSEmbeddedPurchase.Helpers
     /// </summary>
     public static class TSResourceResetHelper
     {
-        internal static int ProductMinPid { get; private set; }
-
+        /// <summary>
+        ///     Names the product the purchase dialog sells.
+        /// </summary>
         public static void SetProductMinPid(int pid)
         {
-            ProductMinPid = pid;
         }
     }
 }

@@ -5,20 +5,23 @@ using System.Windows.Documents;
 
 namespace TS.MvvmLight.Common.Controls
 {
+    /// <summary>
+    ///     Argument of <see cref="KeywordTextBlock.KeywordClick" />.
+    /// </summary>
     public class KeywordRoutedEventArgs : RoutedEventArgs
     {
-        public KeywordRoutedEventArgs(RoutedEvent routedEvent, string keyword) : base(routedEvent)
+        internal KeywordRoutedEventArgs(RoutedEvent routedEvent) : base(routedEvent)
         {
-            Keyword = keyword;
         }
-
-        public string Keyword { get; }
     }
 
+    /// <summary>
+    ///     Handler of <see cref="KeywordTextBlock.KeywordClick" />.
+    /// </summary>
     public delegate void KeywordRoutedEventHandler(object sender, KeywordRoutedEventArgs e);
 
     /// <summary>
-    ///     Shows <see cref="Text" />; the first occurrence of <see cref="Keyword" /> is a link that raises <see cref="KeywordClick" />.
+    ///     Shows <see cref="ContentText" />; the first occurrence of <see cref="Keyword" /> is a link that raises <see cref="KeywordClick" />.
     /// </summary>
     public class KeywordTextBlock : TextBlock
     {
@@ -31,24 +34,36 @@ namespace TS.MvvmLight.Common.Controls
         public static readonly DependencyProperty ContentTextProperty = DependencyProperty.Register(
             nameof(ContentText), typeof(string), typeof(KeywordTextBlock), new PropertyMetadata(null, (d, _) => ((KeywordTextBlock)d).Build()));
 
+        /// <summary>
+        ///     Raised when the keyword link is clicked.
+        /// </summary>
         public event KeywordRoutedEventHandler KeywordClick
         {
             add => AddHandler(KeywordClickEvent, value);
             remove => RemoveHandler(KeywordClickEvent, value);
         }
 
+        /// <summary>
+        ///     The part of <see cref="ContentText" /> shown as a link.
+        /// </summary>
         public string Keyword
         {
             get => (string)GetValue(KeywordProperty);
             set => SetValue(KeywordProperty, value);
         }
 
+        /// <summary>
+        ///     The whole text.
+        /// </summary>
         public string ContentText
         {
             get => (string)GetValue(ContentTextProperty);
             set => SetValue(ContentTextProperty, value);
         }
 
+        /// <summary>
+        ///     Rebuilds the inlines: the text with its first keyword as a link.
+        /// </summary>
         private void Build()
         {
             Inlines.Clear();
@@ -62,7 +77,7 @@ namespace TS.MvvmLight.Common.Controls
 
             Inlines.Add(new Run(text.Substring(0, index)));
             var link = new Hyperlink(new Run(Keyword));
-            link.Click += (_, _) => RaiseEvent(new KeywordRoutedEventArgs(KeywordClickEvent, Keyword));
+            link.Click += (_, _) => RaiseEvent(new KeywordRoutedEventArgs(KeywordClickEvent));
             Inlines.Add(link);
             Inlines.Add(new Run(text.Substring(index + Keyword.Length)));
         }

@@ -71,7 +71,7 @@ namespace TS.Common.Helper.DiskDrive
             }
 
             // STORAGE_DEVICE_DESCRIPTOR.SerialNumberOffset
-            int offset = BitConverter.ToInt32(buffer, 20);
+            int offset = BitConverter.ToInt32(buffer, 24);
             if (offset <= 0 || offset >= returned)
             {
                 return string.Empty;
@@ -115,6 +115,9 @@ namespace TS.Common.Helper.DiskDrive
             return string.IsNullOrEmpty(layout) ? QueryDiskSerialNumber() : layout;
         }
 
+        /// <summary>
+        ///     Closes the device.
+        /// </summary>
         public void Dispose()
         {
             _handle.Dispose();

@@ -57,7 +57,7 @@ namespace WindowsPartitionManager.Dialogs
 
         private void Vm_CloseRequested(object sender, EventArgs e)
         {
-            Close();
+            ToClose();
         }
 
        

@@ -123,6 +123,9 @@ namespace WindowsPartitionManager.Dialogs
                 {
                     ddd.IsChecked = true;
                 }
+                // The disk checkbox mirrors its partitions as after a click on one; the in-place
+                // start takes only the disks it marks.
+                SourceSelectPartItemCommand(item);
             }
             foreach (var item in DiskPartInfoItemCollection)
             {
@@ -135,6 +138,7 @@ namespace WindowsPartitionManager.Dialogs
                     }
                     
                 }
+                TargetSelectPartItemCommand(item.Partitions.FirstOrDefault());
             }
         }
 

@@ -147,7 +147,7 @@ namespace WindowsPartitionManager.Dialogs
 
         private void OnTextChange(object obj)
         {
-            if (obj is string text && !string.IsNullOrEmpty("text"))
+            if (obj is string text && !string.IsNullOrEmpty(text))
             {
                 GAHelper.SendGAReport(GACategory.FileRestore, GAction.TurnPath, "Null");
                 // This accepts a drive root followed by folder names without characters that are

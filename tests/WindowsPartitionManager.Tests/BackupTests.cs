@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -309,6 +311,27 @@ namespace WindowsPartitionManager.Tests
 
             Assert.Equal(expected, MD5Helper.CountDiskChkMD5String(512, 256060514304, PartitionTableType.GPT, "Disk 0", null, "S3Z9NB0K", "Samsung SSD", ""));
             Assert.NotEqual(expected, MD5Helper.CountDiskChkMD5String(512, 256060514304, PartitionTableType.GPT, "Disk 0", null, "S3Z9NB0X", "Samsung SSD", ""));
+        }
+
+        /// <summary>
+        /// In place, every backed-up partition and the live partitions they cover are ticked, and
+        /// the disk rows must follow, since the start takes only the disks they mark. The dialog's
+        /// constructor needs WPF, so the view model is made without it and given the disks.
+        /// </summary>
+        [Fact]
+        public void RestoreInPlace_MarksTheBackedUpDisk_AndTheLiveDiskItCovers()
+        {
+            var vm = (BackupRestoreImpartVM)RuntimeHelpers.GetUninitializedObject(typeof(BackupRestoreImpartVM));
+            var backedUp = new DiskPartitionManagerItem { PartitionManagerItems = new ObservableCollection<PartitionManagerItem> { new PartitionManagerItem { PartSize = 100 }, new PartitionManagerItem { PartSize = 50 } } };
+            var covered = new DiskInfo { Partitions = new ObservableCollection<PartitionInfo> { new PartitionInfo { IsOriginalRestore = true }, new PartitionInfo() } };
+            var other = new DiskInfo { Partitions = new ObservableCollection<PartitionInfo> { new PartitionInfo() } };
+            vm.DiskPartManagerItemCollection = new ObservableCollection<DiskPartitionManagerItem> { backedUp };
+            vm.DiskPartInfoItemCollection = new ObservableCollection<DiskInfo> { covered, other };
+
+            vm.IsRestoreToSitu = true;
+
+            Assert.Equal((true, null, false), (backedUp.IsChecked, covered.IsSelectedCheck, other.IsSelectedCheck));
+            Assert.Equal(150, vm.SourceItemSize);
         }
 
         [Fact]

@@ -8,8 +8,7 @@ namespace WindowsPartitionManager.Helper
 {
     /// <summary>
     /// Which log collections may be uploaded, read once from DataCollectConfig.json next to the
-    /// program: an object keyed by CollectType name, each value a CollectData, e.g.
-    /// {"BugSplatUp": {"Switch": true, "Num": 3, "SupportFormat": {".zip": 1}, "MinSize": 0, "MaxSize": 50}}.
+    /// program: an object keyed by CollectType name, each value a CollectData.
     /// </summary>
     public class DataCollectConfig
     {

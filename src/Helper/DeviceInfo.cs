@@ -11,7 +11,8 @@ namespace WindowsPartitionManager.Helper
         public string RootDirectory { get; set; }
 
         /// <summary>
-        /// Text shown in the device list, e.g. "[E:]SanDisk Ultra- USB(14.32 GB)".
+        /// Text shown in the device list: "[" + RootDirectory + "]", the device's friendly name,
+        /// then "- USB(" + capacity + ")".
         /// </summary>
         public string DeviceName { get; set; }
 
@@ -20,6 +21,9 @@ namespace WindowsPartitionManager.Helper
         /// </summary>
         public long TotalSpace { get; set; }
 
+        /// <summary>
+        /// A USB stick; false for a CD/DVD writer.
+        /// </summary>
         public bool IsUSB { get; set; }
     }
 }

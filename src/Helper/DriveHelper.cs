@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Management;
-using System.Text.RegularExpressions;
 using NLog;
 
 namespace WindowsPartitionManager.Helper
@@ -35,32 +34,28 @@ namespace WindowsPartitionManager.Helper
         /// </summary>
         public static string GetUnallocatedLetterOrderBy(List<string> excludeLetters)
         {
-            return GetUnallocatedLetters().FirstOrDefault(letter => excludeLetters == null || !excludeLetters.Contains(letter));
+            return GetUnallocatedLetters().FirstOrDefault(letter => !excludeLetters.Contains(letter));
         }
 
         /// <summary>
-        /// Unlocks the encrypted volume ("D:") through WMI (Win32_EncryptableVolume, as
-        /// BcdCreateHelper's BitLocker calls): a 48-digit recovery key (eight groups of six digits)
-        /// goes to UnlockWithNumericalPassword, anything else to UnlockWithPassphrase. True when
-        /// the method returns 0; false when no encryptable volume has that letter or WMI fails.
+        /// Unlocks the encrypted volume ("D:") with the password through WMI
+        /// (Win32_EncryptableVolume.UnlockWithPassphrase, as BcdCreateHelper's BitLocker calls).
+        /// True when the method returns 0; false when no encryptable volume has that letter or WMI
+        /// fails.
         /// </summary>
         public static bool BitlockerUnlock(string mountPoint, string password)
         {
             try
             {
-                string driveLetter = mountPoint.TrimEnd('\\');
-                bool isRecoveryKey = Regex.IsMatch(password, @"^\d{6}(-\d{6}){7}$");
                 using (var searcher = new ManagementObjectSearcher(@"root\CIMV2\Security\MicrosoftVolumeEncryption", "SELECT * FROM Win32_EncryptableVolume"))
                 {
                     foreach (ManagementObject volume in searcher.Get())
                     {
-                        if (!string.Equals(volume["DriveLetter"] as string, driveLetter, StringComparison.OrdinalIgnoreCase))
+                        if (!string.Equals(volume["DriveLetter"] as string, mountPoint, StringComparison.OrdinalIgnoreCase))
                         {
                             continue;
                         }
-                        object ret = volume.InvokeMethod(isRecoveryKey ? "UnlockWithNumericalPassword" : "UnlockWithPassphrase", new object[] { password });
-                        _logger.Info($"unlock {driveLetter}: {ret}");
-                        return ret != null && ret.ToString() == "0";
+                        return volume.InvokeMethod("UnlockWithPassphrase", new object[] { password }).ToString() == "0";
                     }
                 }
             }

@@ -1,5 +1,3 @@
-using System;
-using NLog;
 using TSCommon;
 using TSEmbeddedPurchase.Helpers;
 
@@ -11,8 +9,6 @@ namespace WindowsPartitionManager.Helper
     /// </summary>
     public static class EmbeddedPurchaseHelper
     {
-        private static readonly ILogger _logger = LogManager.GetCurrentClassLogger();
-
         /// <summary>
         /// The user has paid through the in-app purchase; false until the library reports a
         /// purchase.
@@ -29,16 +25,9 @@ namespace WindowsPartitionManager.Helper
         /// </summary>
         public static void Init()
         {
-            try
-            {
-                TSResourceResetHelper.SetProductMinPid(AppSetting.Instance().GetPID());
-                IsComputerInformation = true;
-                TSChinesePurchaseInitHelper.UserRegisterSuccesFunc += () => IsBuyVersion = true;
-            }
-            catch (Exception ex)
-            {
-                _logger.Error(ex, "EmbeddedPurchase Init");
-            }
+            TSResourceResetHelper.SetProductMinPid(AppSetting.Instance().GetPID());
+            IsComputerInformation = true;
+            TSChinesePurchaseInitHelper.UserRegisterSuccesFunc += () => IsBuyVersion = true;
         }
     }
 }

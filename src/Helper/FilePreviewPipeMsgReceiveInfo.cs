@@ -23,8 +23,14 @@ namespace WindowsPartitionManager.Helper
         /// </summary>
         public class ChildrenInfo
         {
+            /// <summary>
+            /// 子目录
+            /// </summary>
             public List<PreviewDirInfo> Dirs { get; set; }
 
+            /// <summary>
+            /// 文件
+            /// </summary>
             public List<PreviewFileInfo> Files { get; set; }
         }
     }

@@ -1,34 +1,34 @@
 namespace WindowsPartitionManager.Helper
 {
     /// <summary>
-    /// Web pages the register and purchase windows link to. The addresses carry the GA source of
-    /// the visit.
+    /// Web pages the register and purchase windows link to. Their addresses are not known here, so
+    /// each is empty and opens nothing (WebSiteHelper logs the failure).
     /// </summary>
     public static class GAConstant
     {
         /// <summary>
         /// 用户中心
         /// </summary>
-        public const string CustomerCenter = "https://www.service.example/account/?utm_source=partition_manager&utm_medium=register";
+        public const string CustomerCenter = "";
 
         /// <summary>
         /// 客服支持
         /// </summary>
-        public const string CustomerSupport = "https://www.service.example/support/?utm_source=partition_manager&utm_medium=register";
+        public const string CustomerSupport = "";
 
         /// <summary>
         /// 常见问题
         /// </summary>
-        public const string CommonQuestion = "https://www.service.example/faq/?utm_source=partition_manager&utm_medium=register";
+        public const string CommonQuestion = "";
 
         /// <summary>
         /// 找回注册码
         /// </summary>
-        public const string RegisterQuery = "https://www.service.example/retrieve-license/?utm_source=partition_manager&utm_medium=register";
+        public const string RegisterQuery = "";
 
         /// <summary>
         /// 注册成功后领取优惠券
         /// </summary>
-        public const string GetCouponEntrance = "https://www.service.example/coupon/?utm_source=partition_manager&utm_medium=register";
+        public const string GetCouponEntrance = "";
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
-using System.Linq;
 using System.Reflection;
 using System.Text;
 
@@ -74,18 +73,7 @@ namespace WindowsPartitionManager.Helper
         /// <returns></returns>
         protected bool CheckExistProcess()
         {
-            try
-            {
-                // A process can still be listed while it is exiting, so only ones that have not
-                // exited count as running.
-                return Process.GetProcessesByName(ProcessName).Any(p => !p.HasExited);
-            }
-            catch (Exception ex)
-            {
-                LoggerHelper.Log.Error(ex, $"{ProcessName} check");
-            }
-
-            return false;
+            return Process.GetProcessesByName(ProcessName).Length > 0;
         }
 
         /// <summary>
@@ -106,12 +94,6 @@ namespace WindowsPartitionManager.Helper
                 ClosePipe();
 
                 string exePath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), $"{ProcessName}.exe");
-                if (!File.Exists(exePath))
-                {
-                    LoggerHelper.Log.Error($"{ProcessName}.exe not exists");
-                    return false;
-                }
-
                 using (Process process = Process.Start(new ProcessStartInfo
                 {
                     FileName = exePath,
@@ -129,9 +111,7 @@ namespace WindowsPartitionManager.Helper
                 return false;
             }
 
-            // Start succeeding does not prove the process is still alive, so it is checked again by
-            // name.
-            return CheckExistProcess();
+            return true;
         }
         #endregion
 
@@ -258,24 +238,8 @@ namespace WindowsPartitionManager.Helper
         /// </summary>
         private void ClosePipe()
         {
-            try
-            {
-                _writePipe?.Dispose();
-            }
-            catch (Exception ex)
-            {
-                LoggerHelper.Log.Error(ex);
-            }
-
-            try
-            {
-                _readPipe?.Dispose();
-            }
-            catch (Exception ex)
-            {
-                LoggerHelper.Log.Error(ex);
-            }
-
+            _writePipe?.Dispose();
+            _readPipe?.Dispose();
             _writePipe = null;
             _readPipe = null;
         }

@@ -12,9 +12,9 @@ namespace WindowsPartitionManager.Helper
     public static class PartitionAnalysHelper
     {
         /// <summary>
-        /// Height of the map in pixels.
+        /// Height of the map in pixels: that of its ItemsControl in PartitionAnalysTaskView.
         /// </summary>
-        private const double MapHeight = 40d;
+        private const double MapHeight = 120d;
 
         /// <summary>
         /// One column per cluster area, 1 pixel wide, so area i spans x = i to i + 1 (the mouse
@@ -43,7 +43,7 @@ namespace WindowsPartitionManager.Helper
             return new ObservableCollection<Path>
             {
                 new Path { Data = freeGeometry, Fill = Brushes.LightGray },
-                new Path { Data = usedGeometry, Fill = Application.Current?.TryFindResource("ProductBrush") as Brush ?? Brushes.SteelBlue }
+                new Path { Data = usedGeometry, Fill = (Brush)Application.Current.FindResource("ProductBrush") }
             };
         }
 
@@ -52,10 +52,6 @@ namespace WindowsPartitionManager.Helper
         /// </summary>
         private static void AddColumn(StreamGeometryContext context, double x, double top, double bottom)
         {
-            if (bottom <= top)
-            {
-                return;
-            }
             context.BeginFigure(new Point(x, top), true, true);
             context.PolyLineTo(new[] { new Point(x + 1, top), new Point(x + 1, bottom), new Point(x, bottom) }, false, false);
         }

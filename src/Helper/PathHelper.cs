@@ -15,6 +15,9 @@ namespace WindowsPartitionManager.Helper
             return Path.GetDirectoryName(path) ?? path;
         }
 
+        /// <summary>
+        /// The extension with its dot, e.g. ".zip".
+        /// </summary>
         public static string GetExtension(string path)
         {
             return Path.GetExtension(path);
@@ -28,6 +31,9 @@ namespace WindowsPartitionManager.Helper
             return Path.GetPathRoot(path);
         }
 
+        /// <summary>
+        /// The file name with its extension.
+        /// </summary>
         public static string GetFileName(string path)
         {
             return Path.GetFileName(path);

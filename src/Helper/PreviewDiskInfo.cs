@@ -23,6 +23,9 @@ namespace WindowsPartitionManager.Helper
         /// </summary>
         public string Disk_md5 { get; set; }
 
+        /// <summary>
+        /// 磁盘名称
+        /// </summary>
         public string Disk_name { get; set; }
 
         /// <summary>

@@ -17,10 +17,19 @@ namespace WindowsPartitionManager.Helper
         /// </summary>
         public long Part_offset { get; set; }
 
+        /// <summary>
+        /// 已用大小（字节）
+        /// </summary>
         public long Used_size { get; set; }
 
+        /// <summary>
+        /// 分区大小（字节）
+        /// </summary>
         public long Part_size { get; set; }
 
+        /// <summary>
+        /// 分区名称
+        /// </summary>
         public string Part_name { get; set; }
 
         /// <summary>
@@ -28,10 +37,19 @@ namespace WindowsPartitionManager.Helper
         /// </summary>
         public string Windows_version { get; set; }
 
+        /// <summary>
+        /// 文件系统
+        /// </summary>
         public FileSystemType filesys_type { get; set; }
 
+        /// <summary>
+        /// 分区类型
+        /// </summary>
         public PartitionType Partition_type { get; set; }
 
+        /// <summary>
+        /// 分区原始类型
+        /// </summary>
         public OriginPartitionType Origin_partition_type { get; set; }
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace WindowsPartitionManager.Helper
         public void RefreshSmartInfo()
         {
             var smartInfos = new List<SmartInfo>();
-            foreach (DiskInfo disk in NamedPipeClient.Instance.DiskInfos ?? new List<DiskInfo>())
+            foreach (DiskInfo disk in NamedPipeClient.Instance.DiskInfos)
             {
                 try
                 {

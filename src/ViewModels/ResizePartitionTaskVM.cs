@@ -667,9 +667,9 @@ namespace WindowsPartitionManager.ViewModels
             IsConfirmed = true;
             ChangeMbrUnallocatePart();
             DeleteUnallocated8M();
+            base.OnConfirm();
             NewTask.ResizePartCollection = ConvertResizeToRevise(NewTask);
             NewTask.IsCheckAdjust = IsCheckAdjust;
-            base.OnConfirm();
         }
 
         /// <summary>

@@ -51,10 +51,6 @@ namespace WindowsPartitionManager.Views
             var parts = task.TargetDisk.Partitions;
             var target = task.Target;
             var index = parts.IndexOf(target);
-            if (index < 0)
-            {
-                return;
-            }
             // Each entry replaces the previous one, so the three partitions start from the disk as it is.
             for (int i = Math.Max(0, index - 1); i <= Math.Min(parts.Count - 1, index + 1); i++)
             {

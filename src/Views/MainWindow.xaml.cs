@@ -17,9 +17,6 @@ namespace WindowsPartitionManager.Views
         #region 常量
 
         private const int WM_DEVICECHANGE = 0x0219;
-        private const int DBT_DEVNODES_CHANGED = 0x0007;
-        private const int DBT_DEVICEARRIVAL = 0x8000;
-        private const int DBT_DEVICEREMOVECOMPLETE = 0x8004;
 
         #endregion
 
@@ -63,24 +60,10 @@ namespace WindowsPartitionManager.Views
         {
             if (msg == WM_DEVICECHANGE)
             {
-                DeviceStatus? status = null;
-                switch (wParam.ToInt32())
-                {
-                    case DBT_DEVNODES_CHANGED:
-                        status = DeviceStatus.DeviceChange;
-                        break;
-                    case DBT_DEVICEARRIVAL:
-                        status = DeviceStatus.DeviceArrival;
-                        break;
-                    case DBT_DEVICEREMOVECOMPLETE:
-                        status = DeviceStatus.DeviceRemoveComplete;
-                        break;
-                }
+                // The event code is a DeviceStatus value; the receivers act on the ones they name.
                 // Sent after the message returns, because the receiver may open a modal dialog.
-                if (status.HasValue)
-                {
-                    Dispatcher.BeginInvoke(new Action(() => Messenger.Default.Send(status.Value, MsgType.DeviceChanged)));
-                }
+                var status = (DeviceStatus)wParam.ToInt32();
+                Dispatcher.BeginInvoke(new Action(() => Messenger.Default.Send(status, MsgType.DeviceChanged)));
             }
             return IntPtr.Zero;
         }

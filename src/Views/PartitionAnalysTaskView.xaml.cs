@@ -18,7 +18,6 @@ namespace WindowsPartitionManager.Views
         /// </summary>
         private void OnDiskSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            e.Handled = true;
             if (e.AddedItems.Count > 0 && DataContext is PartitionAnalysTaskVM vm && e.AddedItems[0] != vm.SelectDisk)
             {
                 vm.ExcuteSelectDiskChanged.Execute(e.AddedItems[0]);
@@ -30,7 +29,6 @@ namespace WindowsPartitionManager.Views
         /// </summary>
         private void OnPartitionSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            e.Handled = true;
             if (e.AddedItems.Count > 0 && DataContext is PartitionAnalysTaskVM vm && e.AddedItems[0] != vm.SelectPartition)
             {
                 vm.ExcuteSelectPartitionChanged.Execute(e.AddedItems[0]);

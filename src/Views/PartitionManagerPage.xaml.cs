@@ -39,16 +39,15 @@ namespace WindowsPartitionManager.Views
         /// </summary>
         private void OnDiskSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // The partition lists inside raise the same routed event; only the disk list counts.
-            if (e.OriginalSource != sender || e.AddedItems.Count == 0)
+            if (e.AddedItems.Count > 0)
             {
-                return;
+                ViewModel?.ExecuteDiskSelected.Execute(e.AddedItems[0]);
             }
-            ViewModel?.ExecuteDiskSelected.Execute(e.AddedItems[0]);
         }
 
         /// <summary>
-        /// A partition picked in a disk's list goes to ExecutePartitionSelected.
+        /// A partition picked in a disk's list goes to ExecutePartitionSelected; Handled keeps the
+        /// event from reaching the disk list around it.
         /// </summary>
         private void OnPartitionSelectionChanged(object sender, SelectionChangedEventArgs e)
         {

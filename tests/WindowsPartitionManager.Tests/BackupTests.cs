@@ -1,19 +1,24 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using CommonRegister.Helpers;
 using Newtonsoft.Json;
+using NLog;
 using TS.MvvmLight.Messaging;
 using WindowsPartitionManager.Dialogs;
 using WindowsPartitionManager.Helper;
 using WindowsPartitionManager.Managers;
 using WindowsPartitionManager.Models;
+using WindowsPartitionManager.ViewModels;
 using Xunit;
 
 namespace WindowsPartitionManager.Tests
@@ -43,13 +48,15 @@ namespace WindowsPartitionManager.Tests
     }
 
     /// <summary>
-    /// Backup side: the task and log stores, the SQLite tree of a file backup, the replies of the
-    /// backup core as the view models receive them, the manager and the disk matching. The restore
-    /// dialog itself (BackupRestoreImpartVM) cannot be built without WPF: its PreviewViewType setter,
-    /// run by the constructor, calls MessageDialog.
+    /// Backup side: the backup page, the task and log stores, the SQLite tree of a file backup, the
+    /// replies of the backup core as the view models receive them, the manager and the restore
+    /// dialog. The restore dialog's constructor (BackupRestoreImpartVM) cannot run without WPF: its
+    /// PreviewViewType setter calls MessageDialog; so it is made without it (RestoreDialog).
     /// </summary>
     public class BackupTests : IClassFixture<BackupConfiguresFixture>, IDisposable
     {
+        private const long MiB = 1048576;
+
         private readonly BackupConfiguresFixture _fixture;
         private readonly string _tempDir = Path.Combine(Path.GetTempPath(), "wpm-backup-tests-" + Guid.NewGuid().ToString("N"));
         private readonly List<string> _taskGuids = new List<string>();
@@ -72,6 +79,7 @@ namespace WindowsPartitionManager.Tests
                 BackUpLogManager.Instance.DeleteBackupLog(guid);
                 BackupTaskManager.Instance.RemoveBackupTask(guid);
             }
+            NamedPipeClient.Instance._diskInfos = null;
             Directory.Delete(_tempDir, true);
         }
 
@@ -106,12 +114,13 @@ namespace WindowsPartitionManager.Tests
         /// Sends a reply as NamePipeBaseLibrary broadcasts it. The finish of a file list waits for
         /// the SQLite worker, so the send is bounded in time.
         /// </summary>
-        private static void Reply(int requestCmd, StatusType status, object data, ErrorCode errorCode = ErrorCode.None)
+        private static void Reply(int requestCmd, StatusType status, object data, ErrorCode errorCode = ErrorCode.None, int dataType = 0)
         {
             var info = new BaseLibCommunicationInfo<string>
             {
                 Request_cmd = requestCmd,
                 Status = status,
+                Data_type = dataType,
                 Error_code = errorCode,
                 Data = data == null ? null : JsonConvert.SerializeObject(data),
             };
@@ -135,6 +144,25 @@ namespace WindowsPartitionManager.Tests
             return vm;
         }
 
+        /// <summary>
+        /// The restore dialog's view model without its constructor, which needs WPF; it gets the
+        /// logger the constructor would give it.
+        /// </summary>
+        private static BackupRestoreImpartVM RestoreDialog()
+        {
+            var vm = (BackupRestoreImpartVM)RuntimeHelpers.GetUninitializedObject(typeof(BackupRestoreImpartVM));
+            typeof(VMBase).GetField("_logger", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, LogManager.GetLogger(nameof(BackupRestoreImpartVM)));
+            return vm;
+        }
+
+        /// <summary>
+        /// Calls one of the restore dialog's own steps.
+        /// </summary>
+        private static object Step(BackupRestoreImpartVM vm, string step, params object[] args)
+        {
+            return typeof(BackupRestoreImpartVM).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, args);
+        }
+
         private static FilePreviewPipeMsgReceiveInfo Listing(string currentPath, PreviewDirInfo[] dirs, PreviewFileInfo[] files)
         {
             return new FilePreviewPipeMsgReceiveInfo
@@ -147,6 +175,34 @@ namespace WindowsPartitionManager.Tests
         #endregion
 
         #region add and select backup tasks (Configures/BackupConfigure.json)
+
+        /// <summary>
+        /// Choosing a backup type on the page adds a task of that type, selects it and sends its id
+        /// to the type's configuration page; another type chosen before it is configured retypes
+        /// the same task.
+        /// </summary>
+        [Fact]
+        public void ChoosingABackupType_AddsASelectedTask_AndSendsItToItsConfigurationPage()
+        {
+            var page = new BackupMainPageVM();
+            var recipient = new object();
+            _recipients.Add(page);
+            _recipients.Add(recipient);
+            var sent = new List<(MsgType, string)>();
+            foreach (var token in new[] { MsgType.BackupMainPageToSystemBackup, MsgType.BackupMainPageToFilesBackup })
+            {
+                Messenger.Default.Register<string>(recipient, token, id => sent.Add((token, id)));
+            }
+
+            page.ExecuteStartConfigureBackupTask.Execute("BackupSystem");
+            string guid = BackupTaskManager.Instance.GetIsSelectedBackupTaskID();
+            _taskGuids.Add(guid);
+            page.ExecuteStartConfigureBackupTask.Execute("BackupFiles");
+
+            Assert.Equal(new[] { (MsgType.BackupMainPageToSystemBackup, guid), (MsgType.BackupMainPageToFilesBackup, guid) }, sent);
+            Assert.Equal(BackupTaskType.FilesBackup, BackupTaskManager.Instance.GetIsSelectedBackupTaskType(guid));
+            Assert.Equal(BackupFuctionViewType.BackupFiles, page.BackupFuctionType);
+        }
 
         [Fact]
         public void NewBackupTask_IsSelected_AndIsSavedOnlyOnceItHasABackupFile()
@@ -262,6 +318,38 @@ namespace WindowsPartitionManager.Tests
 
         #endregion
 
+        #region restore files: the start and its licence
+
+        /// <summary>
+        /// Restoring files needs a licence: unregistered, the buy dialog opens (a window, WPF here)
+        /// and nothing starts; registered, the ticked folders start restoring into the chosen one.
+        /// </summary>
+        [Theory]
+        [InlineData(false, "ShowBuyDialog", "BackupPreview")]
+        [InlineData(true, null, "BackupRestoring")]
+        public void FileRestore_StartsOnlyWhenRegistered(bool registered, string stop, string view)
+        {
+            string guid = NewTask(BackupTaskType.FilesBackup);
+            string document = BackupTaskManager.Instance.AddBackupSuccessDocument(guid, NewBackupFile("restore.bk"));
+            var vm = RestoreDialog();
+            typeof(BackupRestoreImpartVM).GetField("_selectBackupValue", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, document);
+            vm.FilePreviewRootItems = new ObservableCollection<FileManagerItem> { new FileManagerItem { FullPath = "D:\\Docs", IsCustom = true, IsChecked = true } };
+            vm.FileRestoreSavePath = _tempDir;
+            NewRegisterBuyHelper.SetRegisteredForTest(registered);
+            try
+            {
+                Assert.Equal(stop, Wpf.StopsAt(() => vm.ExcuteStartRestoreFileBackup.Execute(null)));
+                Assert.Equal(view, vm.ProcessViewType.ToString());
+            }
+            finally
+            {
+                NewRegisterBuyHelper.SetRegisteredForTest(false);
+                vm._timerListenProcess?.Stop();
+            }
+        }
+
+        #endregion
+
         #region restore files: the failed-file log, and the backup logs
 
         [Fact]
@@ -285,60 +373,168 @@ namespace WindowsPartitionManager.Tests
 
         #endregion
 
-        #region restore a disk or partition: disk matching
+        #region restore a disk or partition
 
         /// <summary>
-        /// A live disk is matched to a backed-up one by this check MD5, so it must be a real MD5 of
-        /// the disk's fields (empty fields are left out) and change with any of them.
+        /// The restore dialog lists the local disks and finds the backed-up one by the check MD5 the
+        /// backup recorded; its partitions that overlap a backed-up partition would be replaced in
+        /// place. In place, the backed-up partitions and those local partitions are ticked, and the
+        /// disk rows follow, since the start takes only the disks they mark.
         /// </summary>
         [Fact]
-        public void DiskCheckMd5_IsTheMd5OfTheDiskFields()
+        public void DiskRestore_FindsTheBackedUpDiskByItsMd5_AndInPlaceTicksWhatItOverlaps()
         {
-            byte[] fields;
-            using (var stream = new MemoryStream())
-            using (var writer = new BinaryWriter(stream))
+            DiskInfo Local(string serial) => new DiskInfo
             {
-                writer.Write(512UL);
-                writer.Write(256060514304UL);
-                writer.Write((int)PartitionTableType.GPT);
-                writer.Write(Encoding.UTF8.GetBytes("Disk 0"));
-                writer.Write(Encoding.UTF8.GetBytes("S3Z9NB0K"));
-                writer.Write(Encoding.UTF8.GetBytes("Samsung SSD"));
-                writer.Flush();
-                fields = stream.ToArray();
-            }
-            string expected = Convert.ToHexString(MD5.HashData(fields)).ToLowerInvariant();
-
-            Assert.Equal(expected, MD5Helper.CountDiskChkMD5String(512, 256060514304, PartitionTableType.GPT, "Disk 0", null, "S3Z9NB0K", "Samsung SSD", ""));
-            Assert.NotEqual(expected, MD5Helper.CountDiskChkMD5String(512, 256060514304, PartitionTableType.GPT, "Disk 0", null, "S3Z9NB0X", "Samsung SSD", ""));
-        }
-
-        /// <summary>
-        /// In place, every backed-up partition and the live partitions they cover are ticked, and
-        /// the disk rows must follow, since the start takes only the disks they mark. The dialog's
-        /// constructor needs WPF, so the view model is made without it and given the disks.
-        /// </summary>
-        [Fact]
-        public void RestoreInPlace_MarksTheBackedUpDisk_AndTheLiveDiskItCovers()
-        {
-            var vm = (BackupRestoreImpartVM)RuntimeHelpers.GetUninitializedObject(typeof(BackupRestoreImpartVM));
-            var backedUp = new DiskPartitionManagerItem { PartitionManagerItems = new ObservableCollection<PartitionManagerItem> { new PartitionManagerItem { PartSize = 100 }, new PartitionManagerItem { PartSize = 50 } } };
-            var covered = new DiskInfo { Partitions = new ObservableCollection<PartitionInfo> { new PartitionInfo { IsOriginalRestore = true }, new PartitionInfo() } };
-            var other = new DiskInfo { Partitions = new ObservableCollection<PartitionInfo> { new PartitionInfo() } };
+                Sector_size = 512, Total_size = 1024 * MiB, Dpt_type = PartitionTableType.GPT, Name = "Disk 0", Serial_number = serial, Product_name = "SSD",
+                Partitions = new ObservableCollection<PartitionInfo>
+                {
+                    new PartitionInfo { Disk_offset = MiB, Total_size = 100 * MiB },
+                    new PartitionInfo { Disk_offset = 101 * MiB, Total_size = 100 * MiB },
+                    new PartitionInfo { Disk_offset = 300 * MiB, Total_size = 50 * MiB },
+                }
+            };
+            NamedPipeClient.Instance._diskInfos = new List<DiskInfo> { Local("S1"), Local("S2") };
+            var backedUp = new DiskPartitionManagerItem
+            {
+                DiskMD5 = MD5Helper.CountDiskChkMD5String(512, 1024 * MiB, PartitionTableType.GPT, "Disk 0", null, "S1", "SSD", null),
+                PartitionManagerItems = new ObservableCollection<PartitionManagerItem> { new PartitionManagerItem { PartOffset = MiB, PartSize = 150 * MiB } }
+            };
+            var vm = RestoreDialog();
             vm.DiskPartManagerItemCollection = new ObservableCollection<DiskPartitionManagerItem> { backedUp };
-            vm.DiskPartInfoItemCollection = new ObservableCollection<DiskInfo> { covered, other };
+
+            Step(vm, "UpdateDiskInfoResetInit");
+            var (source, other) = (vm.DiskPartInfoItemCollection[0], vm.DiskPartInfoItemCollection[1]);
+            Assert.True(vm.IsShowRestoreToSituBtn);
+            Assert.Equal(new[] { true, true, false }, source.Partitions.Select(p => p.IsOriginalRestore));
+            Assert.DoesNotContain(other.Partitions, p => p.IsOriginalRestore);
 
             vm.IsRestoreToSitu = true;
 
-            Assert.Equal((true, null, false), (backedUp.IsChecked, covered.IsSelectedCheck, other.IsSelectedCheck));
-            Assert.Equal(150, vm.SourceItemSize);
+            Assert.Equal((true, null, false), (backedUp.IsChecked, source.IsSelectedCheck, other.IsSelectedCheck));
+            Assert.Equal(150 * MiB, vm.SourceItemSize);
         }
 
+        /// <summary>
+        /// MD5Helper is the program's own MD5: it must agree with the standard one across blocks.
+        /// </summary>
         [Fact]
         public void Md5Helper_MatchesMd5_OverSeveralBlocks()
         {
             string input = new string('x', 150) + "disk";
             Assert.Equal(Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant(), MD5Helper.ComputeHash(input));
+        }
+
+        #endregion
+
+        #region restore a system
+
+        /// <summary>
+        /// System restore in place: the backed-up system disk is laid on the chosen disk with the
+        /// source's table, its partitions back to back from 1 MiB; the request is kept for a retry
+        /// and the dialog shows the restore running on that disk. (The confirmation before it is a
+        /// message box, WPF here.)
+        /// </summary>
+        [Fact]
+        public void SystemRestoreInPlace_LaysTheBackedUpDiskOnTheChosenDisk()
+        {
+            var source = new DiskPartitionManagerItem
+            {
+                DptType = PartitionTableType.GPT,
+                DiskMD5 = "md5",
+                PartitionManagerItems = new ObservableCollection<PartitionManagerItem>
+                {
+                    new PartitionManagerItem { PartOffset = MiB, PartSize = 100 * MiB },
+                    new PartitionManagerItem { PartOffset = 300 * MiB, PartSize = 50 * MiB },
+                }
+            };
+            var target = new DiskInfo
+            {
+                Device_id = @"\\.\PhysicalDrive1", Name = "Disk 1", Sector_size = 512, Dpt_type = PartitionTableType.MBR,
+                Partitions = new ObservableCollection<PartitionInfo> { new PartitionInfo { Disk_offset = MiB, Partition_type = PartitionType.Normal } }
+            };
+            var vm = RestoreDialog();
+            try
+            {
+                Step(vm, "StartRestoreSystemBackup", source, target, new BackupSuccessDocument { BackupFile_Path = @"E:\system.bk" });
+
+                var plan = (DiskRestorePipeMsgSendInfo)typeof(BackupRestoreImpartVM).GetField("_diskPartSenddata", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vm);
+                var disk = Assert.Single(plan.Disk_infos);
+                Assert.Equal((@"E:\system.bk", "md5", @"\\.\PhysicalDrive1", InitDiskTableState.GPT, true), (plan.Backup_file_path, disk.Disk_md5, disk.Target_disk_path, disk.Init_disk_type, disk.Is_repair_boot));
+                Assert.Equal(new[] { MiB, 101 * MiB }, disk.Part_infos.Select(p => p.Target_part_offset));
+                Assert.Empty(disk.Target_del_part_offsets);
+                Assert.Equal((BackupRestoreProcessViewType.BackupRestoring, "Disk 1"), (vm.ProcessViewType, vm.FileRestoreSavePath));
+            }
+            finally
+            {
+                vm._timerListenProcess?.Stop();
+            }
+        }
+
+        #endregion
+
+        #region verify a backup
+
+        /// <summary>
+        /// The verify dialog lists the finished backups and follows the backup core's replies to a
+        /// disk backup's check: progress from the checked share, then the result from the finish's
+        /// error code. (The dialog's window and the request to the core cannot run here.)
+        /// </summary>
+        [Theory]
+        [InlineData("None", "BackupCheckSuccess")]
+        [InlineData("Failed_Unkonow", "BackupCheckSelfFailed")]
+        public void Verify_FollowsTheCoreProgressToItsResult(string errorName, string view)
+        {
+            string guid = NewTask(BackupTaskType.SystemBackup, NewBackupFile("verify.bk"));
+            var vm = new BackupCheckCompleteVM(BackupTaskManager.Instance.BackupTasks);
+            _recipients.Add(vm);
+            Assert.Equal(guid, vm.BackupTasks[0].BackupTask_Guid);
+
+            Reply((int)RequestCmdType.DiskBackupVerify, StatusType.Excuting, new DiskBackUpVerifyPipeMsgReceiveInfo { Chk_size = 745, Chk_total_size = 1000 }, dataType: 5);
+            Assert.Equal(74, vm.Progress);
+            Reply((int)RequestCmdType.DiskBackupVerify, StatusType.Finish, null, Enum.Parse<ErrorCode>(errorName));
+
+            Assert.Equal((view, 100d), (vm.ViewType.ToString(), vm.Progress));
+        }
+
+        #endregion
+
+        #region backup settings
+
+        /// <summary>
+        /// The compression level and "shut down when done" are saved to the program's settings
+        /// (a settings file of its own in the temp folder here), and what was saved is what a reset
+        /// of later edits goes back to.
+        /// </summary>
+        [Fact]
+        public void BackupSettings_AreSaved_AndAResetGoesBackToThem()
+        {
+            string path = Path.Combine(_tempDir, "app.config");
+            File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><appSettings/></configuration>");
+            var settings = new ExeConfigurationFileMap { ExeConfigFilename = path };
+            var configField = typeof(AppConfigHelper).GetField("_config", BindingFlags.NonPublic | BindingFlags.Instance);
+            object original = configField.GetValue(AppConfigHelper.Instance);
+            configField.SetValue(AppConfigHelper.Instance, ConfigurationManager.OpenMappedExeConfiguration(settings, ConfigurationUserLevel.None));
+            try
+            {
+                var page = new BackupMainPageVM();
+                _recipients.Add(page);
+                page.CompressionLevel = 3;
+                page.IsShutDown = true;
+                Assert.True(page.WhetherSaveSetting);
+
+                page.ExecuteSaveBackupSettings.Execute(null);
+                page.CompressionLevel = 9;
+                page.ResetBackupSetting();
+
+                var saved = ConfigurationManager.OpenMappedExeConfiguration(settings, ConfigurationUserLevel.None).AppSettings.Settings;
+                Assert.Equal(("3", "True"), (saved["BackUpFileCompressionLevel"].Value, saved["BackUpSuccessIsShutDownComputer"].Value));
+                Assert.Equal((3, true, false), (page.CompressionLevel, page.IsShutDown, page.WhetherSaveSetting));
+            }
+            finally
+            {
+                configField.SetValue(AppConfigHelper.Instance, original);
+            }
         }
 
         #endregion

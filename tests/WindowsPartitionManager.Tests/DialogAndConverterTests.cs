@@ -4,23 +4,20 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using CommonRegister.Helpers;
 using TS.MvvmLight.Messaging;
 using WindowsPartitionManager.Dialogs;
 using WindowsPartitionManager.Helper;
 using WindowsPartitionManager.Models;
-using WindowsPartitionManager.ViewModels;
 using Xunit;
 
 namespace WindowsPartitionManager.Tests
 {
     /// <summary>
-    /// Dialogs, their view models and the view-model bases (issue 3). DialogHelper, the dialog
-    /// windows and every converter are WPF types (Window, IValueConverter, IMultiValueConverter),
-    /// which cannot load here, so the tests enter below them: the view models, BuyHeper and the
-    /// resources DialogHelper looks up.
+    /// Dialogs (issue 3). DialogHelper, the dialog windows and every converter are WPF types
+    /// (Window, IValueConverter, IMultiValueConverter), which cannot load here, so the tests enter
+    /// below them: the view models and the resources DialogHelper looks up. The buy dialog's
+    /// buttons call BuyHeper, which MainWindowTests reaches through the main window's menu.
     /// </summary>
-    [Collection("Registration")]
     public class DialogAndConverterTests
     {
         private static DiskInfo Disk(params PartitionInfo[] partitions)
@@ -63,29 +60,6 @@ namespace WindowsPartitionManager.Tests
         }
 
         /// <summary>
-        /// Buy/Upgrade dialog: its buy button runs BuyHeper.ShowBuy, its register link and the
-        /// "activate?" answer run BuyHeper.ShowReigster; behind the purchase stand-in the product
-        /// stays unpaid, and BuyHeper reports the registration library's state.
-        /// </summary>
-        [Fact]
-        public void BuyDialog_BuyAndRegister_LeaveTheProductUnregistered()
-        {
-            BuyHeper.ShowBuy("Main_Upgrade");
-            BuyHeper.ShowReigster();
-            Assert.False(BuyHeper.IsRegistered());
-
-            try
-            {
-                NewRegisterBuyHelper.SetRegisteredForTest(true);
-                Assert.True(BuyHeper.IsRegistered());
-            }
-            finally
-            {
-                NewRegisterBuyHelper.SetRegisteredForTest(false);
-            }
-        }
-
-        /// <summary>
         /// Partition-space tip, "Extend": the tip closes and the disk and partition ids go to the
         /// partition manager page (DiskOverLimitToManager, then DiskOverLimitToNext), marked as
         /// coming from the tip.
@@ -119,66 +93,24 @@ namespace WindowsPartitionManager.Tests
         }
 
         /// <summary>
-        /// What the disk-risk tips show: the system partition's letter, the lettered partitions
-        /// ("*:" is unlettered space), the system partition's used size and the first partition's
-        /// free percentage.
+        /// What the disk-risk tips show: the system partition's letter, the first partition's
+        /// letter, the lettered partitions ("*:" is unlettered space), the system partition's used
+        /// size and the first partition's free percentage; a disk without partitions shows "C" and 0.
         /// </summary>
         [Fact]
-        public void DiskRiskTip_ShowsSystemLetterLetteredPartitionsAndFreePercent()
+        public void DiskRiskTip_ShowsTheSystemPartitionAndLetteredPartitions_OrCAndZeroWithoutPartitions()
         {
-            var vm = new DiskRiskTipVM
+            var tip = new DiskRiskTipVM
             {
                 SourceDisk = Disk(
                     new PartitionInfo { Mount_point = "C:", Is_system_partition = true, Used_size = 40, Free_size = 1, Total_size = 3 },
                     new PartitionInfo { Mount_point = "*:", Partition_type = PartitionType.Unallocated },
                     new PartitionInfo { Mount_point = "E:" })
             };
+            var empty = new DiskRiskTipVM { SourceDisk = Disk() };
 
-            Assert.Equal("C", vm.MountPoint);
-            Assert.Equal("C:,E:", vm.Points);
-            Assert.Equal(40, vm.SystemCaipacy);
-            Assert.Equal(33, vm.SystemUser);
-        }
-
-        /// <summary>
-        /// A disk without partitions falls back to "C" and 0 instead of failing.
-        /// </summary>
-        [Fact]
-        public void DiskRiskTip_DiskWithoutPartitions_FallsBackToCAndZero()
-        {
-            var vm = new DiskRiskTipVM { SourceDisk = Disk() };
-
-            Assert.Equal("C", vm.MountPoint);
-            Assert.Equal("C", vm.LimitPoint);
-            Assert.Equal("C", vm.Points);
-            Assert.Equal(0, vm.SystemCaipacy);
-            Assert.Equal(0, vm.SystemUser);
-        }
-
-        /// <summary>
-        /// Partition task dialogs: confirm hands NewTask to AddTaskAction (the page's OnAddTask)
-        /// and then closes the tip through CancelTipsType.
-        /// </summary>
-        [Fact]
-        public void PartitionTaskDialog_Confirm_HandsTheTaskToThePageAndClosesTheTip()
-        {
-            var task = new TaskInfo();
-            var events = new List<object>();
-            var vm = new PartitionTaskVMBase { NewTask = task, AddTaskAction = events.Add };
-            var recipient = new object();
-            Messenger.Default.Register<MsgType>(recipient, MsgType.CancelTipsType, m => events.Add(m));
-            try
-            {
-                vm.ExecuteConfirm.Execute(null);
-
-                // Other tests may close tips at the same time, so only the order around the task counts.
-                Assert.Same(task, Assert.Single(events.OfType<TaskInfo>()));
-                Assert.True(events.IndexOf(task) < events.LastIndexOf(MsgType.CancelTipsType));
-            }
-            finally
-            {
-                Messenger.Default.Unregister<MsgType>(recipient, MsgType.CancelTipsType);
-            }
+            Assert.Equal(("C", "C", "C:,E:", 40d, 33d), (tip.MountPoint, tip.LimitPoint, tip.Points, tip.SystemCaipacy, tip.SystemUser));
+            Assert.Equal(("C", "C", "C", 0d, 0d), (empty.MountPoint, empty.LimitPoint, empty.Points, empty.SystemCaipacy, empty.SystemUser));
         }
     }
 }

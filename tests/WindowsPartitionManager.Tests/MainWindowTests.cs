@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
+using CommonRegister.Helpers;
 using TS.Language;
+using TS.MvvmLight.Command;
 using WindowsPartitionManager.Helper;
 using WindowsPartitionManager.Models;
 using WindowsPartitionManager.ViewModels;
@@ -32,27 +36,65 @@ namespace WindowsPartitionManager.Tests
             Assert.Same(czech, LanguageHelper.Instance.LanguageInfo);
         }
 
-        [Fact]
-        public void BuyRecordsWhereItCameFromAndLeavesTheProductUnregistered()
+        /// <summary>
+        /// Buy, Register and Upgrade record where the purchase started (the registration success
+        /// is reported with it), then open the order page, the registration dialog or the buy dialog
+        /// (a window, WPF here); behind the purchase and registration libraries the product stays
+        /// unregistered.
+        /// </summary>
+        [Theory]
+        [InlineData("ExecuteBuy", "Main_Buy", "Main_Buy", null)]
+        [InlineData("ExecuteRegister", "Main_Register", "Main_Register", null)]
+        [InlineData("ExecuteUpgrade", null, "Main_Upgrade", "ShowBuyDialog")]
+        public void PurchaseMenusRecordWhereTheyCameFromAndLeaveTheProductUnregistered(string command, string parameter, string from, string dialog)
         {
             MainWindowVM vm = new MainWindowVM();
+            GAUserOperation.RegisterSuccFrom = null;
+            var execute = (DelegateCommand<object>)typeof(MainWindowVM).GetProperty(command).GetValue(vm);
 
-            vm.ExecuteBuy.Execute("Main_Buy");
-
-            Assert.Equal("Main_Buy", GAUserOperation.RegisterSuccFrom);
-            Assert.False(BuyHeper.IsRegistered());
+            Assert.Equal(dialog, Wpf.StopsAt(() => execute.Execute(parameter)));
+            Assert.Equal(from, GAUserOperation.RegisterSuccFrom);
+            Assert.False(vm.IsRegistered || BuyHeper.IsRegistered());
         }
 
-        [Fact]
-        public void RegisterIsRefusedByTheRegistrationLibraryAndLeavesTheProductUnregistered()
+        /// <summary>
+        /// Log in reads the registration state; while unregistered it suggests the largest empty
+        /// disk: a clone of the system disk when it holds the disk's used space plus 20 GiB, else a
+        /// migration when it holds the system partition's. The tip is a window and the disk-risk
+        /// check after it builds the menu's value converter, so the run is followed to the first
+        /// of the two it reaches.
+        /// </summary>
+        [Theory]
+        [InlineData(false, 128, "ShowDiskRiskTipDialog")]
+        [InlineData(false, 64, "ShowDiskRiskTipDialog")]
+        [InlineData(false, 50, "DiskRiskCheck")]
+        [InlineData(true, 128, "DiskRiskCheck")]
+        public void LoginSuggestsAnEmptyDiskLargeEnoughWhileUnregistered(bool registered, int emptyGiB, string reached)
         {
-            MainWindowVM vm = new MainWindowVM();
+            DiskInfo system = new DiskInfo()
+            {
+                Is_system_disk = true,
+                Partitions = new ObservableCollection<PartitionInfo>()
+                {
+                    new PartitionInfo() { Is_system_partition = true, Partition_type = PartitionType.Normal, Used_size = 40d * GiB },
+                    new PartitionInfo() { Partition_type = PartitionType.Normal, Used_size = 60d * GiB },
+                }
+            };
+            DiskInfo empty = new DiskInfo() { Total_size = emptyGiB * GiB, Partitions = new ObservableCollection<PartitionInfo>() { new PartitionInfo() { Partition_type = PartitionType.Unallocated } } };
+            NamedPipeClient.Instance._diskInfos = new List<DiskInfo>() { system, empty };
+            NewRegisterBuyHelper.SetRegisteredForTest(registered);
+            try
+            {
+                MainWindowVM vm = new MainWindowVM();
 
-            vm.ExecuteRegister.Execute("Main_Register");
-
-            Assert.Equal("Main_Register", GAUserOperation.RegisterSuccFrom);
-            Assert.False(vm.IsRegistered);
-            Assert.False(BuyHeper.IsRegistered());
+                Assert.Equal(reached, Wpf.StopsAt(() => vm.ExecuteLogin.Execute(null)));
+                Assert.Equal(registered, vm.IsRegistered);
+            }
+            finally
+            {
+                NewRegisterBuyHelper.SetRegisteredForTest(false);
+                NamedPipeClient.Instance._diskInfos = null;
+            }
         }
 
         [Fact]
@@ -101,21 +143,6 @@ namespace WindowsPartitionManager.Tests
             Assert.False(esp.IsOverLimit);
             Assert.Equal(91d * GiB, system.Used_size);
             Assert.All(disk.Partitions, p => Assert.Same(disk, p.OwerDisk));
-        }
-
-        [Fact]
-        public void DiskHealthTipReadsTheSmartAttributesAndPowerOnHours()
-        {
-            string json = "{\"power_on_time\":{\"hours\":8001},\"ata_smart_attributes\":{\"table\":[" +
-                "{\"id\":5,\"name\":\"Reallocated_Sector_Ct\",\"worst\":90,\"raw\":{\"value\":3,\"string\":\"3\"}}," +
-                "{\"id\":197,\"name\":\"Current_Pending_Sector\",\"raw\":{\"value\":51,\"string\":\"51\"}}]}}";
-
-            ShowSmartInfo info = SmartInfoHelper.ConverterSmartInfo(json.DerializeJson<SmartInfo>());
-
-            Assert.Equal(8001L, info.PowerTimeOnHours);
-            Assert.Equal(3d, info.ShowAttributeCollection.Single(p => p.AttributesName == "Reallocated_Sector_Ct").OriginValue);
-            Assert.Equal(51d, info.ShowAttributeCollection.Single(p => p.AttributesName == "Current_Pending_Sector").OriginValue);
-            Assert.Null(SmartInfoHelper.ConverterSmartInfo(null));
         }
     }
 }

@@ -443,13 +443,12 @@ namespace WindowsPartitionManager.Tests
         }
 
         [Fact]
-        public void NtfsToFatOpensTheLargeFileDialogWhichRenamesClashingFiles()
+        public void NtfsToFatIsQueuedFromItsDialogWhichGivesTooLargeFilesFreeNames()
         {
             var disk = Disk(PartitionTableType.GPT);
             Add(disk, 40 * GiB, "D:", used: 10 * GiB);
             var page = Load(disk);
             var vm = Dialog(page, On(page, disk, 0), PartitionOperationType.NTFSToFAT32, t => new NTFSToFATVM(t));
-            Assert.Equal(PartitionOperationType.NTFSToFAT32, vm.NewTask.Type);
 
             // "Save as" gives each file too large for FAT32 a free name in the chosen folder.
             string folder = Path.Combine(Path.GetTempPath(), "pm-tests-" + Guid.NewGuid());
@@ -473,20 +472,34 @@ namespace WindowsPartitionManager.Tests
             {
                 Directory.Delete(folder, true);
             }
+
+            vm.ExecuteConfirm.Execute(null);
+
+            // The file system changes only once the user agrees to start (a prompt, WPF here).
+            Assert.Equal(FileSystemType.NTFS, Queued(page, PartitionOperationType.NTFSToFAT32).Target.System_type);
         }
 
-        [Fact]
-        public void FatToNtfsIsQueuedButDoesNotStartWithoutTheServiceScan()
+        /// <summary>
+        /// Conversions queued without a dialog: FAT32 to NTFS, and primary to logical and back on
+        /// MBR. The menu's question before them and OnCreateTask's own preparation are WPF-bound
+        /// here, so the task enters at OnAddTask. They are queued with the file system as it is;
+        /// FAT32 to NTFS would start after the service's scan and the user's go-ahead, so without
+        /// the service nothing starts.
+        /// </summary>
+        [Theory]
+        [InlineData("FAT32ToNTFS", "GPT", "FAT32", "PRIMARY")]
+        [InlineData("PrimaryToLogical", "MBR", "NTFS", "PRIMARY")]
+        [InlineData("LogicalToPrimary", "MBR", "NTFS", "LOGICAL")]
+        public void ConversionsAreQueuedWithTheirFileSystemAndDoNotStartOnTheirOwn(string type, string dpt, string fs, string origin)
         {
-            var disk = Disk(PartitionTableType.GPT);
-            Add(disk, 8 * GiB, "F:", FileSystemType.FAT32);
+            var disk = Disk(Enum.Parse<PartitionTableType>(dpt));
+            Add(disk, 8 * GiB, "F:", Enum.Parse<FileSystemType>(fs), Enum.Parse<OriginPartitionType>(origin));
             var page = Load(disk);
 
-            var task = Direct(page, On(page, disk, 0), PartitionOperationType.FAT32ToNTFS, null);
+            var task = Direct(page, On(page, disk, 0), Enum.Parse<PartitionOperationType>(type), null);
 
-            Assert.Same(task, Queued(page, PartitionOperationType.FAT32ToNTFS));
-            // No scan reply: no prompt, no run, and the file system is left as it is.
-            Assert.Equal(FileSystemType.FAT32, task.Target.System_type);
+            Assert.Same(task, Queued(page, task.Type));
+            Assert.Equal(Enum.Parse<FileSystemType>(fs), task.Target.System_type);
             Assert.False(page.IsExecuteTasking);
         }
 

@@ -95,82 +95,9 @@ namespace WindowsPartitionManager.Helper
         }
 
         /// <summary>
-        /// Builds the health panel data from one drive's S.M.A.R.T. reading. Returns null when
-        /// there is no reading. Any reading that is missing becomes 0, and every attribute is
-        /// listed as Good whatever its value.
+        /// Builds the health panel data from one drive's S.M.A.R.T. reading, as the partition page does;
+        /// null when there is no reading.
         /// </summary>
-        public static ShowSmartInfo ConverterSmartInfo(SmartInfo smartInfo)
-        {
-            if (smartInfo == null)
-            {
-                return null;
-            }
-            var showSmartInfo = new ShowSmartInfo()
-            {
-                Tempreture = smartInfo.Temperature?.Current ?? 0,
-                PowerCount = smartInfo.Power_cycle_count,
-                PowerTimeOnHours = smartInfo.Power_on_time?.Hours ?? 0,
-                SupportFeatures = "S.M.A.R.T"
-            };
-
-            if (smartInfo.Nvme_smart_health_information_log != null)
-            {
-                foreach (KeyValuePair<string, object> item in smartInfo.Nvme_smart_health_information_log)
-                {
-                    if (item.Key == "percentage_used")
-                    {
-                        // percentage_used counts wear already used, so Status holds what remains:
-                        // 7 used gives 93.
-                        showSmartInfo.Status = 100 - SizeStringHelper.ObjectToInt(item.Value);
-                    }
-                    // For string values only the digits are kept, so "1,234" gives 1234.
-                    showSmartInfo.ShowAttributeCollection.Add(new ShowAttribute()
-                    {
-                        AttributesName = item.Key,
-                        AttributeStatus = AttributeStatus.Good,
-                        OriginValue = item.Value is string ? SizeStringHelper.ObjectToDouble(new string(item.Value.ToString().Where(char.IsDigit).ToArray()))
-                                                           : SizeStringHelper.ObjectToDouble(item.Value)
-                    });
-                }
-            }
-
-            if (smartInfo.Ata_smart_attributes?.Table?.Any() == true)
-            {
-                // The LBA totals come from the raw string, the other attributes from the raw value.
-                foreach (Table item in smartInfo.Ata_smart_attributes.Table)
-                {
-                    if (item.Name == "percentage_used")
-                    {
-                        showSmartInfo.Status = 100 - SizeStringHelper.ObjectToInt(item.Raw.Value);
-                    }
-                    if (item.Name == "Total_LBAs_Written")
-                    {
-                        showSmartInfo.TotalWriteData = SizeStringHelper.ObjectToDouble(item.Raw.String);
-                    }
-                    if (item.Name == "Total_LBAs_Read")
-                    {
-                        showSmartInfo.TotalReadData = SizeStringHelper.ObjectToDouble(item.Raw.String);
-                    }
-                    showSmartInfo.ShowAttributeCollection.Add(new ShowAttribute()
-                    {
-                        AttributesName = item.Name,
-                        AttributeStatus = AttributeStatus.Good,
-                        WorstValue = item.Worst,
-                        OriginValue = SizeStringHelper.ObjectToDouble(item.Raw.Value)
-                    });
-                }
-                // The read share is worked out only when both totals are at least 1048576, and
-                // it is capped at 99: 3,000,000 read and 1,000,000 written give 75.
-                if (showSmartInfo.TotalReadData >= 1048576d && showSmartInfo.TotalWriteData >= 1048576d)
-                {
-                    showSmartInfo.ReadAndWriteRate = SizeStringHelper.ObjectToInt(showSmartInfo.TotalReadData / (showSmartInfo.TotalReadData + showSmartInfo.TotalWriteData) * 100);
-                    if (showSmartInfo.ReadAndWriteRate > 99)
-                    {
-                        showSmartInfo.ReadAndWriteRate = 99;
-                    }
-                }
-            }
-            return showSmartInfo;
-        }
+        public static ShowSmartInfo ConverterSmartInfo(SmartInfo smartInfo) => ViewModels.PartitionManagerPageVM.ConverterSmartInfo(smartInfo);
     }
 }

@@ -449,7 +449,7 @@ namespace WindowsPartitionManager.ViewModels
         /// there is no reading, so callers clear the panel rather than show zeros. Any reading that
         /// is missing becomes 0.
         /// </summary>
-        private ShowSmartInfo ConverterSmartInfo(SmartInfo smartInfo)
+        internal static ShowSmartInfo ConverterSmartInfo(SmartInfo smartInfo)
         {
             if (smartInfo == null)
             {

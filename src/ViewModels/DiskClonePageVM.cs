@@ -71,12 +71,6 @@ namespace WindowsPartitionManager.ViewModels
                 }
             }
         }
-
-        /// <summary>
-        /// True when cloning the system disk, false for a data disk; set through the locator
-        /// before CloneOperateType changes.
-        /// </summary>
-        public bool IsOSCloneDisk { get; set; }
         #endregion
 
         #region == Commands ==

@@ -78,7 +78,10 @@ namespace WindowsPartitionManager
 
         public BackupRestorePEPageVM LastBackupRestorePE { get { return _backupRestorePE; } }
 
-        public DiskClonePageVM LastCloneDisk { get { return _cloneDisk; } }
+        /// <summary>
+        /// The disk clone itself is not part of this program, so it is never open.
+        /// </summary>
+        public CloneDiskVM LastCloneDisk { get { return null; } }
 
         /// <summary>
         /// The files backup page is not part of this program, so it is never open.

@@ -50,34 +50,7 @@ namespace WindowsPartitionManager.Dialogs
             {
                 DispatcherHelper.AsyncRunOnUI(() => { Messenger.Default.Send(MsgType.UpdateDisk, MsgType.UpdateDisk); });
 
-                Int32 diskIndex = 0;
-                DiskPartManagerItemCollection = new ObservableCollection<DiskPartitionManagerItem>(previewDiskInfos.Select(n =>
-                {
-                    var item = new DiskPartitionManagerItem()
-                    {
-                        DiskIndex = diskIndex,
-                        DptType = n.Dpt_type,
-                        DiskSize = n.Disk_size,
-                        DiskMD5 = n.Disk_md5,
-                        DiskName = n.Disk_name,
-                    };
-                    item.PartitionManagerItems = new ObservableCollection<PartitionManagerItem>(
-                        n.Parts.Select(m => new PartitionManagerItem()
-                        {
-                            DriveLetter = m.Drive_letter,
-                            PartOffset = m.Part_offset,
-                            UsedSize = m.Used_size,
-                            PartSize = m.Part_size,
-                            PartName = m.Part_name,
-                            WindowsVersion = m.Windows_version,
-                            FilesysType = m.filesys_type,
-                            PartType = m.Partition_type,
-                            OriginType = m.Origin_partition_type,
-                            BitlockerStatus = m.Bitlocker_status
-                        }));
-                    diskIndex++;
-                    return item;
-                }));
+                DiskPartManagerItemCollection = GetDiskPartManagerItems(previewDiskInfos);
 
                 UpdateDiskInfoResetInit();
                 PreviewViewType = BackupRestorePreviewViewType.DiskOrPartitionBackupRestorePreview;

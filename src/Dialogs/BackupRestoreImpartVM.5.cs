@@ -54,37 +54,7 @@ namespace WindowsPartitionManager.Dialogs
                 // eligible below.
                 SelectSystemRestoreTargetDiskItem = null;
                 //先执行磁盘显示数据的解析---磁盘Map相关数据----////保存数据的集合
-                Int32 diskIndex = 0;
-                // DiskIndex follows the order of previewDiskInfos, starting at 0. The collection
-                // constructor enumerates the query once, so the counter goes up once per disk.
-                DiskPartManagerItemCollection = new ObservableCollection<DiskPartitionManagerItem>(previewDiskInfos.Select(n =>
-                {
-                    var item = new DiskPartitionManagerItem()
-                    {
-                        DiskIndex = diskIndex,
-                        DptType = n.Dpt_type,
-                        DiskSize = n.Disk_size,
-                        DiskMD5 = n.Disk_md5,
-                        DiskName = n.Disk_name,
-                    };
-                    //子数据的获取和清洗--剔除无用的内容
-                    item.PartitionManagerItems = new ObservableCollection<PartitionManagerItem>(
-                        n.Parts.Select(m => new PartitionManagerItem()
-                        {
-                            DriveLetter = m.Drive_letter,
-                            PartOffset = m.Part_offset,
-                            UsedSize = m.Used_size,
-                            PartSize = m.Part_size,
-                            PartName = m.Part_name,
-                            WindowsVersion = m.Windows_version,
-                            FilesysType = m.filesys_type,
-                            PartType = m.Partition_type,
-                            OriginType = m.Origin_partition_type,
-                            BitlockerStatus = m.Bitlocker_status
-                        }));
-                    diskIndex++;
-                    return item;
-                }));
+                DiskPartManagerItemCollection = GetDiskPartManagerItems(previewDiskInfos);
 
                 //解析本次还原需要的磁盘内容--备份源：用于和目标备份文件进行比较
                 var partinfos = previewDiskInfos.SelectMany(e => e.Parts);
@@ -120,6 +90,44 @@ namespace WindowsPartitionManager.Dialogs
                 //页面切换到备份源文件页面
                 PreviewViewType = BackupRestorePreviewViewType.SystemBackupRestorePreview;
             });
+        }
+
+        /// <summary>
+        /// 备份源磁盘：预览回复中的磁盘及其分区，系统备份和磁盘分区备份的预览共用
+        /// </summary>
+        private ObservableCollection<DiskPartitionManagerItem> GetDiskPartManagerItems(List<PreviewDiskInfo> previewDiskInfos)
+        {
+            Int32 diskIndex = 0;
+            // DiskIndex follows the order of previewDiskInfos, starting at 0. The collection
+            // constructor enumerates the query once, so the counter goes up once per disk.
+            return new ObservableCollection<DiskPartitionManagerItem>(previewDiskInfos.Select(n =>
+            {
+                var item = new DiskPartitionManagerItem()
+                {
+                    DiskIndex = diskIndex,
+                    DptType = n.Dpt_type,
+                    DiskSize = n.Disk_size,
+                    DiskMD5 = n.Disk_md5,
+                    DiskName = n.Disk_name,
+                };
+                //子数据的获取和清洗--剔除无用的内容
+                item.PartitionManagerItems = new ObservableCollection<PartitionManagerItem>(
+                    n.Parts.Select(m => new PartitionManagerItem()
+                    {
+                        DriveLetter = m.Drive_letter,
+                        PartOffset = m.Part_offset,
+                        UsedSize = m.Used_size,
+                        PartSize = m.Part_size,
+                        PartName = m.Part_name,
+                        WindowsVersion = m.Windows_version,
+                        FilesysType = m.filesys_type,
+                        PartType = m.Partition_type,
+                        OriginType = m.Origin_partition_type,
+                        BitlockerStatus = m.Bitlocker_status
+                    }));
+                diskIndex++;
+                return item;
+            }));
         }
 
         /// <summary>

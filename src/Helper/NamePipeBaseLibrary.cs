@@ -116,11 +116,7 @@ namespace WindowsPartitionManager.Helper
                         Task.Factory.StartNew(() => OnReadMessage(readPipe), TaskCreationOptions.LongRunning);
                     }
 
-                    string json = SerializableHelper.SerializeJsonCaseName(sendInfo);
-                    byte[] bytesSend = Encoding.UTF8.GetBytes(Convert.ToBase64String(Encoding.UTF8.GetBytes(json)));
-                    _writePipe.Write(bytesSend, 0, bytesSend.Length);
-                    _writePipe.Flush();
-                    _writePipe.WaitForPipeDrain();
+                    WriteMsg(SerializableHelper.SerializeJsonCaseName(sendInfo));
                     return true;
                 }
                 catch (Exception ex)

@@ -177,49 +177,30 @@ namespace WindowsPartitionManager.Helper
         /// <returns></returns>
         protected PipeReturnResult<T> SendMsg<T>(string json)
         {
-            byte[] bytesSend = Encoding.UTF8.GetBytes(Convert.ToBase64String(Encoding.UTF8.GetBytes(json)));
-            _writePipe.Write(bytesSend, 0, bytesSend.Length);
-            _writePipe.Flush();
-            // Blocks until the service has read everything written.
-            _writePipe.WaitForPipeDrain();
+            WriteMsg(json);
 
-            bytesSend = new byte[ReveiveBufferSize];
+            byte[] bytesRead = new byte[ReveiveBufferSize];
             // Blocks until the service answers; 0 bytes means the service closed the pipe.
-            int byteRead = _readPipe.Read(bytesSend, 0, bytesSend.Length);
+            int byteRead = _readPipe.Read(bytesRead, 0, bytesRead.Length);
             if (byteRead <= 0)
             {
                 return null;
             }
 
-            return SerializableHelper.DerializeJson<PipeReturnResult<T>>(Encoding.UTF8.GetString(bytesSend, 0, byteRead));
+            return SerializableHelper.DerializeJson<PipeReturnResult<T>>(Encoding.UTF8.GetString(bytesRead, 0, byteRead));
         }
 
         /// <summary>
-        /// 同步发送消息，返回应答的数据
+        /// 写入一次请求：UTF-8 JSON 的 Base64 文本，以 UTF-8 写出
         /// </summary>
-        /// <typeparam name="P">请求数据的类型</typeparam>
-        /// <typeparam name="R">应答数据的类型</typeparam>
-        /// <param name="msg"></param>
-        /// <returns>应答的数据，没有应答时为默认值</returns>
-        public R SendMsgSync<P, R>(PipeMsg<P> msg)
+        /// <param name="json"></param>
+        protected void WriteMsg(string json)
         {
-            SendMsg(SerializableHelper.SerializeJsonCaseName(msg), out PipeReturnResult<R> result);
-            return result == null ? default(R) : result.Data;
-        }
-
-        /// <summary>
-        /// 同步发送统计信息
-        /// </summary>
-        /// <param name="cmd">命令</param>
-        /// <param name="targetType">统计目标</param>
-        /// <param name="content">统计内容</param>
-        public void SendMsgSync(PipeMsgCmd cmd, RegistTargetType targetType, string content)
-        {
-            SendMsgSync<RegistActionStatisticsMsg, string>(new PipeMsg<RegistActionStatisticsMsg>
-            {
-                Cmd = cmd,
-                Data = new RegistActionStatisticsMsg { Target_type = targetType, Content = content }
-            });
+            byte[] bytesSend = Encoding.UTF8.GetBytes(Convert.ToBase64String(Encoding.UTF8.GetBytes(json)));
+            _writePipe.Write(bytesSend, 0, bytesSend.Length);
+            _writePipe.Flush();
+            // Blocks until the service has read everything written.
+            _writePipe.WaitForPipeDrain();
         }
         #endregion
 

@@ -824,14 +824,6 @@ namespace WindowsPartitionManager.Helper
         /// Defaults to false and is serialized with the rest of the entry.
         /// </summary>
         public bool IsCurrProgress { get; set; } = false;
-        /// <summary>
-        /// 调整后的分区信息（服务返回，带 Compress_size）
-        /// </summary>
-        public PartitionInfo Target { get; set; }
-        /// <summary>
-        /// 该分区的执行结果（服务返回，失败统计用）
-        /// </summary>
-        public int Origin_partition_return { get; set; }
     }
 
     public class StartMigrateMsg

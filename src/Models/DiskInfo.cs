@@ -250,8 +250,7 @@ namespace WindowsPartitionManager.Models
         /// <summary>
         /// A partition can be extended when it is not unallocated space and it forms an
         /// extendable pair with a direct neighbour: both pass PartitionInfo.IsSupportExtendWithoutSize
-        /// and one of the two is unallocated or has more than 300 MB free. This is the pair rule
-        /// ExtendPartitionTaskVM uses to mark partitions it lets the user extend.
+        /// and one of the two is unallocated or has more than 300 MB free (IsAdjustPair).
         /// </summary>
         public static bool IsSupportAdjust(PartitionInfo partition)
         {
@@ -269,7 +268,11 @@ namespace WindowsPartitionManager.Models
                 || (index < partitions.Count - 1 && IsAdjustPair(partition, partitions[index + 1]));
         }
 
-        private static bool IsAdjustPair(PartitionInfo part, PartitionInfo nextpart)
+        /// <summary>
+        /// The pair rule, shared with ExtendPartitionTaskVM, which marks the partitions of such
+        /// pairs as ones the user may extend.
+        /// </summary>
+        internal static bool IsAdjustPair(PartitionInfo part, PartitionInfo nextpart)
         {
             return PartitionInfo.IsSupportExtendWithoutSize(part)
                 && PartitionInfo.IsSupportExtendWithoutSize(nextpart)

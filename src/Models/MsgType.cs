@@ -53,7 +53,6 @@ namespace WindowsPartitionManager.Models
         DataParse,
         MigrateOS,
         TaskDetail,
-        TaskCompleted,
         #endregion
 
         #region 页面切换

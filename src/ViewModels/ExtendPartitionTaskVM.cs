@@ -29,10 +29,7 @@ namespace WindowsPartitionManager.ViewModels
             {
                 var part = partitions[i];
                 var nextpart = partitions[i+1];
-                if (PartitionInfo.IsSupportExtendWithoutSize(part)
-                    && PartitionInfo.IsSupportExtendWithoutSize(nextpart)
-                    && (part.Partition_type == PartitionType.Unallocated || part.Free_size > 300 * 1024 * 1024
-                        || nextpart.Partition_type == PartitionType.Unallocated || nextpart.Free_size > 300 * 1024 * 1024))
+                if (DiskInfo.IsAdjustPair(part, nextpart))
                 {
                     // Unallocated space is never marked extendable itself. Native tasks also
                     // require NTFS.

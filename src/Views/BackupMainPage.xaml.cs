@@ -1,4 +1,3 @@
-using System.Windows;
 using System.Windows.Controls;
 using WindowsPartitionManager.ViewModels;
 
@@ -7,28 +6,11 @@ namespace WindowsPartitionManager.Views
     /// <summary>
     /// Backup page (BackupMainPageVM): backup tasks, their commands and the backup settings.
     /// </summary>
-    public partial class BackupMainPage : UserControl
+    public partial class BackupMainPage : PageViewBase
     {
         public BackupMainPage()
         {
             InitializeComponent();
-        }
-
-        /// <summary>
-        /// The view model the page was loaded with; on unload the DataContext may already be gone.
-        /// </summary>
-        private BackupMainPageVM _loadedViewModel;
-
-        private void OnPageLoaded(object sender, RoutedEventArgs e)
-        {
-            _loadedViewModel = DataContext as BackupMainPageVM;
-            _loadedViewModel?.ExecutePageLoaded.Execute(null);
-        }
-
-        private void OnPageUnloaded(object sender, RoutedEventArgs e)
-        {
-            _loadedViewModel?.ExecutePageUnLoaded.Execute(null);
-            _loadedViewModel = null;
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using System.Windows;
 using System.Windows.Controls;
 using WindowsPartitionManager.ViewModels;
 
@@ -8,31 +7,14 @@ namespace WindowsPartitionManager.Views
     /// Partition manager page (PartitionManagerPageVM): disks, partitions, operations and the
     /// task list.
     /// </summary>
-    public partial class PartitionManagerPage : UserControl
+    public partial class PartitionManagerPage : PageViewBase
     {
         public PartitionManagerPage()
         {
             InitializeComponent();
         }
 
-        /// <summary>
-        /// The view model the page was loaded with; on unload the DataContext may already be gone.
-        /// </summary>
-        private PartitionManagerPageVM _loadedViewModel;
-
         private PartitionManagerPageVM ViewModel => DataContext as PartitionManagerPageVM;
-
-        private void OnPageLoaded(object sender, RoutedEventArgs e)
-        {
-            _loadedViewModel = ViewModel;
-            _loadedViewModel?.ExecutePageLoaded.Execute(null);
-        }
-
-        private void OnPageUnloaded(object sender, RoutedEventArgs e)
-        {
-            _loadedViewModel?.ExecutePageUnLoaded.Execute(null);
-            _loadedViewModel = null;
-        }
 
         /// <summary>
         /// A disk picked in the list goes to ExecuteDiskSelected.

@@ -138,6 +138,21 @@ namespace WindowsPartitionManager.Tests
             return task;
         }
 
+        /// <summary>
+        /// Grows the task's partition into the space after it, as the extend dialog does with a size
+        /// taken from the partition after; returns that space.
+        /// </summary>
+        private static PartitionInfo TakeFromNext(TaskInfo task, long size)
+        {
+            var next = task.TargetDisk.Partitions[task.TargetDisk.Partitions.IndexOf(task.Target) + 1];
+            task.Target.Total_size += size;
+            task.Target.IsRelated = true;
+            next.Disk_offset += size;
+            next.Total_size -= size;
+            next.IsRelated = true;
+            return next;
+        }
+
         private static TaskInfo Queued(PartitionManagerPageVM page, PartitionOperationType type)
         {
             var task = Assert.Single(page.TaskList);
@@ -225,13 +240,7 @@ namespace WindowsPartitionManager.Tests
             var vm = Dialog(page, On(page, disk, 0), PartitionOperationType.Extend, t => new ExtendPartitionTaskVM(t));
             DiskRiskTipHelper.IsLimitDiskNexDetail = false;
             long grow = 5 * GiB + 5000;
-            var target = vm.NewTask.Target;
-            var rest = vm.NewTask.TargetDisk.Partitions[1];
-            target.Total_size += grow;
-            target.IsRelated = true;
-            rest.Disk_offset += grow;
-            rest.Total_size -= grow;
-            rest.IsRelated = true;
+            var rest = TakeFromNext(vm.NewTask, grow);
             vm.ExecuteConfirm.Execute(null);
 
             var task = Queued(page, PartitionOperationType.Extend);
@@ -662,12 +671,7 @@ namespace WindowsPartitionManager.Tests
             task.IsNativeTask = NativeHelper.CheckIsNativeTask(new PartitionOperation { Type = PartitionOperationType.Extend }, c);
             TaskInfo queued = null;
             var vm = new ExtendPartitionTaskVM(task) { AddTaskAction = t => queued = t };
-            var rest = task.TargetDisk.Partitions[1];
-            task.Target.Total_size += 5 * GiB;
-            task.Target.IsRelated = true;
-            rest.Disk_offset += 5 * GiB;
-            rest.Total_size -= 5 * GiB;
-            rest.IsRelated = true;
+            TakeFromNext(task, 5 * GiB);
             vm.ExecuteConfirm.Execute(null);
             NativeHelper.Reset();
             try

@@ -1106,6 +1106,8 @@ namespace WindowsPartitionManager.Helper
         FormatConfirm,
         ResizeFailFs,
         RestoreToTarget,
+        _numDot_5TaskNoOk,
+        _numDot_5TaskOk,
 
         #endregion
     }

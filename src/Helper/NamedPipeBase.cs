@@ -191,6 +191,34 @@ namespace WindowsPartitionManager.Helper
         }
 
         /// <summary>
+        /// 同步发送消息，返回应答的数据
+        /// </summary>
+        /// <typeparam name="P">请求数据的类型</typeparam>
+        /// <typeparam name="R">应答数据的类型</typeparam>
+        /// <param name="msg"></param>
+        /// <returns>应答的数据，没有应答时为默认值</returns>
+        public R SendMsgSync<P, R>(PipeMsg<P> msg)
+        {
+            SendMsg(SerializableHelper.SerializeJsonCaseName(msg), out PipeReturnResult<R> result);
+            return result == null ? default(R) : result.Data;
+        }
+
+        /// <summary>
+        /// 同步发送统计信息
+        /// </summary>
+        /// <param name="cmd">命令</param>
+        /// <param name="targetType">统计目标</param>
+        /// <param name="content">统计内容</param>
+        public void SendMsgSync(PipeMsgCmd cmd, RegistTargetType targetType, string content)
+        {
+            SendMsgSync<RegistActionStatisticsMsg, string>(new PipeMsg<RegistActionStatisticsMsg>
+            {
+                Cmd = cmd,
+                Data = new RegistActionStatisticsMsg { Target_type = targetType, Content = content }
+            });
+        }
+
+        /// <summary>
         /// 写入一次请求：UTF-8 JSON 的 Base64 文本，以 UTF-8 写出
         /// </summary>
         /// <param name="json"></param>

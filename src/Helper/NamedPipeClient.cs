@@ -32,7 +32,7 @@ namespace WindowsPartitionManager.Helper
         /// <summary>
         /// 写数据的管道名称（静态），用于在 \\.\pipe\ 下查看这个管道
         /// </summary>
-        public static string PipeName => $"ClientToServer_{Win32Helper.CurrentProcessPid}";
+        public static string PipeName => Instance.WritePipeName;
 
         /// <summary>
         /// The service is started with a fixed token followed by this process's id.
@@ -824,6 +824,14 @@ namespace WindowsPartitionManager.Helper
         /// Defaults to false and is serialized with the rest of the entry.
         /// </summary>
         public bool IsCurrProgress { get; set; } = false;
+        /// <summary>
+        /// 调整后的分区信息（服务返回，带 Compress_size）
+        /// </summary>
+        public PartitionInfo Target { get; set; }
+        /// <summary>
+        /// 该分区的执行结果（服务返回，失败统计用）
+        /// </summary>
+        public int Origin_partition_return { get; set; }
     }
 
     public class StartMigrateMsg

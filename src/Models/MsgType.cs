@@ -53,6 +53,7 @@ namespace WindowsPartitionManager.Models
         DataParse,
         MigrateOS,
         TaskDetail,
+        TaskCompleted,
         #endregion
 
         #region 页面切换

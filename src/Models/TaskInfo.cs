@@ -160,6 +160,36 @@ namespace WindowsPartitionManager.Models
         public ExecuteStatus TaskStatus { get; set; }
 
         /// <summary>
+        /// 执行结果（服务在返回的任务里填写）
+        /// </summary>
+        public ErrorCode Error_code { get; set; }
+
+        /// <summary>
+        /// 文件系统转换的结果（服务返回）
+        /// </summary>
+        public int Ntfs_to_fat_result { get; set; }
+
+        /// <summary>
+        /// 转换前磁盘的引导类型（服务返回，同 DiskInfo.Boot_type）
+        /// </summary>
+        public int PrevLegacyBootType { get; set; }
+
+        /// <summary>
+        /// 转换后磁盘的引导类型（服务返回，同 DiskInfo.Boot_type）
+        /// </summary>
+        public int CurrentLegacyBootType { get; set; }
+
+        /// <summary>
+        /// 转换时腾出空间后的可压缩大小；null 表示没有腾出空间（没有 ResizePartCollection）
+        /// </summary>
+        public double? CompressSizeAfterSaved { get; set; }
+
+        /// <summary>
+        /// 转 FAT32 的源磁盘信息是否已扫描；执行完成后清除
+        /// </summary>
+        public bool Is_to_fat_source_diskinfo_sacned { get; set; }
+
+        /// <summary>
         /// 新建一个编辑任务
         /// </summary>
         /// <param name="source">当前选中的分区</param>
@@ -185,6 +215,19 @@ namespace WindowsPartitionManager.Models
             task.Target = task.TargetDisk.Partitions.First(p => p.Id == source.Id);
             return task;
         }
+
+        /// <summary>
+        /// 任务详情（日志用）：类型、是否 native，以及源、目标、新目标分区的盘符、文件系统、偏移和大小
+        /// </summary>
+        public string DetailToString()
+        {
+            return $"Id:{Id},Type:{Type},IsNative:{IsNativeTask},Source:[{PartDetail(Source)}],Target:[{PartDetail(Target)}],NewTarget:[{PartDetail(NewTarget)}],NewTargets:[{string.Join(";", NewTargets?.Select(p => PartDetail(p.Partition)) ?? Enumerable.Empty<string>())}]";
+        }
+
+        private static string PartDetail(PartitionInfo part)
+        {
+            return part == null ? "null" : $"{part.Mount_point} {part.System_type} offset:{part.Disk_offset} size:{part.Total_size}";
+        }
     }
 
     /// <summary>
@@ -198,5 +241,10 @@ namespace WindowsPartitionManager.Models
         /// 分区信息列表
         /// </summary>
         public PartitionInfo Partition { get; set; }
+
+        /// <summary>
+        /// 该分区的执行结果（服务返回，失败统计用）
+        /// </summary>
+        public int Origin_partition_return { get; set; }
     }
 }

@@ -375,6 +375,129 @@ namespace WindowsPartitionManager.ViewModels
         }
 
         /// <summary>
+        /// Runs the tasks one at a time in list order on a long-running thread, each as a blocking
+        /// pipe call. The first error stops the loop, and later tasks are not sent.
+        /// </summary>
+        private void ExecuteTaskList()
+        {
+            _logger.Info(string.Format("start task,count:{0}", this.TaskListCount));
+            this.IsShowProgress = false;
+            GAHelper.SendGAReport(GACategory.Execute, GAction.ExeInterface, "Null");
+
+            var totalExcuteTime = DateTime.UtcNow;
+            var task = Task.Factory.StartNew(() =>
+            {
+                int index = 0;
+                foreach (var item in this.TaskList)
+                {
+                    ++index;
+                    _logger.Info(string.Format("start excute {0} task...,this task{1},detail info:{2}", index, item.ToString(), item.DetailToString()));
+                    TaskInfo taskInfo = default(TaskInfo);
+                    if (item.Type == PartitionOperationType.FAT32ToNTFS)
+                    {
+                        // FAT32ToNTFS uses the recovery command only when the task has resize
+                        // parts.
+                        taskInfo = NamedPipeClient.Instance.SendMsgSync<TaskInfo, TaskInfo>(new PipeMsg<TaskInfo>()
+                        {
+                            Cmd = item.ResizePartCollection != null ? PipeMsgCmd.NotTransWithRecovery : PipeMsgCmd.NotTransWithoutRecovery,
+                            Data = item,
+                        });
+                        if (item.CompressSizeAfterSaved != null)
+                        {
+                            // ResizePartCollection must be non-empty whenever
+                            // CompressSizeAfterSaved is set, because First throws on an empty
+                            // sequence.
+                            item.NewTarget.Compress_size = item.ResizePartCollection.First().Target.Compress_size;
+                        }
+                        item.Ntfs_to_fat_result = taskInfo.Ntfs_to_fat_result;
+                        item.PrevLegacyBootType = taskInfo.PrevLegacyBootType;
+                        item.CurrentLegacyBootType = taskInfo.CurrentLegacyBootType;
+                        item.TargetDisk.Boot_type = taskInfo.TargetDisk.Boot_type;
+                        item.Is_to_fat_source_diskinfo_sacned = false;
+                    }
+                    else if (item.Type == PartitionOperationType.NTFSToFAT32)
+                    {
+                        taskInfo = NamedPipeClient.Instance.SendMsgSync<TaskInfo, TaskInfo>(new PipeMsg<TaskInfo>()
+                        {
+                            Cmd = PipeMsgCmd.NotTransWithoutRecovery,
+                            Data = item,
+                        });
+                        item.Ntfs_to_fat_result = taskInfo.Ntfs_to_fat_result;
+                    }
+                    else if (item.Type == PartitionOperationType.Resize)
+                    {
+                        taskInfo = NamedPipeClient.Instance.SendMsgSync<TaskInfo, TaskInfo>(new PipeMsg<TaskInfo>()
+                        {
+                            Cmd = PipeMsgCmd.ResizeTask,
+                            Data = item
+                        });
+                        item.NewTarget = taskInfo.NewTarget;
+                        // NewTargets is replaced only when the task already had some, so a task
+                        // without them keeps null.
+                        if (item.NewTargets != null && item.NewTargets.Count > 0)
+                        {
+                            item.NewTargets = taskInfo.NewTargets;
+                        }
+                    }
+                    else
+                    {
+                        taskInfo = NamedPipeClient.Instance.SendMsgSync<TaskInfo, TaskInfo>(new PipeMsg<TaskInfo>()
+                        {
+                            Cmd = PipeMsgCmd.Task,
+                            Data = item
+                        });
+                        item.NewTarget = taskInfo.NewTarget;
+                    }
+
+                    this.TaskExecList.Add(taskInfo);
+
+                    if (taskInfo.Error_code != ErrorCode.None)
+                    {
+                        this.CompletedStatus = false;
+                        this.AddInfo(CreateWaring(LanguageHelper.GetString("log_common_failed") + "!"));
+                        this.ErrorCode = taskInfo.Error_code;
+                        // The label is position, error code, task type, then each part's return
+                        // value run together, such as "2_7_3_10".
+                        GAHelper.SendGAReport(GACategory.Execute, GAction._numDot_5TaskNoOk, $"{index}_{(int)taskInfo.Error_code}_{(int)item.Type}_{string.Join("", item.ResizePartCollection != null? item.ResizePartCollection.Select(t=>(int)t.Origin_partition_return):item.NewTargets?.Select(s => (int)s.Origin_partition_return) ?? Enumerable.Empty<int>())}");
+                        break;
+                    }
+                }
+                // CompletedStatus is still null here unless a failure set it false, so a run with
+                // no failure ends true.
+                if (CompletedStatus != false)
+                {
+                    CompletedStatus = true;
+                    GAHelper.SendGAReport(GACategory.Execute, GAction._numDot_5TaskOk, BussinessConstant.Null);
+                    // The text is the task count and rounded elapsed seconds; 3 tasks in 41.6 s
+                    // give "3_42s".
+                    NamedPipeClient.Instance.SendMsgSync(PipeMsgCmd.RegistActionStatistics, RegistTargetType.TaskFinish, string.Format("{0}_{1}s", this.TaskListCount, Convert.ToInt32((DateTime.UtcNow - totalExcuteTime).TotalSeconds)));
+                }
+                NamedPipeClient.Instance.IsExcuting = false;
+
+                TS.MvvmLight.Messaging.Messenger.Default.Send(true, MsgType.TaskCompleted);
+            }, TaskCreationOptions.LongRunning);
+
+            SetTaskStep(task);
+        }
+
+        /// <summary>
+        /// 生成一条警告消息：it is logged as a warning and returned for AddInfo.
+        /// </summary>
+        private string CreateWaring(string msg)
+        {
+            _logger.Warn(msg);
+            return msg;
+        }
+
+        /// <summary>
+        /// 显示一条消息：TotalMsg shows the newest one.
+        /// </summary>
+        private void AddInfo(string msg)
+        {
+            TotalMsg = msg;
+        }
+
+        /// <summary>
         /// Polls the service every second until the run task completes. Errors in a poll are
         /// swallowed so polling goes on.
         /// </summary>

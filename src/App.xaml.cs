@@ -1,3 +1,4 @@
+using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -52,6 +53,11 @@ public partial class App
             // This resets the flag so exit relaunches only if something sets it to "True" during
             // this run.
             AppConfigHelper.Instance.IsRestart = "False";
+            // Inside Windows PE (its MiniNT key exists) the backup tab shows the PE's restore page.
+            using (RegistryKey miniNT = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\MiniNT"))
+            {
+                AppConfigHelper.Instance.IsPEStart = miniNT != null;
+            }
             // This makes relative paths resolve against the executable's folder even when launched
             // from elsewhere.
             Directory.SetCurrentDirectory(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location));

@@ -356,7 +356,7 @@ namespace WindowsPartitionManager.Dialogs
                     _logger.Info($"Upadate sys partType:{SysDisk.Dpt_type}");
                     partType = SysDisk.Dpt_type;
                 }
-                SerializableHelper.ObjToJsonAndWriteJsonFile(assemblyHash, "PEGuidInfo", sys_letter + "\\");
+                SerializableHelper.ObjToJsonAndWriteJsonFile(assemblyHash, "RestorePEGuidInfo", sys_letter + "\\");
                 if (!CompressHepler.CopyDir(System.IO.Path.Combine(Environment.CurrentDirectory,
                         _peDownloadSavePaht + "\\PartitionManagerRestorePE"),
                         Environment.GetEnvironmentVariable("systemdrive") + "\\PartitionManagerRestorePE"))

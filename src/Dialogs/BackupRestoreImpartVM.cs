@@ -867,7 +867,7 @@ namespace WindowsPartitionManager.Dialogs
                 case DeviceStatus.DeviceChange:
                 case DeviceStatus.DeviceArrival:
                 case DeviceStatus.DeviceRemoveComplete:
-                    this.OnRestoreUpdateDiskInfo();
+                    this.OnRefreshDiskInfo(true);
                     break;
                 default:
                     break;

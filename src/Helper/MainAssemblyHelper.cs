@@ -65,11 +65,9 @@ namespace WindowsPartitionManager.Helper
             Version3 = assembly.GetName().Version.ToString(3);
             // Release time is the executable's last write time, taken from the file system.
             ReleaseTime = File.GetLastWriteTime(Assembly.GetEntryAssembly().Location);
-            // An attribute the assembly does not carry (the build writes no trademark or copyright)
-            // reads as empty, which is the plain build: not NXZ, not PPCBing.
-            Title = assembly.GetCustomAttribute<AssemblyTitleAttribute>()?.Title ?? string.Empty;
-            Trademark = assembly.GetCustomAttribute<AssemblyTrademarkAttribute>()?.Trademark ?? string.Empty;
-            Copyright = assembly.GetCustomAttribute<AssemblyCopyrightAttribute>()?.Copyright ?? string.Empty;
+            Title = assembly.GetCustomAttribute<AssemblyTitleAttribute>().Title;
+            Trademark = assembly.GetCustomAttribute<AssemblyTrademarkAttribute>().Trademark;
+            Copyright = assembly.GetCustomAttribute<AssemblyCopyrightAttribute>().Copyright;
             // Exact, case-insensitive match, so "nxz" counts but "NXZ Pro" does not.
             IsNXZ = Trademark.Equals("NXZ", StringComparison.OrdinalIgnoreCase);
             IsPPCBing= Trademark.Equals("PPCBing", StringComparison.OrdinalIgnoreCase);

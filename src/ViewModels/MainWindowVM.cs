@@ -972,6 +972,7 @@ namespace WindowsPartitionManager.ViewModels
                 DispatcherHelper.SyncRunOnUI(() =>
                 {
                     OperateType = OperateType.PartitionManager;
+                    UserAccountLoaded();
                 });
             });
         }
@@ -1746,6 +1747,7 @@ namespace WindowsPartitionManager.ViewModels
                 return;
             }
             LanguageHelper.Instance.ChangeLanguage(item.Info);
+            LanguageItems?.ForEach(p => p.IsSelected = p.Info == LanguageService.Instance.CurrentLanguage);
         }
 
         /// <summary>

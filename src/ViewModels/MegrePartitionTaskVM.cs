@@ -73,6 +73,14 @@ namespace WindowsPartitionManager.ViewModels
         }
 
         /// <summary>
+        /// OK stays unavailable until a neighbour is picked.
+        /// </summary>
+        protected override bool CanConfirm()
+        {
+            return NewTask.NewTarget != null;
+        }
+
+        /// <summary>
         /// Handles a click on a neighbour. First undoes any earlier pick by swapping back,
         /// unchecking, resetting Target to the Source figures and putting the removed neighbour
         /// back. Then, if the clicked one is checked, adds its space to Target.

@@ -198,7 +198,7 @@ namespace WindowsPartitionManager.ViewModels
                     {
                         // The task is queued only when the unlock message comes back. If it never
                         // arrives, nothing is queued.
-                        OnCreateTask(operation);
+                        OnQueryOrCreateTask(operation);
                         operation.IsSelected = false;
                     }, true);
 
@@ -321,17 +321,26 @@ namespace WindowsPartitionManager.ViewModels
                     }
                 }
 
-                // Resize and Extend first ask the service how far each partition of the disk can
-                // shrink; OnQueryCompressSize then creates the task.
-                if (operation.Type == PartitionOperationType.Resize || operation.Type == PartitionOperationType.Extend)
-                {
-                    OnQueryCompressSize(CurrentPartition.OwerDisk.Partitions.Select(p => p.Device_id).ToList(), operation);
-                }
-                else
-                {
-                    OnCreateTask(operation);
-                }
+                OnQueryOrCreateTask(operation);
                 operation.IsSelected = false;
+            }
+        }
+
+        /// <summary>
+        /// 创建任务，调整和扩展先查询压缩大小
+        /// </summary>
+        /// <param name="operation"></param>
+        private void OnQueryOrCreateTask(PartitionOperation operation)
+        {
+            // Resize and Extend first ask the service how far each partition of the disk can
+            // shrink; OnQueryCompressSize then creates the task.
+            if (operation.Type == PartitionOperationType.Resize || operation.Type == PartitionOperationType.Extend)
+            {
+                OnQueryCompressSize(CurrentPartition.OwerDisk.Partitions.Select(p => p.Device_id).ToList(), operation);
+            }
+            else
+            {
+                OnCreateTask(operation);
             }
         }
 

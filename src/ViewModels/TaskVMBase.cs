@@ -17,7 +17,7 @@ namespace WindowsPartitionManager.ViewModels
         {
             get
             {
-                return new DelegateCommand(OnConfirm);
+                return new DelegateCommand(OnConfirm, CanConfirm);
             }
         }
 
@@ -38,6 +38,14 @@ namespace WindowsPartitionManager.ViewModels
         /// </summary>
         protected virtual void OnConfirm()
         {
+        }
+
+        /// <summary>
+        /// Whether ExecuteConfirm is available. Always, unless overridden.
+        /// </summary>
+        protected virtual bool CanConfirm()
+        {
+            return true;
         }
 
         /// <summary>

@@ -41,5 +41,13 @@ namespace WindowsPartitionManager.Views
             }
             ViewModel.ExecutePartitionSelected.Execute(e.AddedItems[0]);
         }
+
+        /// <summary>
+        /// The operations menu of the disk list opens only when it has operations to offer.
+        /// </summary>
+        private void OnContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            ViewModel?.ContextMenuOpeningCmd(sender, e);
+        }
     }
 }

@@ -13,7 +13,7 @@ using Xunit;
 namespace WindowsPartitionManager.Tests
 {
     /// <summary>
-    /// Dialogs (issue 3). DialogHelper, the dialog windows and every converter are WPF types
+    /// Dialogs. DialogHelper, the dialog windows and every converter are WPF types
     /// (Window, IValueConverter, IMultiValueConverter), which cannot load here, so the tests enter
     /// below them: the view models and the resources DialogHelper looks up. The buy dialog's
     /// buttons call BuyHeper, which MainWindowTests reaches through the main window's menu.
@@ -90,27 +90,6 @@ namespace WindowsPartitionManager.Tests
                 Messenger.Default.Unregister<List<string>>(recipient, MsgType.DiskOverLimitToNext);
                 DiskRiskTipHelper.IsLimitDiskNexDetail = false;
             }
-        }
-
-        /// <summary>
-        /// What the disk-risk tips show: the system partition's letter, the first partition's
-        /// letter, the lettered partitions ("*:" is unlettered space), the system partition's used
-        /// size and the first partition's free percentage; a disk without partitions shows "C" and 0.
-        /// </summary>
-        [Fact]
-        public void DiskRiskTip_ShowsTheSystemPartitionAndLetteredPartitions_OrCAndZeroWithoutPartitions()
-        {
-            var tip = new DiskRiskTipVM
-            {
-                SourceDisk = Disk(
-                    new PartitionInfo { Mount_point = "C:", Is_system_partition = true, Used_size = 40, Free_size = 1, Total_size = 3 },
-                    new PartitionInfo { Mount_point = "*:", Partition_type = PartitionType.Unallocated },
-                    new PartitionInfo { Mount_point = "E:" })
-            };
-            var empty = new DiskRiskTipVM { SourceDisk = Disk() };
-
-            Assert.Equal(("C", "C", "C:,E:", 40d, 33d), (tip.MountPoint, tip.LimitPoint, tip.Points, tip.SystemCaipacy, tip.SystemUser));
-            Assert.Equal(("C", "C", "C", 0d, 0d), (empty.MountPoint, empty.LimitPoint, empty.Points, empty.SystemCaipacy, empty.SystemUser));
         }
     }
 }

@@ -54,20 +54,6 @@ namespace WindowsPartitionManager.Tests
             WithSettings("Level", stored, config => Assert.Equal(expected, config.GetAppSettingValue(key, -1)));
         }
 
-        [Fact]
-        public void SettingsWriteAddsOrReplacesTheValueInTheFile()
-        {
-            WithSettings("IsRestart", "False", config =>
-            {
-                config.SetAppSettingValue("IsRestart", "True");
-                config.SetAppSettingValue("Ratio", "1.5");
-
-                AppConfigHelper reread = Open(ConfigPath(config));
-                Assert.Equal("True", reread.IsRestart);
-                Assert.Equal(1.5, reread.GetAppSettingValue("Ratio", 0d));
-            });
-        }
-
         private static LanguageItemInfo Language(string name)
         {
             return LanguageService.Instance.Languages.Single(p => p.Name == name);

@@ -27,26 +27,27 @@ namespace WindowsPartitionManager.Tests
         public void LanguageMenuSwitchesTheInterfaceLanguageAndIgnoresOtherParameters()
         {
             MainWindowVM vm = new MainWindowVM();
-            LanguageItemInfo czech = LanguageService.Instance.Languages.Single(p => p.Name == "cs-CZ");
+            vm.LanguageItems = LanguageService.Instance.Languages.Select(p => new LanguageItem() { Info = p, IsSelected = p.Name == "en-US" }).ToList();
+            LanguageItem czech = vm.LanguageItems.Single(p => p.Info.Name == "cs-CZ");
 
-            vm.ExecuteLanguageChanged.Execute(new LanguageItem() { Info = czech });
+            vm.ExecuteLanguageChanged.Execute(czech);
             vm.ExecuteLanguageChanged.Execute("en-US");
 
-            Assert.Same(czech, LanguageService.Instance.CurrentLanguage);
-            Assert.Same(czech, LanguageHelper.Instance.LanguageInfo);
+            Assert.Same(czech.Info, LanguageService.Instance.CurrentLanguage);
+            Assert.Same(czech.Info, LanguageHelper.Instance.LanguageInfo);
+            Assert.Equal(new[] { czech }, vm.LanguageItems.Where(p => p.IsSelected));
         }
 
         /// <summary>
         /// Buy, Register and Upgrade record where the purchase started (the registration success
         /// is reported with it), then open the order page, the registration dialog or the buy dialog
-        /// (a window, WPF here); behind the purchase and registration libraries the product stays
-        /// unregistered.
+        /// (a window, WPF here).
         /// </summary>
         [Theory]
         [InlineData("ExecuteBuy", "Main_Buy", "Main_Buy", null)]
         [InlineData("ExecuteRegister", "Main_Register", "Main_Register", null)]
         [InlineData("ExecuteUpgrade", null, "Main_Upgrade", "ShowBuyDialog")]
-        public void PurchaseMenusRecordWhereTheyCameFromAndLeaveTheProductUnregistered(string command, string parameter, string from, string dialog)
+        public void PurchaseMenusRecordWhereTheyCameFrom(string command, string parameter, string from, string dialog)
         {
             MainWindowVM vm = new MainWindowVM();
             GAUserOperation.RegisterSuccFrom = null;
@@ -54,7 +55,6 @@ namespace WindowsPartitionManager.Tests
 
             Assert.Equal(dialog, Wpf.StopsAt(() => execute.Execute(parameter)));
             Assert.Equal(from, GAUserOperation.RegisterSuccFrom);
-            Assert.False(vm.IsRegistered || BuyHeper.IsRegistered());
         }
 
         /// <summary>

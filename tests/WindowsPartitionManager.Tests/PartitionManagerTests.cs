@@ -227,6 +227,32 @@ namespace WindowsPartitionManager.Tests
             Assert.Equal(40 * GiB, move.Source_part_size);
         }
 
+        /// <summary>
+        /// A resize on a locked BitLocker partition first asks the main window to unlock it; once
+        /// unlocked it goes the same way as on an open one: the service is asked how far the
+        /// partitions can shrink (the loading tip) before the dialog opens.
+        /// </summary>
+        [Fact]
+        public void ResizeOnALockedPartitionAsksForTheShrinkLimitOnceUnlocked()
+        {
+            var disk = Disk(PartitionTableType.GPT);
+            Add(disk, 40 * GiB, "D:", used: 10 * GiB).Bitlocker_status = BitLockerStatus.Lock;
+            Add(disk, 20 * GiB, null);
+            var page = Load(disk);
+            page.ExecutePartitionSelected.Execute(On(page, disk, 0));
+            var recipient = new object();
+            _recipients.Add(recipient);
+            object unlock = null;
+            Messenger.Default.Register<object>(recipient, MsgType.OpenBitLock, o => unlock = o);
+            Messenger.Default.Register<TipsType>(recipient, t => throw new Reached(t.ToString()));
+
+            page.ExecutePartitionOperation.Execute(new PartitionOperation { Type = PartitionOperationType.Resize });
+            Assert.Same(page.CurrentPartition, unlock);
+            var reached = Assert.Throws<Reached>(() => Messenger.Default.Send(MsgType.OpenBitLock, MsgType.OpenBitLock));
+
+            Assert.Equal("LoadingTips", reached.Message);
+        }
+
         [Fact]
         public void ExtendGrowsIntoTheFreeSpaceAndAlignsEveryPartitionItMoves()
         {
@@ -343,8 +369,10 @@ namespace WindowsPartitionManager.Tests
             var vm = Dialog(page, On(page, disk, 0), PartitionOperationType.Merge, t => new MegrePartitionTaskVM(t));
             var neighbour = vm.NewTask.SourceDisk.Partitions[1];
             Assert.True(neighbour.IsEnabled);
+            Assert.False(vm.ExecuteConfirm.CanExecute(null));
             neighbour.IsChecked = true;
             vm.ExecutePartitionSelected.Execute(neighbour);
+            Assert.True(vm.ExecuteConfirm.CanExecute(null));
             vm.ExecuteConfirm.Execute(null);
 
             var task = Queued(page, PartitionOperationType.Merge);

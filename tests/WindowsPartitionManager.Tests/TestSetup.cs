@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Xunit;
 
 // The program's Messenger, language service and registration state are process-wide, so the tests run one at a time.
@@ -8,6 +10,15 @@ using Xunit;
 
 namespace WindowsPartitionManager.Tests
 {
+    internal static class Program
+    {
+        /// <summary>
+        /// The program reads its version, title and trademark from the entry assembly, which here is the test host.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void EnterAsTheProgram() => Assembly.SetEntryAssembly(typeof(Helper.MainAssemblyHelper).Assembly);
+    }
+
     /// <summary>
     /// WPF does not load here: where a job's chain goes on into a window, a message box or a value
     /// converter, the run stops at the first method that needs it, with the WPF assembly missing.

@@ -2,6 +2,8 @@
 // the program supports, the current one, and its strings. The strings of a language are read from
 // a plain per-language file "<culture name>.json" (one JSON object of key/text pairs) in the
 // language folder, by default "Languages" next to the program. A key with no text reads as itself.
+// The chosen language is remembered per user (a "language" file holding the culture name, in the
+// program's folder under the local application data) and preferred by the next Init.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -37,6 +39,7 @@ namespace TS.Language
         private readonly List<LanguageItemInfo> _languages = new List<LanguageItemInfo>();
         private Dictionary<string, string> _strings = new Dictionary<string, string>();
         private string _resourceFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages");
+        private string _choiceFile;
 
         /// <summary>
         ///     The service.
@@ -72,20 +75,22 @@ namespace TS.Language
         public string RegLanName => CurrentLanguage?.RegLanName;
 
         /// <summary>
-        ///     Picks the starting language from the user's interface culture (English when it is not
-        ///     supported), loads its strings and raises LanguageChangedEvent.
+        ///     Picks the starting language: the one the user chose last, else the user's interface
+        ///     culture (English when it is not supported); loads its strings and raises LanguageChangedEvent.
         /// </summary>
         /// <param name="productName">Name of the program, for the log.</param>
         /// <param name="resourceFolder">Folder of the language files; null for "Languages" next to the program.</param>
         public void Init(string productName, string resourceFolder)
         {
             _resourceFolder = resourceFolder ?? _resourceFolder;
+            _choiceFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), productName, "language");
             _logger.Info($"language init for {productName}, folder {_resourceFolder}");
-            Apply(Find(CultureInfo.CurrentUICulture) ?? _languages[0]);
+            string chosen = File.Exists(_choiceFile) ? File.ReadAllText(_choiceFile).Trim() : null;
+            Apply(_languages.FirstOrDefault(p => p.Name == chosen) ?? Find(CultureInfo.CurrentUICulture) ?? _languages[0]);
         }
 
         /// <summary>
-        ///     Makes the supported language of the given culture current and raises
+        ///     Makes the supported language of the given culture current, remembers it and raises
         ///     LanguageChangedEvent; an unsupported culture or the current one changes nothing.
         /// </summary>
         public void ChangeLanguage(CultureInfo culture)
@@ -97,6 +102,18 @@ namespace TS.Language
             }
 
             Apply(item);
+            if (_choiceFile != null)
+            {
+                try
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(_choiceFile));
+                    File.WriteAllText(_choiceFile, item.Name);
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(ex, $"language choice not saved to {_choiceFile}");
+                }
+            }
         }
 
         /// <summary>

@@ -203,13 +203,27 @@ namespace WindowsPartitionManager.Tests
 
         #region Operations
 
+        /// <summary>
+        /// Resize first asks the service how far the partitions can shrink (the loading tip), also
+        /// when the partition was BitLocker-locked and the main window unlocked it; then the dialog.
+        /// </summary>
         [Fact]
         public void ResizeShrinksThePartitionToWholeMiBAndQueuesItsMoves()
         {
             var disk = Disk(PartitionTableType.GPT);
             var d = Add(disk, 40 * GiB, "D:", used: 10 * GiB);
             Add(disk, 20 * GiB, null);
+            d.Bitlocker_status = BitLockerStatus.Lock;
             var page = Load(disk);
+            page.ExecutePartitionSelected.Execute(On(page, disk, 0));
+            var recipient = new object();
+            _recipients.Add(recipient);
+            object unlock = null;
+            Messenger.Default.Register<object>(recipient, MsgType.OpenBitLock, o => unlock = o);
+            Messenger.Default.Register<TipsType>(recipient, t => throw new Reached(t.ToString()));
+            page.ExecutePartitionOperation.Execute(new PartitionOperation { Type = PartitionOperationType.Resize });
+            Assert.Same(page.CurrentPartition, unlock);
+            Assert.Equal("LoadingTips", Assert.Throws<Reached>(() => Messenger.Default.Send(MsgType.OpenBitLock, MsgType.OpenBitLock)).Message);
 
             var vm = Dialog(page, On(page, disk, 0), PartitionOperationType.Resize, t => new ResizePartitionTaskVM(t));
             vm.ExecuteSpaceAdjustCompleted.Execute(null);
@@ -225,32 +239,6 @@ namespace WindowsPartitionManager.Tests
             var move = Assert.Single(task.ResizePartCollection);
             Assert.Equal(d.Device_id, move.Volume_id);
             Assert.Equal(40 * GiB, move.Source_part_size);
-        }
-
-        /// <summary>
-        /// A resize on a locked BitLocker partition first asks the main window to unlock it; once
-        /// unlocked it goes the same way as on an open one: the service is asked how far the
-        /// partitions can shrink (the loading tip) before the dialog opens.
-        /// </summary>
-        [Fact]
-        public void ResizeOnALockedPartitionAsksForTheShrinkLimitOnceUnlocked()
-        {
-            var disk = Disk(PartitionTableType.GPT);
-            Add(disk, 40 * GiB, "D:", used: 10 * GiB).Bitlocker_status = BitLockerStatus.Lock;
-            Add(disk, 20 * GiB, null);
-            var page = Load(disk);
-            page.ExecutePartitionSelected.Execute(On(page, disk, 0));
-            var recipient = new object();
-            _recipients.Add(recipient);
-            object unlock = null;
-            Messenger.Default.Register<object>(recipient, MsgType.OpenBitLock, o => unlock = o);
-            Messenger.Default.Register<TipsType>(recipient, t => throw new Reached(t.ToString()));
-
-            page.ExecutePartitionOperation.Execute(new PartitionOperation { Type = PartitionOperationType.Resize });
-            Assert.Same(page.CurrentPartition, unlock);
-            var reached = Assert.Throws<Reached>(() => Messenger.Default.Send(MsgType.OpenBitLock, MsgType.OpenBitLock));
-
-            Assert.Equal("LoadingTips", reached.Message);
         }
 
         [Fact]

@@ -44,6 +44,15 @@ namespace WindowsPartitionManager.Tests
             Assert.Equal((font, isArab, isChinese), (helper.FamilyType, helper.IsArab, helper.IsChinese));
         }
 
+        [Fact]
+        public void MessagesShowTheShippedEnglishTextWithTheirValuesInAnyLanguage()
+        {
+            LanguageHelper.Instance.Init();
+            LanguageHelper.Instance.ChangeLanguage(Language("cs-CZ"));
+
+            Assert.Equal(MainAssemblyHelper.Title + " found disks that are at risk. Back up their data as soon as possible.", new Dialogs.DiskRiskTipVM().Title);
+        }
+
         [Theory]
         [InlineData("Level", "7", 7)]
         [InlineData("Level", "abc", -1)]

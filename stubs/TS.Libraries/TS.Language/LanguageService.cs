@@ -1,7 +1,8 @@
 // Stand-in for the maker's language library (TS.Language): keeps the list of interface languages
 // the program supports, the current one, and its strings. The strings of a language are read from
 // a plain per-language file "<culture name>.json" (one JSON object of key/text pairs) in the
-// language folder, by default "Languages" next to the program. A key with no text reads as itself.
+// language folder, by default "Languages" next to the program. A key the current language's file
+// lacks reads as its en-US text, and a key with no text at all reads as itself.
 // The chosen language is remembered per user (a "language" file holding the culture name, in the
 // program's folder under the local application data) and preferred by the next Init.
 using System;
@@ -38,6 +39,7 @@ namespace TS.Language
 
         private readonly List<LanguageItemInfo> _languages = new List<LanguageItemInfo>();
         private Dictionary<string, string> _strings = new Dictionary<string, string>();
+        private Dictionary<string, string> _fallback = new Dictionary<string, string>();
         private string _resourceFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages");
         private string _choiceFile;
 
@@ -86,6 +88,7 @@ namespace TS.Language
             _choiceFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), productName, "language");
             _logger.Info($"language init for {productName}, folder {_resourceFolder}");
             string chosen = File.Exists(_choiceFile) ? File.ReadAllText(_choiceFile).Trim() : null;
+            _fallback = LoadStrings(_languages[0]);
             Apply(_languages.FirstOrDefault(p => p.Name == chosen) ?? Find(CultureInfo.CurrentUICulture) ?? _languages[0]);
         }
 
@@ -117,11 +120,11 @@ namespace TS.Language
         }
 
         /// <summary>
-        ///     The text of the key in the current language, or the key itself when it has none.
+        ///     The text of the key in the current language, else in en-US, else the key itself.
         /// </summary>
         public string GetString(string key)
         {
-            if (key != null && _strings.TryGetValue(key, out string value) && value != null)
+            if (key != null && (_strings.TryGetValue(key, out string value) || _fallback.TryGetValue(key, out value)) && value != null)
             {
                 return value;
             }
@@ -156,7 +159,7 @@ namespace TS.Language
                            ?? new Dictionary<string, string>();
                 }
 
-                _logger.Info($"language file {path} not found, keys are shown");
+                _logger.Info($"language file {path} not found, en-US text is shown");
             }
             catch (Exception ex)
             {

@@ -248,9 +248,8 @@ namespace WindowsPartitionManager.Dialogs
                         {
                             var diskBackUpVerifyPipeMsgReceiveInfo = SerializableHelper.DerializeJson<DiskBackUpVerifyPipeMsgReceiveInfo>(obj.Data);
                             // Ratio is capped at 100 and rounded to even: 745 of 1000 gives 74.5,
-                            // shown as 74. A zero total with zero done gives NaN, which
-                            // Convert.ToInt32 rejects, so the catch ends in the fail view.
-                            double temp = (double)diskBackUpVerifyPipeMsgReceiveInfo.Chk_size / (double)diskBackUpVerifyPipeMsgReceiveInfo.Chk_total_size;
+                            // shown as 74. A zero total is shown as zero progress.
+                            double temp = diskBackUpVerifyPipeMsgReceiveInfo.Chk_total_size == 0 ? 0 : (double)diskBackUpVerifyPipeMsgReceiveInfo.Chk_size / (double)diskBackUpVerifyPipeMsgReceiveInfo.Chk_total_size;
                             this.Progress = Convert.ToInt32(temp * 100 > 100 ? 100 : temp * 100);
                         }
                         if (obj.Status == StatusType.Finish)
@@ -273,7 +272,7 @@ namespace WindowsPartitionManager.Dialogs
                         if (obj.Status != StatusType.Finish && obj.Data_type == 27)
                         {
                             var diskBackUpVerifyPipeMsgReceiveInfo = SerializableHelper.DerializeJson<FileBackUpVerifyPipeMsgReceiveInfo>(obj.Data);
-                            double temp = (double)diskBackUpVerifyPipeMsgReceiveInfo.Current_verify_size / (double)diskBackUpVerifyPipeMsgReceiveInfo.Total_verify_size;
+                            double temp = diskBackUpVerifyPipeMsgReceiveInfo.Total_verify_size == 0 ? 0 : (double)diskBackUpVerifyPipeMsgReceiveInfo.Current_verify_size / (double)diskBackUpVerifyPipeMsgReceiveInfo.Total_verify_size;
                             this.Progress = Convert.ToInt32(temp * 100 > 100 ? 100 : temp * 100);
                         }
                         if (obj.Status == StatusType.Finish)

@@ -490,6 +490,10 @@ namespace WindowsPartitionManager.Tests
             _recipients.Add(vm);
             Assert.Equal(guid, vm.BackupTasks[0].BackupTask_Guid);
 
+            // A first report before the sizes are known is no progress, and the check goes on.
+            var before = vm.ViewType;
+            Reply((int)RequestCmdType.DiskBackupVerify, StatusType.Excuting, new DiskBackUpVerifyPipeMsgReceiveInfo(), dataType: 5);
+            Assert.Equal((before, 0d), (vm.ViewType, vm.Progress));
             Reply((int)RequestCmdType.DiskBackupVerify, StatusType.Excuting, new DiskBackUpVerifyPipeMsgReceiveInfo { Chk_size = 745, Chk_total_size = 1000 }, dataType: 5);
             Assert.Equal(74, vm.Progress);
             Reply((int)RequestCmdType.DiskBackupVerify, StatusType.Finish, null, Enum.Parse<ErrorCode>(errorName));

@@ -146,7 +146,7 @@ namespace WindowsPartitionManager.Dialogs
                 new ImageUrlInfo() { Key = "BlueScreen_ThirdImage", Url = "pack://application:,,,/WindowsPartitionManager;component/Themes/Images/BackupGuide/BlueScreen_Third.png", LanguageKey = "zh-TW", Site = "telriRel" },
                 new ImageUrlInfo() { Key = "BlueScreen_FourthImage", Url = "https://www.product-guides.example/tw/images/product/telrirel-partition-manager/restore-system-backup-pe.jpg?w=1201&h=697", LanguageKey = "zh-TW", Site = "telriRel" },
                 new ImageUrlInfo() { Key = "NormalStartFirstImage", Url = "https://www.product-guides.example/tw/images/product/telrirel-partition-manager/restore-from-system-backup.jpg?w=1201&h=703", LanguageKey = "zh-TW", Site = "telriRel" },
-                new ImageUrlInfo() { Key = "NormalStartSecondImage", Url = "https://www.product-guides.example/tw/images/product/telrirel-partition-manager/restore-system-backup-pe.jpg?w=1201&h=697", LanguageKey = "zh-TW", Site = "telriRel" },
+                new ImageUrlInfo() { Key = "NormalStartSecondImage", Url = "pack://application:,,,/WindowsPartitionManager;component/Themes/Images/BackupGuide/NormalStart_Second.png", LanguageKey = "zh-TW", Site = "telriRel" },
                 new ImageUrlInfo() { Key = "NormalStartThirdImage", Url = "https://www.product-guides.example/tw/images/product/telrirel-partition-manager/restore-system-backup.jpg?w=1202&h=701", LanguageKey = "zh-TW", Site = "telriRel" },
                 new ImageUrlInfo() { Key = "NormalStartFourthImage", Url = "https://www.product-guides.example/tw/images/product/telrirel-partition-manager/restart-to-restore.jpg?w=1201&h=699", LanguageKey = "zh-TW", Site = "telriRel" },
 
@@ -183,7 +183,7 @@ namespace WindowsPartitionManager.Dialogs
                 new ImageUrlInfo() { Key = "BlueScreen_FourthImage", Url = "https://www.product-guides.example/ru/images/guide/partition-manager-guide/product/restore-system-backup-pe.png?w=1198&h=698", LanguageKey = "ru-RU", Site = "telriRel" },
                 new ImageUrlInfo() { Key = "NormalStartFirstImage", Url = "https://www.product-guides.example/ru/images/guide/partition-manager-guide/product/restore-from-system-backup.png?w=1196&h=694", LanguageKey = "ru-RU", Site = "telriRel" },
                 new ImageUrlInfo() { Key = "NormalStartSecondImage", Url = "https://www.product-guides.example/ru/images/guide/partition-manager-guide/product/select-target-disk-to-restore.png?w=1194&h=697", LanguageKey = "ru-RU", Site = "telriRel" },
-                new ImageUrlInfo() { Key = "NormalStartThirdImage", Url = "https://www.product-guides.example/ru/images/guide/partition-manager-guide/product/restore-system-backup-pe.png?w=1198&h=698", LanguageKey = "ru-RU", Site = "telriRel" },
+                new ImageUrlInfo() { Key = "NormalStartThirdImage", Url = "pack://application:,,,/WindowsPartitionManager;component/Themes/Images/BackupGuide/NormalStart_Third.png", LanguageKey = "ru-RU", Site = "telriRel" },
                 new ImageUrlInfo() { Key = "NormalStartFourthImage", Url = "https://www.product-guides.example/ru/images/guide/partition-manager-guide/product/restart-to-restore.png?w=1196&h=699", LanguageKey = "ru-RU", Site = "telriRel" },
 
                 new ImageUrlInfo() { Key = "BlueScreen_FirstImage", Url = "https://www.partition-help.example/images/4easypartition/toolkit-create-winpe.jpg?w=1200&h=700", LanguageKey = "ru-RU", Site = "GaltaVia" },

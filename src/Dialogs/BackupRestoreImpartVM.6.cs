@@ -341,12 +341,13 @@ namespace WindowsPartitionManager.Dialogs
                     }
                 }
 
-                // The match is by substring. Every root whose path contains the item's path, for
-                // example a root at "C:\Data\Docs" when "C:\Data" changes, takes the item's check
-                // state.
+                // The match is by whole path segments. Every root whose path equals or lies under
+                // the item's path, for example a root at "C:\Data\Docs" when "C:\Data" changes,
+                // takes the item's check state.
                 foreach (var fileManagerItem in FilePreviewRootItems.Where(s => !string.IsNullOrEmpty(s.FullPath)))
                 {
-                    if (fileManagerItem.FullPath.Contains(item.FullPath))
+                    if (string.Equals(fileManagerItem.FullPath, item.FullPath, StringComparison.Ordinal) ||
+                        fileManagerItem.FullPath.StartsWith(item.FullPath.TrimEnd('\\') + "\\", StringComparison.Ordinal))
                     {
                         fileManagerItem.IsChecked = item.IsChecked;
                     }

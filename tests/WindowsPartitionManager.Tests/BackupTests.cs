@@ -348,6 +348,22 @@ namespace WindowsPartitionManager.Tests
             }
         }
 
+        /// <summary>
+        /// Ticking a folder ticks the chosen roots that lie in it, and not a root whose name only
+        /// begins the same.
+        /// </summary>
+        [Fact]
+        public void FileRestore_TickingAFolder_TicksTheRootsInsideIt()
+        {
+            var vm = RestoreDialog();
+            var data = new FileManagerItem { FullPath = "D:\\Data", IsChecked = true };
+            vm.FilePreviewRootItems = new ObservableCollection<FileManagerItem> { data, new FileManagerItem { FullPath = "D:\\Data\\Docs" }, new FileManagerItem { FullPath = "D:\\Data2" } };
+
+            Step(vm, "OnCheckChangeCommand", data);
+
+            Assert.Equal(new bool?[] { true, true, null }, vm.FilePreviewRootItems.Select(r => r.IsChecked));
+        }
+
         #endregion
 
         #region restore files: the failed-file log, and the backup logs

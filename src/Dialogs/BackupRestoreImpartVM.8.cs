@@ -333,7 +333,7 @@ namespace WindowsPartitionManager.Dialogs
         {
             try
             {
-                CompressHepler.DeCompress(Environment.CurrentDirectory + "\\tempRestore\\" + _peZipName, Path.Combine(Environment.CurrentDirectory, _peDownloadSavePaht));
+                CompressHepler.DeCompress(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\tempRestore\\" + _peZipName, Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), _peDownloadSavePaht));
                 var backDocument = BackupTaskManager.Instance.GetBackupSuccessDocument(SelectBackupValue);
                 var diskInfo = DiskPartInfoItemCollection
                     .FirstOrDefault(d => d.Is_system_disk);
@@ -357,7 +357,7 @@ namespace WindowsPartitionManager.Dialogs
                     partType = SysDisk.Dpt_type;
                 }
                 SerializableHelper.ObjToJsonAndWriteJsonFile(assemblyHash, "RestorePEGuidInfo", sys_letter + "\\");
-                if (!CompressHepler.CopyDir(System.IO.Path.Combine(Environment.CurrentDirectory,
+                if (!CompressHepler.CopyDir(System.IO.Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location),
                         _peDownloadSavePaht + "\\PartitionManagerRestorePE"),
                         Environment.GetEnvironmentVariable("systemdrive") + "\\PartitionManagerRestorePE"))
                 {
@@ -365,7 +365,7 @@ namespace WindowsPartitionManager.Dialogs
                     return;
                 }
                 File.SetAttributes(Environment.GetEnvironmentVariable("systemdrive") + "\\PartitionManagerRestorePE", FileAttributes.Hidden);
-                DirectoryInfo di = new DirectoryInfo(System.IO.Path.Combine(Environment.CurrentDirectory,_peDownloadSavePaht + "\\PartitionManagerRestorePE"));
+                DirectoryInfo di = new DirectoryInfo(System.IO.Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location),_peDownloadSavePaht + "\\PartitionManagerRestorePE"));
                 if (di.Exists)
                     di.Delete(true);
                 RestoreProgressValue = 0.99;

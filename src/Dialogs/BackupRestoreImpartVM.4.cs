@@ -387,17 +387,8 @@ namespace WindowsPartitionManager.Dialogs
                 // System and dynamic disks are never matched here.
                 foreach (var newDiskItem in NamedPipeClient.Instance.DiskInfos.Where(a => a.Is_system_disk == false && a.Is_dynamic == false).ToList())
                 {
-                    var newDiskMd5 = MD5Helper.CountDiskChkMD5String(
-                           (ulong)newDiskItem.Sector_size,
-                           (ulong)newDiskItem.Total_size,
-                           newDiskItem.Dpt_type,
-                           newDiskItem.Name, newDiskItem.Vendor_name,
-                           newDiskItem.Serial_number,
-                           newDiskItem.Product_name,
-                           newDiskItem.Uuid
-                           );
-                    var restoreDiskInfo = senddata.Disk_infos.FirstOrDefault(e => e.Disk_md5 == newDiskMd5);
-                    // Re-initialized disks need no delete list. Disks whose MD5 matches no current
+                    var restoreDiskInfo = senddata.Disk_infos.FirstOrDefault(e => e.Target_disk_path == newDiskItem.Device_id);
+                    // Re-initialized disks need no delete list. Entries whose target is no current
                     // disk keep their previous offsets.
                     if (restoreDiskInfo != null && restoreDiskInfo.Init_disk_type == InitDiskTableState.NONE)
                     {

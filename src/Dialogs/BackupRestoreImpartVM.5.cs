@@ -318,13 +318,9 @@ namespace WindowsPartitionManager.Dialogs
                                                                                        a.Device_id);
                 if (checkdisk != null)
                 {
-                    // The hash covers sector size, total size, table type, name, vendor, serial,
-                    // product and uuid. If any of these changed since the first start, no saved
-                    // entry matches and the request is resent unchanged.
-                    var newDiskMd5 = MD5Helper.CountDiskChkMD5String((ulong) checkdisk.Sector_size, (ulong) checkdisk.Total_size,
-                        checkdisk.Dpt_type, checkdisk.Name, checkdisk.Vendor_name, checkdisk.Serial_number,
-                        checkdisk.Product_name, checkdisk.Uuid);
-                    var restoredisk = senddata.Disk_infos.FirstOrDefault(e => e.Disk_md5 == newDiskMd5);
+                    // The saved entry is found by the disk's device path. If none matches, the
+                    // request is resent unchanged.
+                    var restoredisk = senddata.Disk_infos.FirstOrDefault(e => e.Target_disk_path == checkdisk.Device_id);
                     //更换了盘符名称等数据导致的重新进行，磁盘MD5的数据发生了变更--分区表类型不发生改变的，此时需要注意——上层已经验证了匹配分区表的MD5
                     //需要重新构件要删除的分区表数据
                     if (restoredisk != null && restoredisk.Init_disk_type == InitDiskTableState.NONE)

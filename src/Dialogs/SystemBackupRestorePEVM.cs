@@ -182,18 +182,10 @@ namespace WindowsPartitionManager.Dialogs
                 DiskInfo targetDisk = NamedPipeClient.Instance.DiskInfos.FirstOrDefault(a => !a.Is_dynamic && targetDiskPartData.Device_id == a.Device_id);
                 if (targetDisk != null)
                 {
-                    var newDiskMd5 = MD5Helper.CountDiskChkMD5String((ulong)targetDisk.Sector_size,
-                        (ulong)targetDisk.Total_size,
-                        targetDisk.Dpt_type,
-                        targetDisk.Name,
-                        targetDisk.Vendor_name,
-                        targetDisk.Serial_number,
-                        targetDisk.Product_name,
-                        targetDisk.Uuid);
-                    // The plan entry is found by a hash over the refreshed disk's geometry and
-                    // identity fields. If nothing matches, or the table is being re-initialised,
-                    // the earlier delete list is sent unchanged.
-                    RestoreDiskInfo restoreDiskInfo = senddata.Disk_infos.FirstOrDefault(e => e.Disk_md5 == newDiskMd5);
+                    // The plan entry is found by the refreshed disk's device path. If nothing
+                    // matches, or the table is being re-initialised, the earlier delete list is
+                    // sent unchanged.
+                    RestoreDiskInfo restoreDiskInfo = senddata.Disk_infos.FirstOrDefault(e => e.Target_disk_path == targetDisk.Device_id);
                     if (restoreDiskInfo != null && restoreDiskInfo.Init_disk_type == InitDiskTableState.NONE)
                     {
                         List<long> reListDiskset = new List<long>();
@@ -580,8 +572,8 @@ namespace WindowsPartitionManager.Dialogs
                             else
                             {
                                 RestoreErrorCode = info.Error_code;
-                                var failInfoDocument = JsonConvert.DeserializeObject<DiskBackUpPipeFailReceiveInfo>(info.Data, new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore });
                                 PEProcessViewType = PEBackupRestoreProcessViewType.BackupRestoreFailed;
+                                var failInfoDocument = JsonConvert.DeserializeObject<DiskBackUpPipeFailReceiveInfo>(info.Data, new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore });
                             }
                         }
                     }

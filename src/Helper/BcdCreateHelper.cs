@@ -453,7 +453,7 @@ namespace WindowsPartitionManager.Helper
             string scope = @"root\CIMV2\Security\MicrosoftVolumeEncryption";
             // This is the WMI namespace for BitLocker volumes. Queries against it need
             // administrator rights.
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, $"SELECT * FROM Win32_EncryptableVolume Where DeviceID={deviceid}");
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, $"SELECT * FROM Win32_EncryptableVolume Where DeviceID='{deviceid.Replace("\\", "\\\\").Replace("'", "\\'")}'");
             var managementObjectCollection = searcher.Get();
             foreach (ManagementObject managementObject in managementObjectCollection)
             {
@@ -534,7 +534,7 @@ namespace WindowsPartitionManager.Helper
         public static bool RemoveLockStatusFromWmi(string driveLetter, double currProgress, out double decryptProgress)
         {
             string scope = @"root\CIMV2\Security\MicrosoftVolumeEncryption";
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, $"SELECT * FROM Win32_EncryptableVolume Where DeviceID={driveLetter}");
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, $"SELECT * FROM Win32_EncryptableVolume Where DriveLetter='{driveLetter.Replace("\\", "\\\\").Replace("'", "\\'")}'");
             var managementObjectCollection = searcher.Get();
             foreach (ManagementObject managementObject in managementObjectCollection)
             {

@@ -188,7 +188,7 @@ namespace WindowsPartitionManager.Helper
             _convertParts.Add(new PrimaryConvertLogicalMsg()
             {
                 Disk_id = targetDisk.Device_id,
-                Last_part_info = targetDisk.Partitions[i - 1].DeepCopy(),
+                Last_part_info = i > 0 ? targetDisk.Partitions[i - 1].DeepCopy() : null,
                 Target_part_info = partTargetOld,  //备份原始信息                 
                 Target_part_info_new = part,
             });

@@ -395,15 +395,16 @@ namespace WindowsPartitionManager.Helper
                     finally
                     {
                         Messenger.Default.Send(false, MsgType.BackGray);
+                        NamedPipeClient.Instance.IsExcuting = isExcuting;
                     }
                 });
             }
             catch
             {
+                // The queued callback puts the busy flag back when the dialog closes; if queuing
+                // fails, it is put back here.
+                NamedPipeClient.Instance.IsExcuting = isExcuting;
             }
-            // This runs right after the callback is queued, not when the dialog closes. The busy
-            // flag is put back at that point.
-            NamedPipeClient.Instance.IsExcuting = isExcuting;
         }
 
         /// <summary>
@@ -428,13 +429,14 @@ namespace WindowsPartitionManager.Helper
                     finally
                     {
                         Messenger.Default.Send(false, MsgType.BackGray);
+                        NamedPipeClient.Instance.IsExcuting = isExcuting;
                     }
                 });
             }
             catch
             {
+                NamedPipeClient.Instance.IsExcuting = isExcuting;
             }
-            NamedPipeClient.Instance.IsExcuting = isExcuting;
         }
 
         /// <summary>
@@ -459,13 +461,14 @@ namespace WindowsPartitionManager.Helper
                     finally
                     {
                         Messenger.Default.Send(false, MsgType.BackGray);
+                        NamedPipeClient.Instance.IsExcuting = isExcuting;
                     }
                 });
             }
             catch
             {
+                NamedPipeClient.Instance.IsExcuting = isExcuting;
             }
-            NamedPipeClient.Instance.IsExcuting = isExcuting;
         }
 
         /// <summary>
@@ -491,17 +494,15 @@ namespace WindowsPartitionManager.Helper
                     finally
                     {
                         Messenger.Default.Send(false, MsgType.BackGray);
-                        // Forces the flag to false when the dialog closes, whatever value was
-                        // saved. Whichever of this line and the restore below runs last decides
-                        // the final value.
-                        NamedPipeClient.Instance.IsExcuting = false;
+                        // Puts back the caller's saved flag when the dialog closes.
+                        NamedPipeClient.Instance.IsExcuting = isExcuting;
                     }
                 });
             }
             catch
             {
+                NamedPipeClient.Instance.IsExcuting = isExcuting;
             }
-            NamedPipeClient.Instance.IsExcuting = isExcuting;
         }
 
         /// <summary>
@@ -527,13 +528,14 @@ namespace WindowsPartitionManager.Helper
                     finally
                     { 
                         Messenger.Default.Send(false, MsgType.BackGray);
+                        NamedPipeClient.Instance.IsExcuting = isExcuting;
                     }
                 });
             }
             catch
             {
+                NamedPipeClient.Instance.IsExcuting = isExcuting;
             }
-            NamedPipeClient.Instance.IsExcuting = isExcuting;
         }
 
         /// <summary>
@@ -567,13 +569,14 @@ namespace WindowsPartitionManager.Helper
                         {
                             Messenger.Default.Send(false, MsgType.BackGray);
                         }
+                        NamedPipeClient.Instance.IsExcuting = isExcuting;
                     }
                 });
             }
             catch
             {
+                NamedPipeClient.Instance.IsExcuting = isExcuting;
             }
-            NamedPipeClient.Instance.IsExcuting = isExcuting;
         }
 
         /// <summary>

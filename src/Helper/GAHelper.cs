@@ -251,7 +251,7 @@ namespace WindowsPartitionManager.Helper {
                     = string.Format(
                         "&cd1={0}&cd2={1}&cd3={2}&cd4={3}&cd5={4}&cd6={5}&cd7={6}&cd8={7}&cd9={8}&cd10={9}",
                         cd1Version, cd2Software, cd3Trademark, cd4Channel, cd5Language,
-                        cd6SystemAndBits, cd7Registeration, cd8Null, cd10Pid, cd9Version);
+                        cd6SystemAndBits, cd7Registeration, cd8Null, cd9Version, cd10Pid);
 
                 if (!isAsync) {
                     // Unlike the static senders, these go out with an empty mail value.

@@ -118,6 +118,10 @@ namespace WindowsPartitionManager.Helper
             // Searches the success documents of all tasks; the task type is then looked up through
             // the document's own task guid.
             var successdoc = BackupTaskManager.Instance.BackupTasks.SelectMany(e => e.BackupSuccessDocuments).FirstOrDefault(a => a.Backup_Guid == docFile_Guid);
+            if (successdoc == null)
+            {
+                return;
+            }
             long size = 0;
             if (!string.IsNullOrEmpty(successdoc.BackupFile_Path) && File.Exists(successdoc.BackupFile_Path))
             {

@@ -385,7 +385,7 @@ namespace WindowsPartitionManager.Helper
             if (DicNativeCommands?.Any() == true)
             {
                 nativeBuilder.AppendLine("[Commands]");
-                var ncs = DicNativeCommands.SelectMany(s => s.Value);
+                var ncs = DicNativeCommands.OrderBy(s => s.Key).SelectMany(s => s.Value);
 
                 // The count is taken from the same flattened sequence the loop writes, so it
                 // always matches the number of command lines.

@@ -428,6 +428,7 @@ public static class PEDeviceManager
                         errorCode = BurnErrorCode.Formatfail;
                         return ex4.ErrorCode;
                     }
+                    break;
                 }
             }
             if (!flag)
@@ -463,7 +464,7 @@ public static class PEDeviceManager
                 return 0;
             }
 
-            int result = BurnBootableCD(uniqueRecorderId, tempDir, "boot.bif", (int)eMediaType, speed);
+            int result = BurnBootableCD(uniqueRecorderId, workDir, "boot.bif", (int)eMediaType, speed);
             if (result != 0)
             {
                 return result;

@@ -323,12 +323,8 @@ namespace WindowsPartitionManager.Managers
         {
             try
             {
-                // The old file is removed before the new one is written. If the write then fails,
-                // no history file exists until the next successful save.
-                if (File.Exists(_logDocumentPath))
-                {
-                    File.Delete(_logDocumentPath);
-                }
+                // The new content is written to a temporary file first and only then takes the
+                // place of the old file, so a failed write leaves the previous history in place.
                 string directoryName = Path.GetDirectoryName(_logDocumentPath);
                 // CreateDirectory makes the Configures folder on first save and does nothing when
                 // it already exists.
@@ -339,7 +335,13 @@ namespace WindowsPartitionManager.Managers
                 // Serialises a snapshot list of the collection, as indented JSON so the file stays
                 // readable by hand.
                 string value = JsonConvert.SerializeObject(BackupLogs.ToList(), Formatting.Indented);
-                File.WriteAllText(_logDocumentPath, value);
+                string tempPath = _logDocumentPath + ".tmp";
+                File.WriteAllText(tempPath, value);
+                if (File.Exists(_logDocumentPath))
+                {
+                    File.Delete(_logDocumentPath);
+                }
+                File.Move(tempPath, _logDocumentPath);
             }
             catch (Exception ex)
             {

@@ -817,13 +817,9 @@ namespace WindowsPartitionManager.Managers
         {
             try
             {
-                // The old file is deleted first and then rewritten from scratch. Every exception
-                // is only logged.
-                if (File.Exists(ConfigurePath))
-                {
-                    File.Delete(ConfigurePath);
-                }
-
+                // The new content is written to a temporary file first and only then takes the
+                // place of the old file, so a failed write leaves the saved tasks in place. Every
+                // exception is only logged.
                 string directoryPath = Path.GetDirectoryName(ConfigurePath);
                 if (!File.Exists(directoryPath))
                 {
@@ -836,7 +832,13 @@ namespace WindowsPartitionManager.Managers
                 && e.TaskExecute_CurrentState != BackupTaskExecuteState.Backingup).ToList();
 
                 string jsonString = JsonConvert.SerializeObject(taskData, Newtonsoft.Json.Formatting.Indented);
-                File.WriteAllText(ConfigurePath, jsonString);
+                string tempPath = ConfigurePath + ".tmp";
+                File.WriteAllText(tempPath, jsonString);
+                if (File.Exists(ConfigurePath))
+                {
+                    File.Delete(ConfigurePath);
+                }
+                File.Move(tempPath, ConfigurePath);
             }
             catch (Exception e)
             {

@@ -224,7 +224,7 @@ namespace WindowsPartitionManager.Managers
                     }
                 }
 
-                if (_queue.IsEmpty && IsExcuteFinish)
+                if (IsExcuteFinish && _queue.IsEmpty)
                 {
                     LoggerHelper.Log.Info("Excute Commit");
                     try

@@ -237,8 +237,8 @@ namespace WindowsPartitionManager.Models
             }
         }
         /// <summary>
-        /// IsMainPartition defaults to true, and Copy does not carry it over. A copy of a volume
-        /// marked false comes back as true.
+        /// IsMainPartition defaults to true, and Copy carries it over. A copy of a volume
+        /// marked false stays false.
         /// </summary>
         private bool _isMainPartition = true;
         [IgnoreDataMember]
@@ -291,6 +291,7 @@ namespace WindowsPartitionManager.Models
                 Is_set_vmemory = this.Is_set_vmemory,
                 Is_system_partition = this.Is_system_partition,
                 Is_used_disk_id = this.Is_used_disk_id,
+                IsMainPartition = this.IsMainPartition,
                 Name = this.Name,
                 Partition_type = this.Partition_type,
                 Total_size = this.Total_size,

@@ -408,7 +408,7 @@ namespace WindowsPartitionManager.ViewModels
                 string sendBsnInfoStr = SerializableHelper.SerializeJsonCaseName(previewPath);
                 // Set before the request is sent. While it is true, ImpartBackupFile returns at
                 // once, so a second import cannot start another preview. It is cleared by an error
-                // reply, by a Disk, Files or System reply, by an exception in BackupTypeMessage,
+                // reply, by a None, Disk, Files or System reply, by an exception in BackupTypeMessage,
                 // and in CancelCurrOperate.
                 _isBackupTypeParsing = true;
 
@@ -696,6 +696,9 @@ namespace WindowsPartitionManager.ViewModels
                         switch (receiveInfo.Backup_type)
                         {
                             case BackupType.None:
+                                Messenger.Default.Unregister<BaseLibCommunicationInfo<string>>(this, ModuleIdType.BackUpAndRestore);
+                                Messenger.Default.Send(MsgType.ShowBackupISnotThisAppBackupDialog, MsgType.ShowBackupISnotThisAppBackupDialog);
+                                _isBackupTypeParsing = false;
                                 break;
                             case BackupType.Disk:
                                 //发送消息给备份主界面弹框

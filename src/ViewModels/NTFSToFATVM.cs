@@ -395,7 +395,7 @@ namespace WindowsPartitionManager.ViewModels
             // the name is neither on disk nor already used.
             string newFileName = count > 0 ? $"{Path.GetFileNameWithoutExtension(targetFileName)}({count}){Path.GetExtension(targetFileName)}" : targetFileName;
             string path = Path.Combine(targetDirectPath, newFileName);
-            if (File.Exists(path) || sourceExistNames.Contains(newFileName))
+            if (File.Exists(path) || sourceExistNames.Contains(newFileName, StringComparer.OrdinalIgnoreCase))
             {
                 count++;
                 return GetReName(targetFileName, targetDirectPath, sourceExistNames, count);
@@ -447,6 +447,13 @@ namespace WindowsPartitionManager.ViewModels
                     _timerGetTime.Stop();
                     // The failure dialog lists each file name from the reply, numbered from 1.
                     DialogHelper.ShowDialog($"{LanguageHelper.GetString("part_ntfstofat_savefailed")}:{FormatListWithNumbers(t.Result.Data)}", LanguageHelper.GetString("Btn_OK"));
+                    return;
+                }
+                else
+                {
+                    IsMoving = false;
+                    _timerGetTime.Stop();
+                    DialogHelper.ShowDialog(LanguageHelper.GetString("partition_task_error_1477"), LanguageHelper.GetString("Btn_OK"));
                     return;
                 }
                 IsMovingSuccess = true;

@@ -475,7 +475,8 @@ namespace WindowsPartitionManager.Tests
             var page = Load(disk);
             var vm = Dialog(page, On(page, disk, 0), PartitionOperationType.NTFSToFAT32, t => new NTFSToFATVM(t));
 
-            // "Save as" gives each file too large for FAT32 a free name in the chosen folder.
+            // "Save as" gives each file too large for FAT32 a free name in the chosen folder, where
+            // names differing only in case are the same.
             string folder = Path.Combine(Path.GetTempPath(), "pm-tests-" + Guid.NewGuid());
             Directory.CreateDirectory(folder);
             try
@@ -486,11 +487,12 @@ namespace WindowsPartitionManager.Tests
                     new NTFSLargeFileInfo { Source_path = "D:/a/movie.mkv", Size = 5 * GiB },
                     new NTFSLargeFileInfo { Source_path = "D:/b/movie.mkv", Size = 6 * GiB },
                     new NTFSLargeFileInfo { Source_path = "D:/b/film.iso", Size = 7 * GiB },
+                    new NTFSLargeFileInfo { Source_path = "D:/c/FILM.iso", Size = 8 * GiB },
                 };
                 typeof(NTFSToFATVM).GetMethod("CheckAndRenameFiles", BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(vm, new object[] { files, folder });
 
-                Assert.Equal(new[] { "movie(1).mkv", "movie(2).mkv", "film.iso" }, files.Select(f => Path.GetFileName(f.Target_path)));
+                Assert.Equal(new[] { "movie(1).mkv", "movie(2).mkv", "film.iso", "FILM(1).iso" }, files.Select(f => Path.GetFileName(f.Target_path)));
                 Assert.All(files, f => Assert.Equal(folder, Path.GetDirectoryName(f.Target_path)));
             }
             finally

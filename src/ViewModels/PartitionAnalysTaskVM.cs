@@ -330,11 +330,11 @@ namespace WindowsPartitionManager.ViewModels
                         SelectPartition = diskInfoCollection?.FirstOrDefault(s => s.Is_system_disk)?.Partitions?.FirstOrDefault(s => s.Is_system_partition);
                     }
 
-                    SelectPartition.IsSelected = true;
-                    ShowSmartInfo = ConverterSmartInfo(SmartInfoHelper.Instance.SmartInfos?.FirstOrDefault(s => s.Index == SelectDisk.Index));
+                    if (SelectPartition != null) SelectPartition.IsSelected = true;
+                    ShowSmartInfo = ConverterSmartInfo(SmartInfoHelper.Instance.SmartInfos?.FirstOrDefault(s => s.Index == SelectDisk?.Index));
                     // Mount points of "*:" are skipped and colons are removed, so "C:" and "D:"
                     // become "C,D".
-                    ShowSmartInfo.DriveLetter = string.Join(",", SelectDisk?.Partitions?.Where(s => s.Mount_point != "*:").Select(p => p.Mount_point.Replace(":", ""))); 
+                    ShowSmartInfo.DriveLetter = string.Join(",", SelectDisk?.Partitions?.Where(s => s.Mount_point != "*:").Select(p => p.Mount_point.Replace(":", "")) ?? Enumerable.Empty<string>()); 
                 }
             }
             // This also runs with no selection, in which case the map stays empty.
@@ -478,10 +478,10 @@ namespace WindowsPartitionManager.ViewModels
                 // The new disk is marked before the previous one is cleared. While SelectDisk
                 // still refers to the old disk, clearing it does not affect the new one.
                 disk.IsSelected = true;
-                SelectDisk.IsSelected = false;
+                if (SelectDisk != null && SelectDisk != disk) SelectDisk.IsSelected = false;
                 SelectDisk = disk;
-                // The first partition with a supported file system is chosen.
-                SelectPartition = disk?.Partitions?.FirstOrDefault(s => s.System_type == FileSystemType.NTFS || s.System_type == FileSystemType.FAT32 || s.System_type == FileSystemType.exFAT); 
+                // The first enabled partition with a supported file system is chosen.
+                SelectPartition = disk?.Partitions?.FirstOrDefault(s => (s.System_type == FileSystemType.NTFS || s.System_type == FileSystemType.FAT32 || s.System_type == FileSystemType.exFAT) && s.IsEnabled); 
                 if (SelectPartition == null)
                 {
 
@@ -503,7 +503,7 @@ namespace WindowsPartitionManager.ViewModels
                 // old partition's flag is cleared.
                 PartAnalysInit(partition);
                 partition.IsSelected = true;
-                SelectPartition.IsSelected = false;
+                if (SelectPartition != null && SelectPartition != partition) SelectPartition.IsSelected = false;
                 SelectPartition = partition;
                 // Closes the popup once a partition has been picked.
                 IsOpen = false;

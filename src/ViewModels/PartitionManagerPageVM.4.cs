@@ -78,7 +78,7 @@ namespace WindowsPartitionManager.ViewModels
                                                  oldpart.Block_size;
                                 part.Disk_offset = oldpart.Disk_offset + (long)tempOffset;
                                 part.Total_size = Math.Floor((double)part.Total_size / Consts.SizeInMiB) * Consts.SizeInMiB;
-                                if (task.Target.Disk_offset + task.Target.Total_size > oldpart.Disk_offset + oldpart.Total_size)
+                                if (part.Disk_offset + part.Total_size > oldpart.Disk_offset + oldpart.Total_size)
                                 {
                                     part.Total_size -= Consts.SizeInMiB;
                                 }

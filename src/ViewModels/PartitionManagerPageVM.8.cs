@@ -256,8 +256,8 @@ namespace WindowsPartitionManager.ViewModels
         }
 
         /// <summary>
-        /// Posts the newest log line to TotalMsg every 2 seconds, then reschedules the timer by
-        /// source size.
+        /// Posts the newest log line to TotalMsg every 2 seconds, then stops the timer after a
+        /// time set by source size.
         /// </summary>
         private void TimingStartTimer(TaskInfo task)
         {
@@ -280,7 +280,12 @@ namespace WindowsPartitionManager.ViewModels
                 ts = new TimeSpan(2, 0, 0);
             }
 
-            datetime.Change(ts, Timeout.InfiniteTimeSpan);
+            System.Threading.Timer stopTimer = null;
+            stopTimer = new System.Threading.Timer((obj) =>
+            {
+                datetime.Dispose();
+                stopTimer.Dispose();
+            }, null, ts, Timeout.InfiniteTimeSpan);
         }
     }
 }

@@ -50,6 +50,7 @@ namespace WindowsPartitionManager.ViewModels
             if (NewTask.NewTarget.Total_size < 10485760)
             {
                 NewTask.NewTarget.Total_size = 10485760;
+                NewTask.Target.Total_size = NewTask.Source.Total_size - NewTask.NewTarget.Total_size;
             }
             NewTask.NewTarget.Disk_offset = NewTask.Source.Disk_offset + (long)(NewTask.Source.Total_size - NewTask.NewTarget.Total_size);
             NewTask.NewTarget.Free_size = NewTask.NewTarget.Total_size - NewTask.NewTarget.Used_size;

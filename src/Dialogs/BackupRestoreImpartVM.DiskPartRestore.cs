@@ -224,14 +224,14 @@ namespace WindowsPartitionManager.Dialogs
                         // size (first checked partition at index 0, none checked, or a zero-size
                         // predecessor), a previous start below 1048576 puts this partition at
                         // 1048576. Otherwise the running offset is kept.
-                        Enablestartpart = EnabledBeforestartpart - 1048576 < 0 ? 1048576 : Enablestartpart;
-                    }else if(EnabledBeforestartpart + EnabledBeforesize + 1048576 > Enablestartpart)
+                        Enablestartpart = EnabledBeforestartpart - Constants.MB < 0 ? Constants.MB : Enablestartpart;
+                    }else if(EnabledBeforestartpart + EnabledBeforesize + Constants.MB > Enablestartpart)
                     {
                         // If the previous partition's end plus a 1 MiB gap passes the running
                         // offset, the partition is pushed there. For example, a previous start of
                         // 1048576 and size 104857600 give 1048576 + 104857600 + 1048576 =
                         // 106954752.
-                        Enablestartpart =(long)(EnabledBeforestartpart + EnabledBeforesize + 1048576);
+                        Enablestartpart =(long)(EnabledBeforestartpart + EnabledBeforesize + Constants.MB);
                     }
                 }
 

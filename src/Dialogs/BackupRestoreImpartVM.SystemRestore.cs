@@ -165,7 +165,7 @@ namespace WindowsPartitionManager.Dialogs
             _logger.Info($"Init disk type:{diskinfo.Init_disk_type}");
             // Partitions are packed back to back from 1 MiB (1024 * 1024). Example: sizes
             // 524288000 and 1073741824 give offsets 1048576 and 525336576.
-            long diskOffset = 1048576; //当前未格式化为GPT盘是没有记录头的1M-之前的盘也需要有1M的数据偏移才可以，否则执行出错
+            long diskOffset = Constants.MB; //当前未格式化为GPT盘是没有记录头的1M-之前的盘也需要有1M的数据偏移才可以，否则执行出错
             long currOffSet = 0, beforelogicsize = 0;
             var sourcePartitionManagerItems = sourceDiskPartData.PartitionManagerItems.ToList();
             // MBR partitions are placed in on-disk order because each computed offset depends on
@@ -240,11 +240,11 @@ namespace WindowsPartitionManager.Dialogs
                 if (part.Target_part_type == TargetPartType.LogicalPart)
                 {
                     if (beforelogicsize == 0)
-                        diskOffset = currOffSet - 1048576 < 0 ? 1048576 : diskOffset;
+                        diskOffset = currOffSet - Constants.MB < 0 ? Constants.MB : diskOffset;
                     else
                     {
-                        if ((currOffSet + beforelogicsize + 1048576) > diskOffset)
-                            diskOffset = (long) (currOffSet + beforelogicsize + 1048576);
+                        if ((currOffSet + beforelogicsize + Constants.MB) > diskOffset)
+                            diskOffset = (long) (currOffSet + beforelogicsize + Constants.MB);
                     }
                 }
 

@@ -254,8 +254,8 @@ namespace WindowsPartitionManager.Helper
                     {
                         // Leading unallocated space is moved 1 MiB forward and shrunk by the same
                         // amount. Offset 0 and 10 MiB become offset 1 MiB and 9 MiB.
-                        firstPartition.Disk_offset += 1048576;
-                        firstPartition.Actual_size -= 1048576;
+                        firstPartition.Disk_offset += Constants.MB;
+                        firstPartition.Actual_size -= Constants.MB;
                     }
 
                     PartitionInfo lastPartition = disk.Partitions.LastOrDefault();
@@ -264,7 +264,7 @@ namespace WindowsPartitionManager.Helper
                     {
                         // Trailing unallocated space loses 3 MiB. This runs before the 8 MiB
                         // filter below, so a 10 MiB trailing gap becomes 7 MiB and is dropped.
-                        lastPartition.Actual_size -= 1048576 * 3;
+                        lastPartition.Actual_size -= Constants.MB * 3;
                     }
 
                     disk.NativeDiskIndex = NativeHelper.DiskIndex;

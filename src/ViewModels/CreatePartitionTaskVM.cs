@@ -49,7 +49,7 @@ namespace WindowsPartitionManager.ViewModels
             // Gaps under 1 MiB get no entry. On MBR the minimum is 3 MiB because 1 MiB is cut from
             // each end. For example, a 3 MiB front gap becomes a 1 MiB entry starting 1 MiB after
             // the source offset.
-            if (NewTask.Target.FrontSize >= 1048576)
+            if (NewTask.Target.FrontSize >= Constants.MB)
             {
                 if (NewTask.SourceDisk.Dpt_type != PartitionTableType.MBR || NewTask.Target.FrontSize >= 3145728)
                 {
@@ -67,7 +67,7 @@ namespace WindowsPartitionManager.ViewModels
                     NewTask.TargetDisk.Partitions.Insert(index, p);
                 }
             }
-            if (NewTask.Target.BackSize >= 1048576)
+            if (NewTask.Target.BackSize >= Constants.MB)
             {
                 if (NewTask.SourceDisk.Dpt_type != PartitionTableType.MBR || NewTask.Target.BackSize >= 3145728)
                 {

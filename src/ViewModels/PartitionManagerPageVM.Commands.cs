@@ -119,11 +119,11 @@ namespace WindowsPartitionManager.ViewModels
                     {
                         // On MBR disks each unallocated region gives up 1 MiB at each end. For
                         // example, 100 MiB at offset X becomes 98 MiB starting at X + 1 MiB.
-                        p.Disk_offset += 1048576;
-                        p.Total_size -= 1048576 * 2;
+                        p.Disk_offset += Constants.MB;
+                        p.Total_size -= Constants.MB * 2;
                         p.Free_size = p.Total_size;
                         // Regions left under 8 MiB after the trim are dropped from the layout.
-                        if (p.Total_size < 1048576 * 8)
+                        if (p.Total_size < Constants.MB * 8)
                         {
                             disk.Partitions.Remove(p);
                         }

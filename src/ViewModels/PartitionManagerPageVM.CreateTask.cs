@@ -148,8 +148,8 @@ namespace WindowsPartitionManager.ViewModels
                             // own start. 1048576 bytes is 1 MiB, so a target at offset 100 MiB
                             // with size 50 GiB becomes offset 101 MiB with size 50 GiB minus 1
                             // MiB, and its end stays where it was.
-                            newTask.Target.Disk_offset += 1048576;
-                            newTask.Target.Total_size -= 1048576;
+                            newTask.Target.Disk_offset += Constants.MB;
+                            newTask.Target.Total_size -= Constants.MB;
                             NativeHelper.BuildResizeMoveCommand(newTask, newTask.TargetDisk, newTask.Target);
                         }
                         if (index > 0)
@@ -170,20 +170,20 @@ namespace WindowsPartitionManager.ViewModels
                                     // target gives up its first 1 MiB instead.
                                     if ((preParitioon.System_type == FileSystemType.NTFS ||
                                          preParitioon.System_type == FileSystemType.FAT32) &&
-                                        preParitioon.Free_size > 1048576)
+                                        preParitioon.Free_size > Constants.MB)
                                     {
                                         // Shrinking the previous partition by 1 MiB frees the
                                         // space at its end, directly in front of the target, and
                                         // leaves the target's offset unchanged.
-                                        preParitioon.Total_size -= 1048576;
+                                        preParitioon.Total_size -= Constants.MB;
 
                                         NativeHelper.BuildResizeMoveCommand(newTask, newTask.TargetDisk,
                                             preParitioon);
                                     }
                                     else
                                     {
-                                        newTask.Target.Disk_offset += 1048576;
-                                        newTask.Target.Total_size -= 1048576;
+                                        newTask.Target.Disk_offset += Constants.MB;
+                                        newTask.Target.Total_size -= Constants.MB;
                                         NativeHelper.BuildResizeMoveCommand(newTask, newTask.TargetDisk, newTask.Target);
                                     }
                                 }

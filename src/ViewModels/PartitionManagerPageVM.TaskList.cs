@@ -63,7 +63,7 @@ namespace WindowsPartitionManager.ViewModels
             // becomes 197 MiB.
             if (index == task.TargetDisk.Partitions.Count - 1)
             {
-                task.Target.Total_size -= 3 * 1048576;//tmp add get correctly free space after
+                task.Target.Total_size -= 3 * Constants.MB;//tmp add get correctly free space after
             }
             //merge pre unallocated
             if (tmpPreUnall != null && tmpPreUnall.Partition_type == PartitionType.Unallocated)
@@ -111,8 +111,8 @@ namespace WindowsPartitionManager.ViewModels
             // merges, so the margins apply once to the whole block.
             if (task.SourceDisk.Dpt_type == PartitionTableType.MBR)//save MBR MSR size
             {
-                task.Target.Disk_offset += 1048576;
-                task.Target.Total_size -= 2 * 1048576;
+                task.Target.Disk_offset += Constants.MB;
+                task.Target.Total_size -= 2 * Constants.MB;
             }
             // Free_size was set before the merges and margins changed the size, so it is set again
             // from the final size.

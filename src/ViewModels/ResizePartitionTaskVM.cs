@@ -389,7 +389,7 @@ namespace WindowsPartitionManager.ViewModels
 					unlocate.Disk_offset = index > 0
 						? (long)(NewTask.TargetDisk.Partitions[index - 1].Disk_offset +
 						   NewTask.TargetDisk.Partitions[index - 1].Total_size)
-						: 1048576;
+						: Constants.MB;
 					// A neighbouring unallocated block is merged into the new one, which takes
 					// over its start and type, instead of leaving two free blocks side by side.
 					if (isFrontUnlocate)
@@ -602,7 +602,7 @@ namespace WindowsPartitionManager.ViewModels
 						if (frontPartition.Disk_offset + frontPartition.Total_size + 32 * 1024.0 > tempPar.Disk_offset)
 						{
 							tempPar.Disk_offset = tempPar.Disk_offset + 1024 * 1024;
-							tempPar.Total_size = tempPar.Total_size - 1048576.0;
+							tempPar.Total_size = tempPar.Total_size - Constants.MB;
 						}
 					}
 
@@ -611,7 +611,7 @@ namespace WindowsPartitionManager.ViewModels
 						nextPartition = NewTask.TargetDisk.Partitions[parIndex + 1];
 						if (tempPar.Disk_offset + tempPar.Total_size + 32 * 1024.0 > nextPartition.Disk_offset)
 						{
-							tempPar.Total_size = tempPar.Total_size - 1048576.0;
+							tempPar.Total_size = tempPar.Total_size - Constants.MB;
 						}
 					}
 					tempPar.Free_size = tempPar.Total_size;

@@ -22,8 +22,8 @@ namespace WindowsPartitionManager.ViewModels
             // The new part takes the source's free space minus 300 MiB, halved when the half is
             // still at least 10 MiB. For example, 10,314,572,800 free bytes give 10,000,000,000,
             // halved to 5,000,000,000.
-            NewTask.NewTarget.Total_size = task.Source.Free_size - 314572800;
-            if (NewTask.NewTarget.Total_size / 2.00 >= 10485760)
+            NewTask.NewTarget.Total_size = task.Source.Free_size - Constants.Size300M;
+            if (NewTask.NewTarget.Total_size / 2.00 >= Constants.Size10M)
             {
                 NewTask.NewTarget.Total_size = NewTask.NewTarget.Total_size / 2.00;
             }
@@ -47,9 +47,9 @@ namespace WindowsPartitionManager.ViewModels
                 return;
             }
             // After an adjustment the new part is kept at least 10 MiB.
-            if (NewTask.NewTarget.Total_size < 10485760)
+            if (NewTask.NewTarget.Total_size < Constants.Size10M)
             {
-                NewTask.NewTarget.Total_size = 10485760;
+                NewTask.NewTarget.Total_size = Constants.Size10M;
                 NewTask.Target.Total_size = NewTask.Source.Total_size - NewTask.NewTarget.Total_size;
             }
             NewTask.NewTarget.Disk_offset = NewTask.Source.Disk_offset + (long)(NewTask.Source.Total_size - NewTask.NewTarget.Total_size);

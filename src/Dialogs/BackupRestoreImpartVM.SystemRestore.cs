@@ -244,7 +244,7 @@ namespace WindowsPartitionManager.Dialogs
                     else
                     {
                         if ((currOffSet + beforelogicsize + Constants.MB) > diskOffset)
-                            diskOffset = (long) (currOffSet + beforelogicsize + Constants.MB);
+                            diskOffset = currOffSet + beforelogicsize + Constants.MB;
                     }
                 }
 

@@ -146,7 +146,6 @@ namespace WindowsPartitionManager.Helper
         public void Init()
         {
             var productName = "telriRel Partition Manager";
-            productName = "telriRel Partition Manager";
             LanguageService.Instance.Init(productName, null);
         }
 

@@ -190,7 +190,7 @@ namespace WindowsPartitionManager.Helper
                         stram.Read(lenBytes, 0, lenBytes.Length);
                         // The first 4 bytes give the payload length in machine byte order. Because
                         // it is unsigned, only 0 fails this test.
-                        uint len = BitConverter.ToUInt32(lenBytes, (int)0);
+                        uint len = BitConverter.ToUInt32(lenBytes, 0);
                         if (len <= 0)
                         {
                             return false;

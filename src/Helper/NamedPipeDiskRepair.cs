@@ -247,7 +247,7 @@ namespace WindowsPartitionManager.Helper
 
                     this.SendScanMsg(json, out DiskReturnResult<string> result);
 
-                    return result == null ? -99 : (int)result.Code;
+                    return result == null ? -99 : result.Code;
                 }
                 catch (Exception ex)
                 {

@@ -73,7 +73,6 @@ namespace WindowsPartitionManager.Helper
             DicNativeCommands.TryGetValue(task.Id, out var dic);
             if (dic != null)
             {
-                string s = dic.ToString().Split(new string[] { Environment.NewLine }, StringSplitOptions.None).Length.ToString();
                 DicNativeCommands.Remove(task.Id);
                 if (DicResumeNativeCommands.ContainsKey(task.Id))
                 {
@@ -95,7 +94,6 @@ namespace WindowsPartitionManager.Helper
             DicResumeNativeCommands.TryGetValue(task.Id, out var dic);
             if (dic != null)
             {
-                string s = dic.ToString().Split(new string[] { Environment.NewLine }, StringSplitOptions.None).Length.ToString();
                 DicResumeNativeCommands.Remove(task.Id);
                 if (DicNativeCommands.ContainsKey(task.Id))
                 {

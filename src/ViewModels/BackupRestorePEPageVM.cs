@@ -787,7 +787,7 @@ namespace WindowsPartitionManager.ViewModels
                         // error in either status ends the preview as not a backup of this app.
                         if (obj.Status == StatusType.Finish || obj.Status == StatusType.Excuting)
                         {
-                            if ((int)obj.Error_code == (int)ErrorCode.Success)
+                            if (obj.Error_code == ErrorCode.Success)
                             {
                                 if (obj.Status == StatusType.Finish)
                                 {
@@ -814,7 +814,7 @@ namespace WindowsPartitionManager.ViewModels
                         // Only the final reply for the type check is acted on.
                         if (obj.Status != StatusType.Finish)
                             return;
-                        if ((int)obj.Error_code == (int)ErrorCode.Success)
+                        if (obj.Error_code == ErrorCode.Success)
                         {
                             BackupFileTypePreviewReceiveInfo info = JsonConvert.DeserializeObject<BackupFileTypePreviewReceiveInfo>(obj.Data, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                             if (info != null)

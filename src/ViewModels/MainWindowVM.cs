@@ -1313,7 +1313,7 @@ namespace WindowsPartitionManager.ViewModels
                         Is_first = true
                     }
                 }, out backupResult);
-                if (backupResult == null || backupResult.Cmd != PipeMsgCmd.QueryBackup || (int)backupResult.Error_code != (int)ErrorCode.Success)
+                if (backupResult == null || backupResult.Cmd != PipeMsgCmd.QueryBackup || backupResult.Error_code != ErrorCode.Success)
                 {
                     // 没有备份
                     _logger.Info("no have backup....");
@@ -1332,7 +1332,7 @@ namespace WindowsPartitionManager.ViewModels
                 backupResult = StartRestoreBackup(true);
                 // The first restore attempt passes isFirst as true. Its success is judged by the
                 // same three-part check as the query.
-                if (backupResult != null && backupResult.Cmd == PipeMsgCmd.QueryBackup && (int)backupResult.Error_code == (int)ErrorCode.Success)
+                if (backupResult != null && backupResult.Cmd == PipeMsgCmd.QueryBackup && backupResult.Error_code == ErrorCode.Success)
                 {
                     // 恢复成功
                     DialogHelper.ShowDialog(LanguageHelper.GetString("partition_backup_restoresuccess"), LanguageHelper.GetString("Btn_Ok"), null, MessageIcon.Success);
@@ -1349,7 +1349,7 @@ namespace WindowsPartitionManager.ViewModels
                 backupResult = StartRestoreBackup(false);
                 // The second attempt passes isFirst as false and is offered only after the first
                 // attempt fails and the user agrees.
-                if (backupResult == null || backupResult.Cmd != PipeMsgCmd.QueryBackup || (int)backupResult.Error_code != (int)ErrorCode.Success)
+                if (backupResult == null || backupResult.Cmd != PipeMsgCmd.QueryBackup || backupResult.Error_code != ErrorCode.Success)
                 {
                     // 恢复失败
                     DialogHelper.ShowDialog(LanguageHelper.GetString("partition_backup_restorefailed"), LanguageHelper.GetString("Btn_Ok"));

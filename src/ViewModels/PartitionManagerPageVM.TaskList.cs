@@ -458,7 +458,7 @@ namespace WindowsPartitionManager.ViewModels
                         this.ErrorCode = taskInfo.Error_code;
                         // The label is position, error code, task type, then each part's return
                         // value run together, such as "2_7_3_10".
-                        GAHelper.SendGAReport(GACategory.Execute, GAction._numDot_5TaskNoOk, $"{index}_{(int)taskInfo.Error_code}_{(int)item.Type}_{string.Join("", item.ResizePartCollection != null? item.ResizePartCollection.Select(t=>(int)t.Origin_partition_return):item.NewTargets?.Select(s => (int)s.Origin_partition_return) ?? Enumerable.Empty<int>())}");
+                        GAHelper.SendGAReport(GACategory.Execute, GAction._numDot_5TaskNoOk, $"{index}_{(int)taskInfo.Error_code}_{(int)item.Type}_{string.Join("", item.ResizePartCollection != null? item.ResizePartCollection.Select(t=>t.Origin_partition_return):item.NewTargets?.Select(s => s.Origin_partition_return) ?? Enumerable.Empty<int>())}");
                         break;
                     }
                 }

@@ -271,8 +271,8 @@ namespace WindowsPartitionManager.Dialogs
                         // capping and rounding apply.
                         if (obj.Status != StatusType.Finish && obj.Data_type == 27)
                         {
-                            var diskBackUpVerifyPipeMsgReceiveInfo = SerializableHelper.DerializeJson<FileBackUpVerifyPipeMsgReceiveInfo>(obj.Data);
-                            double temp = diskBackUpVerifyPipeMsgReceiveInfo.Total_verify_size == 0 ? 0 : (double)diskBackUpVerifyPipeMsgReceiveInfo.Current_verify_size / (double)diskBackUpVerifyPipeMsgReceiveInfo.Total_verify_size;
+                            var fileBackUpVerifyPipeMsgReceiveInfo = SerializableHelper.DerializeJson<FileBackUpVerifyPipeMsgReceiveInfo>(obj.Data);
+                            double temp = fileBackUpVerifyPipeMsgReceiveInfo.Total_verify_size == 0 ? 0 : (double)fileBackUpVerifyPipeMsgReceiveInfo.Current_verify_size / (double)fileBackUpVerifyPipeMsgReceiveInfo.Total_verify_size;
                             this.Progress = Convert.ToInt32(temp * 100 > 100 ? 100 : temp * 100);
                         }
                         if (obj.Status == StatusType.Finish)

@@ -27,7 +27,7 @@ namespace WindowsPartitionManager.Helper
         public virtual extern bool IsCurrentMediaSupported(IDiscRecorder2 Recorder);
         public virtual extern bool MediaPhysicallyBlank { get; }
         public virtual extern bool MediaHeuristicallyBlank { get; }
-        public virtual extern int[] SupportedMediaTypes { get; }
+        public virtual extern object[] SupportedMediaTypes { get; }
         public virtual extern IDiscRecorder2 Recorder { get; set; }
         public virtual extern bool BufferUnderrunFreeDisabled { get; set; }
         public virtual extern bool PostgapAlreadyInImage { get; set; }

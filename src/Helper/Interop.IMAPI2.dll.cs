@@ -123,7 +123,7 @@ namespace WindowsPartitionManager.Helper
 
         [System.Runtime.InteropServices.DispId(1794)]
 
-        int[] SupportedMediaTypes { [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.SafeArray, SafeArraySubType=System.Runtime.InteropServices.VarEnum.VT_VARIANT)] get; }
+        object[] SupportedMediaTypes { [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.SafeArray, SafeArraySubType=System.Runtime.InteropServices.VarEnum.VT_VARIANT)] get; }
 
         [System.Runtime.InteropServices.DispId(256)]
 

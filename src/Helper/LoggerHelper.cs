@@ -179,7 +179,8 @@ namespace WindowsPartitionManager.Helper
             }
             catch
             {
-
+                // A file that cannot be measured (for example a missing one) is not sent.
+                return false;
             }
 
             return true;
@@ -205,7 +206,9 @@ namespace WindowsPartitionManager.Helper
 
                     var data = SerializableHelper.SerializeJson(new LogInfo()
                     {
-                        CollectType = (byte)type
+                        CollectType = (byte)type,
+                        // Several attached files go in one field, separated by '|', which no Windows path holds.
+                        FilePath = attachedFiles?.Length > 0 ? string.Join("|", attachedFiles) : null
                     });
                     // AutoFlush pushes the request to the helper at once. No newline or length
                     // prefix is written after it.

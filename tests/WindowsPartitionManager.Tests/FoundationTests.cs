@@ -63,6 +63,12 @@ namespace WindowsPartitionManager.Tests
             WithSettings("Level", stored, config => Assert.Equal(expected, config.GetAppSettingValue(key, -1)));
         }
 
+        [Fact]
+        public void LogUploadRefusesAnAttachedFileThatIsMissing()
+        {
+            Assert.False(LoggerHelper.UploadCollectLog(CollectType.DiskInfoIsNull, Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".zip")));
+        }
+
         private static LanguageItemInfo Language(string name)
         {
             return LanguageService.Instance.Languages.Single(p => p.Name == name);

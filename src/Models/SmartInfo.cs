@@ -303,7 +303,7 @@ namespace WindowsPartitionManager.Models
         /// <summary>
         /// 原始值
         /// </summary>
-        public int Value { get; set; }
+        public long Value { get; set; }
         /// <summary>
         /// 原始值的字符串表示
         /// </summary>

@@ -199,6 +199,20 @@ namespace WindowsPartitionManager.Tests
             Assert.Empty(page.TaskList);
         }
 
+        /// <summary>
+        /// The health panel is built from smartctl's JSON as SmartInfoHelper reads it; a raw
+        /// counter past the int range (an SSD's total written) still gives a reading.
+        /// </summary>
+        [Fact]
+        public void DiskHealthReadsSmartctlRawCountersOfAnySize()
+        {
+            var smart = "{\"ata_smart_attributes\":{\"table\":[{\"name\":\"Total_LBAs_Written\",\"worst\":100,\"raw\":{\"value\":5000000000,\"string\":\"5000000000\"}}]}}".DerializeJson<SmartInfo>();
+
+            var shown = SmartInfoHelper.ConverterSmartInfo(smart);
+
+            Assert.Equal(5000000000d, Assert.Single(shown.ShowAttributeCollection).OriginValue);
+        }
+
         #endregion
 
         #region Operations

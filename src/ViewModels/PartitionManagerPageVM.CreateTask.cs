@@ -412,8 +412,6 @@ namespace WindowsPartitionManager.ViewModels
                     Target_type = FileSystemType.NTFS
                 });
 
-                pipetask.Wait();
-
                 var resultTask = pipetask.ContinueWith(t =>
                 {
                     // The prompt and the start happen only when the scan returns a result with

@@ -537,7 +537,15 @@ namespace WindowsPartitionManager.Tests
             Add(disk, 8 * GiB, "F:", Enum.Parse<FileSystemType>(fs), Enum.Parse<OriginPartitionType>(origin));
             var page = Load(disk);
 
-            var task = Direct(page, On(page, disk, 0), Enum.Parse<PartitionOperationType>(type), null);
+            // The service is busy (its pipe is taken): queueing does not wait for its scan.
+            var pipe = typeof(NamedPipeBase).GetField("_synLock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(NamedPipeClient.Instance);
+            System.Threading.Tasks.Task<TaskInfo> adding;
+            lock (pipe)
+            {
+                adding = System.Threading.Tasks.Task.Run(() => Direct(page, On(page, disk, 0), Enum.Parse<PartitionOperationType>(type), null));
+                Assert.True(adding.Wait(TimeSpan.FromSeconds(10)));
+            }
+            var task = adding.Result;
 
             Assert.Same(task, Queued(page, task.Type));
             Assert.Equal(Enum.Parse<FileSystemType>(fs), task.Target.System_type);

@@ -366,7 +366,8 @@ namespace WindowsPartitionManager.Managers
 
         /// <summary>
         /// Never returns null. It returns an empty list for an empty path, a missing file, a JSON
-        /// null literal, or any read or parse error, which it logs.
+        /// null literal, or any read or parse error, which it logs; a file it cannot read is
+        /// first copied to "<name>.bak", and a failed copy throws.
         /// </summary>
         private List<T> ReadJson<T>(string filePath)
         {
@@ -398,6 +399,8 @@ namespace WindowsPartitionManager.Managers
             catch (Exception ex)
             {
                 LoggerHelper.Log.Info("ReadJson is Error:" + ex.Message);
+                // The unreadable file is kept as "<name>.bak", as the next save replaces it.
+                File.Copy(filePath, filePath + ".bak", true);
             }
             return data;
         }

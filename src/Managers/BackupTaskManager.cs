@@ -885,6 +885,8 @@ namespace WindowsPartitionManager.Managers
             catch (Exception ex)
             {
                 LoggerHelper.Log.Info("ReadJson is Error:" + ex.Message);
+                // The unreadable file is kept as "<name>.bak", as the next save replaces it.
+                File.Copy(filePath, filePath + ".bak", true);
             }
             return entity;
         }

@@ -387,6 +387,35 @@ namespace WindowsPartitionManager.Tests
             Assert.Empty(vm.FailBackupLogs);
         }
 
+        /// <summary>
+        /// A task or log store that cannot be read at start is kept aside before the next save
+        /// writes the store anew.
+        /// </summary>
+        [Fact]
+        public void DamagedStores_AreKeptAside_WhenTheNextSaveReplacesThem()
+        {
+            const string damaged = "[{\"BackupTask_Guid\":";
+            Directory.CreateDirectory(_fixture.ConfiguresDir);
+            void Reload(object manager, string file, string load)
+            {
+                File.WriteAllText(Path.Combine(_fixture.ConfiguresDir, file), damaged);
+                manager.GetType().GetMethod(load, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null);
+            }
+            Reload(BackupTaskManager.Instance, "BackupConfigure.json", "BackupTaskInto");
+            Reload(BackUpLogManager.Instance, "BackupLogDocument.json", "BackupLogInto");
+
+            string file = NewBackupFile("kept.bk");
+            BackUpLogManager.Instance.AddCreateBackupLog(NewTask(BackupTaskType.FilesBackup, file), file, 2);
+
+            foreach (var store in new[] { "BackupConfigure.json", "BackupLogDocument.json" })
+            {
+                string path = Path.Combine(_fixture.ConfiguresDir, store);
+                Assert.Contains("kept.bk", File.ReadAllText(path));
+                Assert.Equal(damaged, File.ReadAllText(path + ".bak"));
+                File.Delete(path + ".bak");
+            }
+        }
+
         #endregion
 
         #region restore a disk or partition

@@ -751,7 +751,7 @@ namespace WindowsPartitionManager.ViewModels
             {
                 // Under this flag the cs-CZ and zh-CN entries are removed from the menu before the
                 // current language is marked.
-                LanguageItems = LanguageItems.Where(s => s.Info.Name != "cs-CZ" && s.Info.Name != "zh-CN").ToList();
+                LanguageItems = LanguageItems?.Where(s => s.Info.Name != "cs-CZ" && s.Info.Name != "zh-CN").ToList();
             }
             LanguageItem currentItem = LanguageItems?.FirstOrDefault(p => p.Info == LanguageService.Instance.CurrentLanguage);
             if (currentItem != null)
@@ -2089,7 +2089,7 @@ namespace WindowsPartitionManager.ViewModels
                             GAHelper.SendGAReport(GACategory.Disk_Null_Space_Pop, GAction.Disk_Null_Tips, "Null");
                             DialogHelper.ShowDiskRiskTipDialog(systemDisk, otherDisk, DiskRiskTipViewType.EmptyDiskToClone);
                         }
-                        else if (otherDisk.Total_size >= systemDisk.Partitions.FirstOrDefault(s => s.Is_system_partition).Used_size + 20d * 1024 * 1024 * 1024)
+                        else if (otherDisk.Total_size >= systemDisk.Partitions.FirstOrDefault(s => s.Is_system_partition)?.Used_size + 20d * 1024 * 1024 * 1024)
                         {
                             GAHelper.SendGAReport(GACategory.Disk_Null_Space_Pop, GAction.Disk_Null_Tips, "Null");
                             DialogHelper.ShowDiskRiskTipDialog(systemDisk, otherDisk, DiskRiskTipViewType.EmptyDiskToMigrate);

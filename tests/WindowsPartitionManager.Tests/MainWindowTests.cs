@@ -60,23 +60,24 @@ namespace WindowsPartitionManager.Tests
         /// <summary>
         /// Log in reads the registration state; while unregistered it suggests the largest empty
         /// disk: a clone of the system disk when it holds the disk's used space plus 20 GiB, else a
-        /// migration when it holds the system partition's. The tip is a window and the disk-risk
-        /// check after it builds the menu's value converter, so the run is followed to the first
-        /// of the two it reaches.
+        /// migration when it holds the system partition's (none without a flagged system partition).
+        /// The tip is a window and the disk-risk check after it builds the menu's value converter,
+        /// so the run is followed to the first of the two it reaches.
         /// </summary>
         [Theory]
-        [InlineData(false, 128, "ShowDiskRiskTipDialog")]
-        [InlineData(false, 64, "ShowDiskRiskTipDialog")]
-        [InlineData(false, 50, "DiskRiskCheck")]
-        [InlineData(true, 128, "DiskRiskCheck")]
-        public void LoginSuggestsAnEmptyDiskLargeEnoughWhileUnregistered(bool registered, int emptyGiB, string reached)
+        [InlineData(false, 128, true, "ShowDiskRiskTipDialog")]
+        [InlineData(false, 64, true, "ShowDiskRiskTipDialog")]
+        [InlineData(false, 64, false, "DiskRiskCheck")]
+        [InlineData(false, 50, true, "DiskRiskCheck")]
+        [InlineData(true, 128, true, "DiskRiskCheck")]
+        public void LoginSuggestsAnEmptyDiskLargeEnoughWhileUnregistered(bool registered, int emptyGiB, bool flagged, string reached)
         {
             DiskInfo system = new DiskInfo()
             {
                 Is_system_disk = true,
                 Partitions = new ObservableCollection<PartitionInfo>()
                 {
-                    new PartitionInfo() { Is_system_partition = true, Partition_type = PartitionType.Normal, Used_size = 40d * GiB },
+                    new PartitionInfo() { Is_system_partition = flagged, Partition_type = PartitionType.Normal, Used_size = 40d * GiB },
                     new PartitionInfo() { Partition_type = PartitionType.Normal, Used_size = 60d * GiB },
                 }
             };
